@@ -1,0 +1,11 @@
+using System;
+
+[Serializable]
+public class SharedUnlockData
+{
+    /// <summary>
+    /// A non-null MasterUnlock changes how UnlockData resolves its locked state.
+    /// </summary>
+    public UnlockData MasterUnlock;
+    public UnlockData[] SharedUnlocks;
+}

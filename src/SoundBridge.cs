@@ -1,0 +1,66 @@
+using UnityEngine;
+
+public class SoundBridge : ProtectedSingletonBehavior<SoundBridge>
+{
+    public SfxGroup EssencePickUpSfx;
+    public SfxGroup ExplosionSfx;
+    public SfxGroup BlockSfx;
+    public SfxGroup BlockPitchSfx;
+    public SfxGroup GruntSfx;
+    public SfxGroup GruntDeathSfx;
+    public SfxGroup SpikeUpSfx;
+    public SfxGroup SpikeDownSfx;
+    public SfxGroup WeaponPickUpSfx;
+    public SfxGroup ArmorPickUpSfx;
+    public SfxGroup StaffPickUpSfx;
+    public SfxGroup TorchPickUpSfx;
+    public SfxGroup WeaponBreakSfx;
+    public SfxGroup WoodBreakSfx;
+    public SfxGroup GateSfx;
+    public SfxGroup SwordSlashSfx;
+    public SfxGroup CutSfx;
+    public SfxGroup DashSfx;
+    public SfxGroup CutFleshSfx;
+    public SfxGroup OrbPickUpSfx;
+    public SfxGroup OrbPowerUpSfx;
+    public SfxGroup AnvilSfx;
+    public SfxGroup LeverSfx;
+    public SfxGroup FloorPlateSfx;
+    public SfxGroup HissSfx;
+    public SfxGroup FootstepsSfx;
+    public SfxGroup DeadGuardSfx;
+    public SfxGroup HangingManSfx;
+    public SfxGroup WallMoveSfx;
+    public SfxGroup BatsSfx;
+    public SfxGroup PortalSfx;
+    public SfxGroup ReadyShieldSfx;
+    public SfxGroup PunchSfx;
+    public SfxGroup HeavyPunchSfx;
+    public SfxGroup GrassWalkSfx;
+    public SfxGroup UrnBreakSfx;
+    public SfxGroup ParryExplosionSfx;
+    public SfxGroup BranchSwingSfx;
+    public SfxGroup PerfectParrySfx;
+    public SfxGroup PotionDrinkSfx;
+    public SfxGroup GuardBreakSfx;
+    public SfxGroup PunchHitSfx;
+    public SfxGroup HardHitSfx;
+    public SfxGroup CriticalHitSfx;
+    public SfxGroup PowerHitSfx;
+    public SfxGroup BloodSpraySfx;
+    public SfxGroup DismembermentSfx;
+    public SfxGroup ThunderSfx;
+    public SfxGroup DropChestDropSfx;
+    public SfxGroup DropChestOpen1Sfx;
+    public SfxGroup DropChestOpen2Sfx;
+    public SfxGroup DropChestFinishSfx;
+    public SfxGroup SellItemSfx;
+    public SfxGroup LowHealthSfx;
+    public SfxGroup LowDurabilitySfx;
+    public SfxGroup BellSfx;
+    public SfxGroup ComboRewardSfx;
+    public SfxGroup SkillDropSfx;
+    public SfxGroup UnarmedSfx;
+
+    public static SoundBridge Hooks => Instance;
+}

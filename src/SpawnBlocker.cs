@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class SpawnBlocker : MonoBehaviour
+{
+    public DynamicSpawn DynamicSpawn;
+
+    public void Awake()
+    {
+        DynamicSpawn.gameObject.SetActive(false);
+    }
+}
