@@ -21,7 +21,7 @@ public class ActiveComponentPool<T> where T : Component
     private Vector3 initialLocalPosition;
     private Quaternion initialLocalRotation;
 
-    public ActiveComponentPool(T prefab, Transform parent, int startSize)
+    public ActiveComponentPool(T prefab, Transform parent, int startSize = 0)
     {
         this.prefab = prefab;
         this.parent = parent;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using EnemyLogic;
+using Utility.Attribute;
 
 [StartDisabled]
 public class ArenaTrigger : MonoBehaviour

@@ -4,6 +4,7 @@ using HitDetection;
 using JetBrains.Annotations;
 using UnityEngine;
 using Random = UnityEngine.Random;
+using Utility.Attribute;
 
 [RequireComponent(typeof(Rigidbody), typeof(HitFlash), typeof(Hurtbox))]
 public class BodyPart : MonoBehaviour

@@ -6,6 +6,7 @@ using EnemyLogic;
 using PlayerLogic;
 using UI;
 using Random = UnityEngine.Random;
+using Utility.Attribute;
 
 /// <summary>
 /// Breakable prop: on a confirmed hurtbox hit or while the player overlaps its trigger during an

@@ -2,6 +2,7 @@ using System;
 using Michsky.UI.Dark;
 using UnityEngine;
 using UnityEngine.UI;
+using Utility.Attribute;
 
 [RequireComponent(typeof(CanvasScaler))]
 public class CanvasAspectMatch : MonoBehaviour

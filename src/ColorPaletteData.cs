@@ -140,7 +140,7 @@ public class ColorPaletteData : ScriptableObject
         return color;
     }
     
-    public static Color GetUIColor(ColorPaletteType colorPaletteType, bool fullHSV)
+    public static Color GetUIColor(ColorPaletteType colorPaletteType, bool fullHSV = false)
     {
         var color = Color.clear;
 

@@ -1,4 +1,3 @@
-using Core.Pooling.MonoBehaviors;
 using UnityEngine;
 
 

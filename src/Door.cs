@@ -72,7 +72,7 @@ public class Door : MonoBehaviour
 		transform.localPosition = new Vector3(pos.x, targetYPos, pos.z);
 	}
 
-	public void Open(bool open, bool mute = false)
+	public void Open(bool open = true, bool mute = false)
 	{
 		if (animator != null)
 		{

@@ -2,6 +2,7 @@ using System;
 using VLB;
 using PlayerLogic;
 using UnityEngine;
+using Utility.Attribute;
 
 public class DropChest : MonoBehaviour
 {

@@ -1,10 +1,8 @@
 using System.Collections;
 using BehaviorDesigner.Runtime;
 using PlayerLogic;
-using SoundBridge;
 using UI;
 using UnityEngine;
-using WaveSpawning;
 using Random = UnityEngine.Random;
 
 /// <summary>

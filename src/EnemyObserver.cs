@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using DunGen;
 using EnemyLogic;
 using PlayerLogic;
-using SoundBridge;
 using UI;
 using UnityEngine;
 

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DunGen;
 using EnemyLogic;
-using SoundBridge;
 using UnityEngine;
-using WaveSpawning;
 using Random = UnityEngine.Random;
 using Tile = DunGen.Tile;
 

@@ -7,7 +7,6 @@ using UI;
 using UnityEngine;
 using Random = UnityEngine.Random;
 using static PerkDataEquip;
-using SoundBridge;
 
 
 /// <summary>
@@ -103,7 +102,7 @@ public class ItemStats
             // These bonuses go to ItemLevel, but the check below uses the itemLevel parameter, so
             // a base level under 1 still stops the roll.
             if (GameSession.Exists && Player.Exists) {
-                if (EquipmentType != Equipment.EquipmentType.Weapon && EquipmentType != Equipment.EquipmentType.Shield && Player.HasPermanentPerkType(PerkDataPermanent.PermanentPerkType.ArmorMastery)) {
+                if (EquipmentType != Equipment.EquipmentType.Weapon && Player.HasPermanentPerkType(PerkDataPermanent.PermanentPerkType.ArmorMastery)) {
                     PerkDataPermanent perkData = Global.GetPermanentPerkData(PerkDataPermanent.PermanentPerkType.ArmorMastery);
                     ItemLevel += perkData.GetSecondaryValue(0);
                 }

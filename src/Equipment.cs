@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using PlayerLogic;
 using SideWeaponLogic;
-using SoundBridge;
 using UI;
 using UnityEngine;
 

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Utility.Attribute;
 
 /// 
 /// Pseudo-non destructive way of fading the audio into a scene.

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Utility.Attribute;
 
 /// <summary>
 /// Floor path segment that shows one connector piece at a time and fades its meshes through a

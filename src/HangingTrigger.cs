@@ -1,4 +1,4 @@
-using SoundBridge;
+using static SoundBridge;
 using UnityEngine;
 
 

@@ -4,7 +4,7 @@ using UnityEngine;
 public class LevelProgressKey : ScriptableObject
 {
     public enum AreaLevelType { None = 0, Dungeon = 1, Cave = 2, Forest = 3, MawOfSin = 4, TrialOfResolve = 5 }
-    public enum AreaLetterType { A, B, C, D }
+    public enum AreaLetterType { A, B, C, D, None }
 
     public AreaLevelType LevelType;
     public AreaLetterType AreaLetter;

@@ -1,12 +1,11 @@
-using Dungeons;
 using Quests;
-using SoundBridge;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using UI;
 using UnityEngine;
+using Utility.Attribute;
 
 // ReSharper disable once CheckNamespace
 
@@ -118,7 +117,7 @@ public class LevelTransitionController : MonoBehaviour
     {
         secretRoom.transform.SetParent(portalContent);
         mainContent.gameObject.SetActive(showMainContent);
-        PlayerLogic.Player.ActivateRoomCulling(showMainContent);
+        PlayerLogic.Player.ActivateRoomCulling(showMainContent, false);
     }
 
     private void OnStartGeneratePortalRoom(SecretPortal secretPortal, SecretRoom secretRoom)
@@ -198,7 +197,7 @@ public class LevelTransitionController : MonoBehaviour
                         FloorPlateUI.Initialize(floorPlateCount);
                     }
 
-                    if (!GameSession.ArenaInProgress) FloorPlateUI.Activate();
+                    if (!GameSession.ArenaInProgress) FloorPlateUI.Activate(true);
 
                     ShowFloorPlateObjectiveEvent.Invoke(true, floorPlateObjectiveData);
                 }

@@ -1,5 +1,5 @@
 using System;
-using SoundBridge;
+using static SoundBridge;
 using UnityEngine;
 
 // ReSharper disable once CheckNamespace

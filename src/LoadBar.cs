@@ -3,7 +3,6 @@ using System.Collections;
 using UI;
 using UnityEngine;
 using UnityEngine.UI;
-using Utils;
 
 public class LoadBar: ProtectedSingletonBehavior<LoadBar>
 {

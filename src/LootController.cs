@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Coffee.UIParticle;
 using UnityEngine;
 using Random = UnityEngine.Random;
 
@@ -430,9 +429,8 @@ public class LootController : ProtectedSingletonBehavior<LootController> {
             Instantiate(toSpawn.SpawnableTransform, position, rotation, TempObjects.ActiveParent);
         PlayerLogic.Player.AddToRoomCulling(spawnTransform.gameObject);
 
-        // Only the Specific category is treated as a weapon; every other category is handled as
-        // equipment.
-        return toSpawn.GameObjectType != MazeSpawnNode.RandomCategory.Specific
+        // Only the Weapon type is treated as a weapon; every other type is handled as equipment.
+        return toSpawn.GameObjectType != MazeSpawnableGameObject.ObjectType.Weapon
             ? ProcessEquipment(spawnTransform, lootSpawnOptions)
             : ProcessWeapon(spawnTransform, lootSpawnOptions);
     }
@@ -443,7 +441,7 @@ public class LootController : ProtectedSingletonBehavior<LootController> {
         equipment.LevelBonus = lootSpawnOptions.LevelBonus;
 
         if (lootSpawnOptions.ItemRarityOverride != null) {
-            equipment.RarityOverride = (int) lootSpawnOptions.ItemRarityOverride;
+            equipment.RarityOverride = lootSpawnOptions.ItemRarityOverride.Value;
         }
 
         if (lootSpawnOptions.PlayCraftingFx) {
@@ -459,7 +457,7 @@ public class LootController : ProtectedSingletonBehavior<LootController> {
         weaponPickUp.LevelBonus = lootSpawnOptions.LevelBonus;
 
         if (lootSpawnOptions.ItemRarityOverride != null) {
-            weaponPickUp.RarityOverride = (int) lootSpawnOptions.ItemRarityOverride;
+            weaponPickUp.RarityOverride = lootSpawnOptions.ItemRarityOverride.Value;
         }
 
         if (!lootSpawnOptions.DoNotHighlightOnSpawn) {

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Random = UnityEngine.Random;
+using Utility.Attribute;
 
 /// <summary>
 /// Swaps a renderer's materials and optionally sets an outline colour and width.

@@ -9,7 +9,7 @@ public static class MaterialPropertyBlockHelper {
     private static MaterialPropertyBlock MaterialPropertyBlockInstance {
         get => materialPropertyBlockInstance ?? (materialPropertyBlockInstance = new MaterialPropertyBlock());
     }
-    public static void SetMaterialColor(Renderer renderer, int nameID, Color targetColor) {
+    public static void SetMaterialColor(this Renderer renderer, int nameID, Color targetColor) {
         if (renderer == null) {
             return;
         }
@@ -21,7 +21,7 @@ public static class MaterialPropertyBlockHelper {
         renderer.SetPropertyBlock(MaterialPropertyBlockInstance);
     }
 
-    public static Color GetMaterialColor(Renderer renderer, int nameID) {
+    public static Color GetMaterialColor(this Renderer renderer, int nameID) {
         
         if (renderer == null) return Color.clear;
 

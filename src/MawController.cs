@@ -107,7 +107,7 @@ public class MawController : ProtectedSingletonBehavior<MawController>
         // Movement is stopped before the warp so no leftover velocity carries into the new
         // position.
         PlayerMovementController.Stop();
-        SceneLoadWrapper<MawLoadWrapper>.ActivateSceneRoot();
+        SceneLoadWrapper<MawLoadWrapper>.ActivateSceneRoot(true);
         GraveyardController.SetActive(false);
         ParticleSystem.ResetPreMappedBufferMemory();
         // Lands 0.25 units in front of the portal and 0.5 units above it, which keeps the player

@@ -36,7 +36,7 @@ public abstract class MazeSpawnable
     /// 3 and a roll of 2.5, subtracting 1 gives 1.5 and subtracting 3 gives -1.5, so the second
     /// entry is chosen.
     /// </summary>
-    public static MazeSpawnable GetRandomSpawnable(List<MazeSpawnable> spawnables, Dictionary<string, int> spawnableDictionary)
+    public static MazeSpawnable GetRandomSpawnable(List<MazeSpawnable> spawnables, Dictionary<string, int> spawnableDictionary = null)
     {
         if (spawnables.Count == 0)
         {

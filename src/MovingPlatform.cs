@@ -1,6 +1,7 @@
 using KinematicCharacterController;
 using UnityEngine;
 using PlayerLogic;
+using Utility.Attribute;
 
 /// <summary>
 /// Moves the body back and forth between its start position and EndPositionTransform over

@@ -4,6 +4,7 @@ using EnemyLogic;
 using UnityEngine;
 using UnityEngine.AI;
 using PlayerLogic;
+using Utility.Attribute;
 
 /// <summary>
 /// Draws a fading navigation path, in order of priority, to the nearest enemy during an arena, to

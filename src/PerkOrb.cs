@@ -1,6 +1,5 @@
 using UnityEngine;
 using PlayerLogic;
-using static RandomFunctions;
 using UI;
 
 /// <summary>

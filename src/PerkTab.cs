@@ -1,4 +1,4 @@
-using ItemStats;
+using static ItemStats;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

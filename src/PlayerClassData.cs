@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using static RandomFunctions;
 
 [CreateAssetMenu(menuName = "Game Data/Player Class Data")]
 public class PlayerClassData : ScriptableObject

@@ -8,7 +8,7 @@ using PlayerActionLogic;
 using PlayerLogic;
 using StatusLogic;
 using UnityEngine;
-using static SpecialProjectiles;
+using SpecialProjectiles;
 using Random = UnityEngine.Random;
 
 public class ProcController : ProtectedSingletonBehavior<ProcController>
@@ -477,7 +477,7 @@ public class ProcController : ProtectedSingletonBehavior<ProcController>
             
             sinWardBloodCrossInstance = Instantiate(bloodCrossSinWardProjectile, Player.PersistentSpellParent);
             float multiplier = MathFormulas.StandardLevelMultiplier(itemLevel);
-            sinWardBloodCrossInstance.Activate(Player.Transform, 0.25f, multiplier);
+            sinWardBloodCrossInstance.Activate(Player.Transform, 0.25f, multiplier, null);
         }
         else if (sinWardBloodCrossInstance != null)
         {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using HitDetection;
-using DG.Tweening;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,7 @@
 using HitDetection;
 using PlayerActionLogic;
 using UnityEngine;
+using Utility.Attribute;
 
 public abstract class ProjectileBase : MonoBehaviour
 {

@@ -3,7 +3,7 @@ using System.Linq;
 using HitDetection;
 using PlayerActionLogic;
 using UnityEngine;
-using DG.Tweening;
+using Utility.Attribute;
 
 public class ProjectileWeapon : MonoBehaviour
 {

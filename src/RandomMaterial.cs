@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Utility.Attribute;
 
 [RequireComponent(typeof(MeshRenderer))]
 public class RandomMaterial : MonoBehaviour

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Utility.Attribute;
 
 public class RandomPitch : EventBehaviour
 {

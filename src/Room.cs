@@ -3,6 +3,7 @@ using DunGen;
 using DunGen.Graph;
 using Unity.AI.Navigation;
 using UnityEngine;
+using Utility.Attribute;
 
 /// <summary>
 /// Needs a DunGen Tile on the same object.

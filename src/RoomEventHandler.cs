@@ -4,6 +4,7 @@ using System.Linq;
 using DunGen;
 using UI;
 using UnityEngine;
+using Utility.Attribute;
 
 // ReSharper disable once CheckNamespace
 public class RoomEventHandler : MonoBehaviour

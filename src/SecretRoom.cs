@@ -1,5 +1,4 @@
 using System;
-using Pathfinding;
 using UnityEngine;
 using PlayerLogic;
 using UI;

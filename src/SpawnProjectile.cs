@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Utility.Attribute;
 
 public class SpawnProjectile : MonoBehaviour, ISpawn
 {

@@ -41,9 +41,8 @@ public class StatUpgrade : MonoBehaviour
         // The offering is thrown from 0.25 in front of the camera and 0.05 above it.
         FoodController.SpawnFood(
 	        playerCameraTransform.position + .25f * playerCameraTransform.forward + .05f * playerCameraTransform.up, 
-	        resource: ResourceType.SinfulOffering, 
-	        throwOnSpawn: true, 
-	        overrideUpgradeCheck: true);
+	        0, 
+	        ResourceType.SinfulOffering);
     }
 
     /// <summary>

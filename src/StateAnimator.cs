@@ -98,11 +98,11 @@ public class StateAnimator<T> where T : Enum
             // NOTE: When rebinding the currently playing clip will changed so we need to make sure that the next clip is correct.
             //       This will make sure that the current transition will finish playing, then animator.Update() will
             //       apply rebound clip on the next destination state.
-            AnimatorStateInfo state = Animator.GetNextAnimatorStateInfo(Layer);
+            AnimatorStateInfo nextState = Animator.GetNextAnimatorStateInfo(Layer);
             // The transition is skipped by jumping straight to its destination at the same
             // normalized time.
-            int stateHash = state.shortNameHash;
-            float normalizedTime = state.normalizedTime;
+            int stateHash = nextState.shortNameHash;
+            float normalizedTime = nextState.normalizedTime;
             Animator.Play(stateHash, Layer, normalizedTime);
             Animator.Update(0);
         }

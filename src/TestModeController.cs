@@ -108,7 +108,7 @@ public class TestModeController : ProtectedSingletonBehavior<TestModeController>
         }
         if (Input.GetKeyDown(KeyCode.K))
         {
-            GraveyardController.SpawnAtPortal();
+            GraveyardController.SpawnAtPortal(Player.Transform);
         }
         if (Input.GetKeyDown(KeyCode.F1))
         {

@@ -4,6 +4,7 @@ using Quests;
 using StatusLogic;
 using UI;
 using UnityEngine;
+using Utility.Attribute;
 
 /// <summary>
 /// Training dummy whose behaviour follows the last training option chosen in the quest reward tab.
@@ -47,7 +48,7 @@ public class TrainerBehaviour : MonoBehaviour
 
     private void Awake()
     {
-        PlayerLogic.Player.RegisterListener(OnPlayerAdded, OnPlayerRemoved);
+        InstanceTracker<PlayerLogic.Player>.RegisterListener(OnPlayerAdded, OnPlayerRemoved);
         stateAnimator = new StateAnimator<EnemyState>(animator, 0, "Enemy_", OnSetState);
         statusReceiverSlow.ReceiveFromChildren = true;
         // Guarding depends on being outside the defensive option, read when the guard checks it.
@@ -73,7 +74,7 @@ public class TrainerBehaviour : MonoBehaviour
 
     private void OnDestroy()
     {
-        PlayerLogic.Player.UnregisterListener(OnPlayerAdded, OnPlayerRemoved);
+        InstanceTracker<PlayerLogic.Player>.UnregisterListener(OnPlayerAdded, OnPlayerRemoved);
         enemyHitReceiver.HitReceivedEvent -= OnHitReceived;
         QuestRewardTab.TabSelectedEvent -= OnQuestGiverDialogueSelect;
 

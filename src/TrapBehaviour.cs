@@ -1,6 +1,7 @@
 using System;
 using HitDetection;
 using UnityEngine;
+using Utility.Attribute;
 
 public class TrapBehaviour : MonoBehaviour
 {

@@ -103,7 +103,7 @@ public class TrialArenaController : ProtectedSingletonBehavior<TrialArenaControl
         // Inputs and camera stay locked until RewardAfterFade turns them back on at the midpoint
         // of the fade.
         SceneTransition.FadeToBlackAndBack(RewardAfterFade);
-        CameraLook.RequestStopMovingCamera();
+        CameraLook.RequestStopMovingCamera(true);
         
         InputManager.DisableInputs();
         

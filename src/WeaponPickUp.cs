@@ -2,7 +2,7 @@ using Ara;
 using EnemyLogic;
 using PlayerActionLogic;
 using PlayerLogic;
-using SoundBridge;
+using static SoundBridge;
 using VLB;
 using HitDetection;
 using UnityEngine;
@@ -241,7 +241,7 @@ public class WeaponPickUp : MonoBehaviour
         ProcController.TryPerfectParryExplosion();
         if (PlayerCombos.PriorityComboPerformed(PlayerCombos.EyeOfTheStorm) && !PlayerWeaponController.IsRapidFire)
         {
-            ProcController.FreezeProc(collision.transform);
+            ProcController.FreezeProc(collision.transform, false);
         }
         // Durability wear is scaled to one third in rapid fire, then by 0.75 for Iron Grip on
         // melee weapons, then by 0.1 for projectile weapons. For example, rapid-fire projectile

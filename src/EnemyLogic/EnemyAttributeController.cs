@@ -1,11 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using challenge_orbs;
 using EnemyAttributes;
 using EnemyLogic.Attributes;
 using EnemyLogic.Data;
-using FMODUnity;
 using HitDetection;
 using UnityEngine;
 

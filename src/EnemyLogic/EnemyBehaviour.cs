@@ -1,18 +1,15 @@
 using System;
-using Audio;
 using BehaviorDesigner.Runtime;
 using ChallengeOrbs;
-using DialogueLogic;
 using PlayerLogic;
 using Quests;
-using SceneManagement;
 using StatusLogic;
 using UI;
-using UI.ValueDisplays;
 using Unity.AI.Navigation;
 using UnityEngine;
 using UnityEngine.AI;
 using Random = UnityEngine.Random;
+using Utility.Attribute;
 
 namespace EnemyLogic
 {

@@ -73,7 +73,7 @@ namespace EnemyLogic
             }
 
             Transform enemyTransform = enemyHitReceiver.transform;
-            GameObject enemyFreezeObject = effectsPlayer.PlayEffect(enemyTransform.position, enemyTransform);
+            GameObject enemyFreezeObject = effectsPlayer.PlayEffect(enemyTransform.position, enemyTransform).gameObject;
             if (enemyFreezeObject.TryGetComponent(out EnemyFreeze enemyFreezeComponent))
             {
                 enemyFreezeComponent.Initialize(enemyHitReceiver);

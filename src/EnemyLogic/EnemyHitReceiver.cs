@@ -8,6 +8,7 @@ using UnityEngine.Events;
 using Random = UnityEngine.Random;
 using Object = UnityEngine.Object;
 using SpecialAbilities;
+using Utility.Attribute;
 
 namespace EnemyLogic
 {

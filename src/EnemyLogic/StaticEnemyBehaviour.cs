@@ -1,5 +1,6 @@
 using HitDetection;
 using UnityEngine;
+using Utility.Attribute;
 
 namespace EnemyLogic
 {

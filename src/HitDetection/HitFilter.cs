@@ -27,7 +27,7 @@ namespace HitDetection
                 {
                     // Run in Awake, before any hitbox can activate, so no self-collision is ever
                     // reported.
-                    hitbox.IgnoreCollisions(hurtbox.MyColliders);
+                    hitbox.IgnoreCollisions(hurtbox.MyColliders, true);
                 }
             }
         }

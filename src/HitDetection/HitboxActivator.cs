@@ -1,4 +1,3 @@
-using FMODUnity;
 using UnityEngine;
 using System;
 using System.Linq;

@@ -1,6 +1,4 @@
 using PlayerLogic;
-using SoundBridge;
-using SoundBridge.Hooks;
 using UnityEngine;
 using UnityEngine.InputSystem;
 
@@ -25,7 +23,7 @@ namespace PlayerActionLogic
         protected override void ProcessTrigger()
         {
             Animator.Play("Guard Break");
-            GuardBreakSfx.Play(Player.PlayerCam.transform.position);
+            SoundBridge.Hooks.GuardBreakSfx.Play(Player.PlayerCam.transform.position);
         }
         
         protected override void ProcessCancel(){}

@@ -3,8 +3,6 @@ using EnemyLogic;
 using HitDetection;
 using PlayerLogic;
 using SideWeaponLogic;
-using SoundBridge;
-using SoundBridge.Hooks;
 using UnityEngine;
 using UnityEngine.InputSystem;
 
@@ -131,7 +129,7 @@ namespace PlayerActionLogic
             kickHitbox.Activate(hitData);
             LegWeaponController.EnableLegExtensionCollider(true);
             
-            PunchSfx.Play(kickHitbox.transform.position);
+            SoundBridge.Hooks.PunchSfx.Play(kickHitbox.transform.position);
         }
         
         protected override void ProcessEndActiveFrames(string eventName)

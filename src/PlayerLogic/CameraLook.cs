@@ -1,6 +1,4 @@
 using UnityEngine;
-using Audio;
-using Enemies;
 
 namespace PlayerLogic
 {

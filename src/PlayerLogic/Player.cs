@@ -6,16 +6,11 @@ using ch.sycoforge.Decal;
 using ChallengeOrbs;
 using Colorful;
 using DunGen;
-using Enemy;
 using PlayerActionLogic;
-using Props.ShrineLogic;
 using Quests;
-using SoundBridge;
 using SpecialAbilities;
 using UI;
-using UI.Menus;
-using UI.ProgressBlock;
-using UniqueStatusEffects;
+using static UI.ProgressBlock;
 using UnityEngine;
 using Random = UnityEngine.Random;
 
@@ -942,10 +937,10 @@ namespace PlayerLogic
         {
             LevelProgressKey key = GameSession.CurrentLevelProgressKey;
             // Level progress is only saved for a level with a real key type. Victory records
-            // Green, anything else Red.
-            if (key != null && key.LevelType != LevelProgressKey.Type.None)
+            // VisitedCompleted, anything else VisitedNotCompleted.
+            if (key != null && key.LevelType != LevelProgressKey.AreaLevelType.None)
             {
-                ProgressState progressState = victory ? ProgressState.Green : ProgressState.Red;
+                ProgressState progressState = victory ? ProgressState.VisitedCompleted : ProgressState.VisitedNotCompleted;
                 
                 Global.SaveLevelProgress(key.name, progressState);
             }

@@ -37,7 +37,7 @@ namespace PlayerLogic
             rightBashHitbox.HitboxCollisionEvent -= OnRightBashHitboxCollision;
         }
 
-        public void ActivateBash(bool activate, bool rightHand, bool heavyStrike = false, bool thrust = false, bool rapidFire = false, bool dp = false)
+        public void ActivateBash(bool activate, bool rightHand = false, bool heavyStrike = false, bool thrust = false, bool rapidFire = false, bool dp = false)
         {
             void ProcessBashHitbox(HitDetection.Hitbox bashHitbox)
             {

@@ -1,4 +1,3 @@
-using Audio;
 using ChallengeOrbs;
 using PlayerActionLogic;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using Audio;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using static PlayerActionLogic.PlayerActionController;
+using PlayerActionLogic;
 
 namespace PlayerLogic
 {

@@ -162,7 +162,7 @@ namespace PlayerLogic
             }
 
             Player.PlayerInventory.PerkUseDurability(PerkDataEquip.EquipPerkType.UnyieldingFaith, 1f);
-            ProcController.PerfectParryExplosion();
+            ProcController.PerfectParryExplosion(25);
             ReplenishHealth(0.2f);
         }
     }

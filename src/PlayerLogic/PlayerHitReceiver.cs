@@ -4,6 +4,7 @@ using Colorful;
 using UnityEngine;
 using static PlayerActionLogic.PlayerActionController;
 using Random = UnityEngine.Random;
+using Utility.Attribute;
 
 namespace PlayerLogic
 {
@@ -180,7 +181,7 @@ namespace PlayerLogic
                         {
                             switch (enemyBehaviour.EnemyType)
                             {
-                                case EnemyLogic.EnemyType.Standard:
+                                case EnemyLogic.EnemyType.Normal:
                                 case EnemyLogic.EnemyType.Minion:
                                     enemyBehaviour.Die();
                                     removed = true;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using EnemyLogic;
 using HitDetection;
 using PlayerActionLogic;
-using PlayerIKLogic;
 using StatusLogic;
 using UnityEngine;
 using UnityEngine.InputSystem;

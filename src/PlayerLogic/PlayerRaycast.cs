@@ -179,7 +179,7 @@ namespace PlayerLogic
                     {
                         if (weaponContainer.IsEmpty) hasExtra = true;
                     }
-                    var type = hasExtra ? ContextController.ContextType.Swap : ContextController.ContextType.Pickup;
+                    var type = hasExtra ? ContextController.ContextType.Swap : ContextController.ContextType.Equip;
                     var weaponPickUp = PlayerWeaponController.EquippedWeaponContainer.WeaponPickUp;
                     
                     ContextController.ShowWeaponPrompt(interactive.GetComponent<WeaponPickUp>(), type, weaponPickUp);
@@ -264,11 +264,11 @@ namespace PlayerLogic
                 {
                     case Interactive.InteractiveType.Weapon:
                         var weaponPickUp = interactive.GetComponent<WeaponPickUp>();
-                        weaponPickUp.Sell();
+                        weaponPickUp.Sell(true);
                         break;
                     case Interactive.InteractiveType.Equipment:
                         var equipment = interactive.GetComponent<Equipment>();
-                        equipment.Sell();
+                        equipment.Sell(true);
                         break;
                 }
 

@@ -72,7 +72,7 @@ namespace PlayerLogic
             new WeaponContainer(),
         };
 
-		public static void ActivateWeapon(bool activate, bool rightWeapon, bool heavyStrike = false, bool thrust = false, bool rapidFire = false)
+		public static void ActivateWeapon(bool activate, bool rightWeapon = false, bool heavyStrike = false, bool thrust = false, bool rapidFire = false)
         {
             if (ProtectedSingletonBehavior<PlayerWeaponController>.Instance)
                 ProtectedSingletonBehavior<PlayerWeaponController>.Instance.DoActivateWeapon(activate, rightWeapon, heavyStrike, thrust, rapidFire);
@@ -271,7 +271,7 @@ namespace PlayerLogic
 		        DropItemInFrontOfPlayer(equippedWeaponContainer.WeaponPickUp.transform, WeaponPickUp.FloorRestingRotation);
 		        TempObjects.ParentToActiveContainer(equippedWeaponContainer.WeaponPickUp.transform);
 		        equippedWeaponContainer.WeaponPickUp.transform.localScale = equippedWeaponContainer.WeaponPickUp.InitialScale;
-		        equippedWeaponContainer.WeaponPickUp.ShowItemHighlight();
+		        equippedWeaponContainer.WeaponPickUp.ShowItemHighlight(true);
 		        // Drop clears WeaponPickUp, so the transform was read above, before this call.
 		        equippedWeaponContainer.Drop();
 		        // In the graveyard the replaced weapon is destroyed, not left on the floor.

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ChallengeOrbs;
-using Maze;
 using PlayerLogic;
-using PlayerLogic.ComboAction;
 using UI;
 using UnityEngine;
 

@@ -1,17 +1,12 @@
 using System.Linq;
 using UI;
-using Audio;
 using TMPro;
 using Quests;
-using Save;
-using Enemies;
 using HitDetection;
-using Misc.Interactables;
-using Misc;
-using Skills;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using Utility.Attribute;
 
 namespace Quests
 {

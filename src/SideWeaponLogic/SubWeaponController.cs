@@ -1,4 +1,4 @@
-using Equipment;
+using static Equipment;
 using UnityEngine;
 
 namespace SideWeaponLogic

@@ -30,7 +30,7 @@ namespace SpecialAbilities
         private void OnTriggerAction(PlayerActionBase action)
         {
             // dash on attack, then cancel
-            if (!this.IsActive() || !(action is PlayerActionAttack))
+            if (!this.IsActive<Charge>() || !(action is PlayerActionAttack))
                 return;
             
             PlayerMovementController.Dash(2f);

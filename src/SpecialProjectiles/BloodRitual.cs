@@ -2,6 +2,7 @@ using HitDetection;
 using PlayerLogic;
 using StatusLogic;
 using UnityEngine;
+using Utility.Attribute;
 
 namespace SpecialProjectiles
 {

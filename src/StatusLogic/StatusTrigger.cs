@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using PlayerLogic;
 using UnityEngine;
+using Utility.Attribute;
 
 namespace StatusLogic
 {

@@ -1,17 +1,8 @@
 using System;
-using QuaraRel.ActionGame;
-using Items;
-using Items.Weapons;
-using MyBox;
-using PlayerStuff;
 using TMPro;
 using UI;
-using UI.Customization;
-using UI.Elements;
-using UI.Menus;
 using UnityEngine;
 using UnityEngine.InputSystem;
-using World;
 
 namespace UI
 {

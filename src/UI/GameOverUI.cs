@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using Abilities;
 using PlayerLogic;
 using Quests;
 using SceneLogic;
 using TMPro;
-using UI.ProgressMap;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;

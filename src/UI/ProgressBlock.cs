@@ -1,7 +1,6 @@
 using System;
 using PlayerLogic;
 using Quests;
-using UI.ProgressMap;
 using UnityEngine;
 using UnityEngine.UI;
 

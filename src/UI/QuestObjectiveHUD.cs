@@ -1,4 +1,3 @@
-using Core;
 using PlayerLogic;
 using Quests;
 using TMPro;

@@ -1,5 +1,4 @@
 using Coffee.UIExtensions;
-using Core;
 using PlayerLogic;
 using UnityEngine;
 

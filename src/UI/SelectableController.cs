@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using UI.Menu;
 using UnityEngine;
 using UnityEngine.InputSystem;
 

@@ -1,19 +1,19 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using SaveLoadSystem;
 using TMPro;
 using UI;
 using UnityEngine;
 using UnityEngine.UI;
 using static Equipment;
-using static ChallengeOrbs;
-using static PlayerLogic;
+using ChallengeOrbs;
+using PlayerLogic;
 using static MathFormulas;
 using static Global;
 using static ItemStats;
 using static PerkDataEquip;
 using static PerkDataPermanent;
+using SpecialAbilities;
 
 namespace UI
 {

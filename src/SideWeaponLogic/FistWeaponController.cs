@@ -1,5 +1,5 @@
 using System;
-using Equipment;
+using static Equipment;
 using UnityEngine;
 
 namespace SideWeaponLogic

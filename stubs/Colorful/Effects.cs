@@ -1,0 +1,62 @@
+// Stand-in for Colorful FX: the effects the game drives (vignette, directional blur, lens distortion blur, grainy blur), holders of their settings.
+using UnityEngine;
+
+namespace Colorful
+{
+    public class FastVignette : BaseEffect
+    {
+        public Vector2 Center = new Vector2(0.5f, 0.5f);
+        public float Sharpness = 10f;
+        public float Darkness = 30f;
+        public Color Color = Color.black;
+
+        protected override void OnRenderImage(RenderTexture source, RenderTexture destination)
+        {
+            Graphics.Blit(source, destination, Material);
+        }
+
+        protected override string GetShaderName() => "Hidden/Colorful/Fast Vignette";
+    }
+
+    public class DirectionalBlur : BaseEffect
+    {
+        public int Samples = 5;
+        public float Strength = 1f;
+        public float Angle;
+
+        protected override void OnRenderImage(RenderTexture source, RenderTexture destination)
+        {
+            Graphics.Blit(source, destination, Material);
+        }
+
+        protected override string GetShaderName() => "Hidden/Colorful/Directional Blur";
+    }
+
+    public class LensDistortionBlur : BaseEffect
+    {
+        public int Samples = 6;
+        public float Distortion = 0.2f;
+        public float CubicDistortion = 0.6f;
+        public float Scale = 0.8f;
+
+        protected override void OnRenderImage(RenderTexture source, RenderTexture destination)
+        {
+            Graphics.Blit(source, destination, Material);
+        }
+
+        protected override string GetShaderName() => "Hidden/Colorful/Lens Distortion Blur";
+    }
+
+    public class GrainyBlur : BaseEffect
+    {
+        public float Radius = 32f;
+        public int Samples = 16;
+
+        protected override void OnRenderImage(RenderTexture source, RenderTexture destination)
+        {
+            Graphics.Blit(source, destination, Material);
+        }
+
+        protected override string GetShaderName() => "Hidden/Colorful/Grainy Blur";
+    }
+}

@@ -1,0 +1,16 @@
+// Stand-in for Volumetric Light Beam: the beam component, a plain holder; nothing is drawn.
+using UnityEngine;
+
+namespace VLB
+{
+    public class VolumetricLightBeamSD : MonoBehaviour
+    {
+        public Color color = Color.white;
+        public float intensityGlobal = 1f;
+
+        /// <summary>Nothing to rebuild in the stand-in.</summary>
+        public void UpdateAfterManualPropertyChange()
+        {
+        }
+    }
+}

@@ -1,0 +1,848 @@
+// Stand-in for Unity's Input System: binding overrides (apply, remove, save and load as JSON), binding display strings and interactive rebinding, completed by the host with a path.
+using System;
+using System.Collections.Generic;
+using System.Text.Json;
+using UnityEngine.InputSystem.Utilities;
+
+namespace UnityEngine.InputSystem
+{
+    public static class InputActionRebindingExtensions
+    {
+        // ---- Finding bindings ----
+
+        public static int GetBindingIndex(this InputAction action, InputBinding bindingMask)
+        {
+            var bindings = action.bindings;
+            for (int i = 0; i < bindings.Count; i++)
+            {
+                if (bindingMask.Matches(bindings[i]))
+                {
+                    return i;
+                }
+            }
+            return -1;
+        }
+
+        public static int GetBindingIndex(this InputAction action, string group = default, string path = default)
+        {
+            return action.GetBindingIndex(new InputBinding { groups = group, path = path });
+        }
+
+        public static int GetBindingIndexForControl(this InputAction action, InputControl control)
+        {
+            if (control == null)
+            {
+                return -1;
+            }
+            var bindings = action.bindings;
+            for (int i = 0; i < bindings.Count; i++)
+            {
+                if (!bindings[i].isComposite && !string.IsNullOrEmpty(bindings[i].effectivePath) && InputControlPath.Matches(bindings[i].effectivePath, control.bindingPath))
+                {
+                    return i;
+                }
+            }
+            return -1;
+        }
+
+        public static InputBinding? GetBindingForControl(this InputAction action, InputControl control)
+        {
+            int index = action.GetBindingIndexForControl(control);
+            return index < 0 ? (InputBinding?)null : action.bindings[index];
+        }
+
+        // ---- Display strings ----
+
+        /// <summary>The display strings of the bindings in the group (all when null), joined with " | ".</summary>
+        public static string GetBindingDisplayString(this InputAction action, InputBinding.DisplayStringOptions options = default, string group = default)
+        {
+            InputBinding mask = string.IsNullOrEmpty(group) ? default : InputBinding.MaskByGroup(group);
+            return action.GetBindingDisplayString(mask, options);
+        }
+
+        public static string GetBindingDisplayString(this InputAction action, InputBinding bindingMask, InputBinding.DisplayStringOptions options = default)
+        {
+            string result = string.Empty;
+            var bindings = action.bindings;
+            for (int i = 0; i < bindings.Count; i++)
+            {
+                if (bindings[i].isPartOfComposite || !bindingMask.Matches(bindings[i]))
+                {
+                    continue;
+                }
+                string text = action.GetBindingDisplayString(i, options);
+                if (string.IsNullOrEmpty(text))
+                {
+                    continue;
+                }
+                result = string.IsNullOrEmpty(result) ? text : result + " | " + text;
+            }
+            return result;
+        }
+
+        public static string GetBindingDisplayString(this InputAction action, int bindingIndex, InputBinding.DisplayStringOptions options = default)
+        {
+            return action.GetBindingDisplayString(bindingIndex, out _, out _, options);
+        }
+
+        /// <summary>A binding's display string; for a composite, its parts in the composite's format ("W/A/S/D").</summary>
+        public static string GetBindingDisplayString(this InputAction action, int bindingIndex, out string deviceLayoutName, out string controlPath, InputBinding.DisplayStringOptions options = default)
+        {
+            deviceLayoutName = null;
+            controlPath = null;
+            var bindings = action.bindings;
+            InputBinding binding = bindings[bindingIndex];
+            if (!binding.isComposite)
+            {
+                return binding.ToDisplayString(out deviceLayoutName, out controlPath, options);
+            }
+            var parts = new List<(string Name, string Text)>();
+            for (int i = bindingIndex + 1; i < bindings.Count && bindings[i].isPartOfComposite; i++)
+            {
+                parts.Add((bindings[i].name ?? string.Empty, bindings[i].ToDisplayString(options)));
+            }
+            string format = CompositeFormat(binding.path);
+            if (format == null)
+            {
+                var texts = new List<string>();
+                foreach (var part in parts)
+                {
+                    texts.Add(part.Text);
+                }
+                return string.Join("/", texts);
+            }
+            foreach (var part in parts)
+            {
+                string token = "{" + part.Name + "}";
+                int at = format.IndexOf(token, StringComparison.OrdinalIgnoreCase);
+                if (at >= 0)
+                {
+                    format = format.Substring(0, at) + part.Text + format.Substring(at + token.Length);
+                }
+            }
+            return format;
+        }
+
+        private static string CompositeFormat(string composite)
+        {
+            string type = (composite ?? string.Empty).Split('(')[0].Trim().ToLowerInvariant();
+            switch (type)
+            {
+                case "2dvector":
+                case "dpad":
+                    return "{up}/{left}/{down}/{right}";
+                case "1daxis":
+                case "axis":
+                    return "{negative}/{positive}";
+                case "onemodifier":
+                    return "{modifier}+{binding}";
+                case "buttonwithonemodifier":
+                    return "{modifier}+{button}";
+                case "twomodifiers":
+                    return "{modifier1}+{modifier2}+{binding}";
+                case "buttonwithtwomodifiers":
+                    return "{modifier1}+{modifier2}+{button}";
+                default:
+                    return null;
+            }
+        }
+
+        // ---- Overrides ----
+
+        public static void ApplyBindingOverride(this InputAction action, int bindingIndex, string path)
+        {
+            action.ApplyBindingOverride(bindingIndex, new InputBinding { overridePath = path });
+        }
+
+        /// <summary>Sets the override path, interactions and processors of one binding from <paramref name="bindingOverride"/>.</summary>
+        public static void ApplyBindingOverride(this InputAction action, int bindingIndex, InputBinding bindingOverride)
+        {
+            if (action == null)
+            {
+                throw new ArgumentNullException(nameof(action));
+            }
+            InputActionMap map = action.m_ActionMap;
+            int mapIndex = map.MapBindingIndex(action, bindingIndex);
+            map.ChangeBinding(mapIndex, binding =>
+            {
+                binding.overridePath = bindingOverride.overridePath;
+                binding.overrideInteractions = bindingOverride.overrideInteractions;
+                binding.overrideProcessors = bindingOverride.overrideProcessors;
+                return binding;
+            });
+            NotifyBindingsChanged(action);
+        }
+
+        /// <summary>Overrides every binding of the action that the override (as a mask: path, groups, id) matches.</summary>
+        public static void ApplyBindingOverride(this InputAction action, InputBinding bindingOverride)
+        {
+            var bindings = action.bindings;
+            var mask = bindingOverride;
+            mask.overridePath = null;
+            mask.overrideInteractions = null;
+            mask.overrideProcessors = null;
+            mask.action = null;
+            for (int i = 0; i < bindings.Count; i++)
+            {
+                if (mask.Matches(bindings[i]))
+                {
+                    action.ApplyBindingOverride(i, bindingOverride);
+                }
+            }
+        }
+
+        public static void ApplyBindingOverride(this InputAction action, string newPath, string group = default, string path = default)
+        {
+            action.ApplyBindingOverride(new InputBinding { groups = group, path = path, overridePath = newPath });
+        }
+
+        /// <summary>Overrides the map's bindings that the override matches; returns how many.</summary>
+        public static int ApplyBindingOverride(this InputActionMap actionMap, InputBinding bindingOverride)
+        {
+            int count = 0;
+            foreach (InputAction action in actionMap.actions)
+            {
+                var bindings = action.bindings;
+                var mask = bindingOverride;
+                mask.overridePath = null;
+                mask.overrideInteractions = null;
+                mask.overrideProcessors = null;
+                for (int i = 0; i < bindings.Count; i++)
+                {
+                    if (mask.Matches(bindings[i]))
+                    {
+                        action.ApplyBindingOverride(i, bindingOverride);
+                        count++;
+                    }
+                }
+            }
+            return count;
+        }
+
+        public static void RemoveBindingOverride(this InputAction action, int bindingIndex)
+        {
+            action.ApplyBindingOverride(bindingIndex, default(InputBinding));
+        }
+
+        public static void RemoveBindingOverride(this InputAction action, InputBinding bindingMask)
+        {
+            var bindings = action.bindings;
+            for (int i = 0; i < bindings.Count; i++)
+            {
+                if (bindingMask.Matches(bindings[i]))
+                {
+                    action.RemoveBindingOverride(i);
+                }
+            }
+        }
+
+        public static void RemoveAllBindingOverrides(this InputAction action)
+        {
+            InputActionMap map = action.m_ActionMap;
+            int count = action.bindings.Count;
+            for (int i = 0; i < count; i++)
+            {
+                map.ChangeBinding(map.MapBindingIndex(action, i), binding =>
+                {
+                    binding.overridePath = null;
+                    binding.overrideInteractions = null;
+                    binding.overrideProcessors = null;
+                    return binding;
+                });
+            }
+            NotifyBindingsChanged(action);
+        }
+
+        public static void RemoveAllBindingOverrides(this IInputActionCollection2 actions)
+        {
+            foreach (InputAction action in actions)
+            {
+                action.RemoveAllBindingOverrides();
+            }
+        }
+
+        /// <summary>The overrides as {"bindings":[{"action":"Map/Action","id":...,"path":...,"interactions":...,"processors":...}]}.</summary>
+        public static string SaveBindingOverridesAsJson(this IInputActionCollection2 actions)
+        {
+            var list = new List<InputAction>();
+            foreach (InputAction action in actions)
+            {
+                list.Add(action);
+            }
+            return SaveOverrides(list);
+        }
+
+        public static string SaveBindingOverridesAsJson(this InputAction action) => SaveOverrides(new[] { action });
+
+        private static string SaveOverrides(IEnumerable<InputAction> actions)
+        {
+            return InputActionJson.Write(writer =>
+            {
+                writer.WriteStartObject();
+                writer.WriteStartArray("bindings");
+                foreach (InputAction action in actions)
+                {
+                    foreach (InputBinding binding in action.bindings)
+                    {
+                        if (!binding.hasOverrides)
+                        {
+                            continue;
+                        }
+                        writer.WriteStartObject();
+                        writer.WriteString("action", action.ToString());
+                        writer.WriteString("id", binding.id.ToString());
+                        writer.WriteString("path", binding.overridePath ?? string.Empty);
+                        writer.WriteString("interactions", binding.overrideInteractions ?? string.Empty);
+                        writer.WriteString("processors", binding.overrideProcessors ?? string.Empty);
+                        writer.WriteEndObject();
+                    }
+                }
+                writer.WriteEndArray();
+                writer.WriteEndObject();
+            }, false);
+        }
+
+        /// <summary>Applies overrides saved by SaveBindingOverridesAsJson, finding each binding by its id.</summary>
+        public static void LoadBindingOverridesFromJson(this IInputActionCollection2 actions, string json, bool removeExisting = true)
+        {
+            var list = new List<InputAction>();
+            foreach (InputAction action in actions)
+            {
+                list.Add(action);
+            }
+            LoadOverrides(list, json, removeExisting);
+        }
+
+        public static void LoadBindingOverridesFromJson(this InputAction action, string json, bool removeExisting = true)
+        {
+            LoadOverrides(new[] { action }, json, removeExisting);
+        }
+
+        private static void LoadOverrides(IReadOnlyList<InputAction> actions, string json, bool removeExisting)
+        {
+            if (string.IsNullOrEmpty(json))
+            {
+                throw new ArgumentNullException(nameof(json));
+            }
+            if (removeExisting)
+            {
+                foreach (InputAction action in actions)
+                {
+                    action.RemoveAllBindingOverrides();
+                }
+            }
+            using JsonDocument document = InputActionJson.Parse(json);
+            if (!document.RootElement.TryGetProperty("bindings", out JsonElement entries) || entries.ValueKind != JsonValueKind.Array)
+            {
+                return;
+            }
+            foreach (JsonElement entry in entries.EnumerateArray())
+            {
+                string idText = InputActionJson.Str(entry, "id");
+                Guid? id = InputActionMap.ParseId(idText);
+                bool applied = false;
+                if (id.HasValue)
+                {
+                    foreach (InputAction action in actions)
+                    {
+                        int index = action.GetBindingIndex(new InputBinding { id = id.Value });
+                        if (index >= 0)
+                        {
+                            action.ApplyBindingOverride(index, new InputBinding
+                            {
+                                overridePath = InputActionJson.Str(entry, "path"),
+                                overrideInteractions = NullIfEmpty(InputActionJson.Str(entry, "interactions")),
+                                overrideProcessors = NullIfEmpty(InputActionJson.Str(entry, "processors")),
+                            });
+                            applied = true;
+                            break;
+                        }
+                    }
+                }
+                if (!applied)
+                {
+                    Debug.LogWarning($"Could not override binding as no existing binding was found with the id: {idText}");
+                }
+            }
+        }
+
+        private static string NullIfEmpty(string text) => string.IsNullOrEmpty(text) ? null : text;
+
+        private static void NotifyBindingsChanged(InputAction action)
+        {
+            InputSystem.NotifyActionChange((object)action.actionMap?.asset ?? (object)action.actionMap ?? action, InputActionChange.BoundControlsChanged);
+        }
+
+        // ---- Interactive rebinding ----
+
+        /// <summary>Starts setting up a rebind of one binding (or of the action's first matching binding when -1); the action must be disabled.</summary>
+        public static RebindingOperation PerformInteractiveRebinding(this InputAction action, int bindingIndex = -1)
+        {
+            if (action == null)
+            {
+                throw new ArgumentNullException(nameof(action));
+            }
+            var rebind = new RebindingOperation()
+                .WithAction(action)
+                .OnMatchWaitForAnother(0.05f)
+                .WithControlsExcluding("<Pointer>/delta")
+                .WithControlsExcluding("<Pointer>/position")
+                .WithControlsExcluding("<Touchscreen>/touch*/position")
+                .WithControlsExcluding("<Touchscreen>/touch*/delta")
+                .WithControlsExcluding("<Mouse>/clickCount")
+                .WithMatchingEventsBeingSuppressed();
+            if (bindingIndex >= 0)
+            {
+                var bindings = action.bindings;
+                if (bindingIndex >= bindings.Count)
+                {
+                    throw new ArgumentOutOfRangeException(nameof(bindingIndex), $"Binding index {bindingIndex} is out of range for action '{action}' with {bindings.Count} bindings");
+                }
+                if (bindings[bindingIndex].isComposite)
+                {
+                    throw new InvalidOperationException($"Cannot perform rebinding on composite binding '{bindings[bindingIndex]}' of '{action}'");
+                }
+                rebind.WithTargetBinding(bindingIndex);
+            }
+            if (rebind.expectedControlType != "Button")
+            {
+                rebind.WithCancelingThrough("<Keyboard>/escape");
+            }
+            return rebind;
+        }
+
+        /// <summary>
+        /// An interactive rebind. The stand-in has no device events: once started it waits in
+        /// <see cref="Pending"/> until the host calls <see cref="Complete(string)"/> with the path
+        /// the player "pressed", or <see cref="Cancel"/>.
+        /// </summary>
+        public sealed class RebindingOperation : IDisposable
+        {
+            public const float kDefaultMagnitudeThreshold = 0.2f;
+
+            private static readonly List<RebindingOperation> s_Pending = new List<RebindingOperation>();
+
+            private readonly List<string> m_IncludePaths = new List<string>();
+            private readonly List<string> m_ExcludePaths = new List<string>();
+            private readonly List<string> m_CancelPaths = new List<string>();
+            private readonly List<InputControl> m_Candidates = new List<InputControl>();
+            private readonly List<float> m_Scores = new List<float>();
+            private readonly List<float> m_Magnitudes = new List<float>();
+            private Action<RebindingOperation> m_OnComplete;
+            private Action<RebindingOperation> m_OnCancel;
+            private Action<RebindingOperation> m_OnPotentialMatch;
+            private Func<InputControl, string> m_OnGeneratePath;
+            private Action<RebindingOperation, string> m_OnApplyBinding;
+            private bool m_AddNewBinding;
+            private string m_AddNewBindingGroup;
+
+            /// <summary>Stand-in only: the operations started and not yet completed, canceled or disposed.</summary>
+            public static IReadOnlyList<RebindingOperation> Pending => s_Pending;
+
+            public InputAction action { get; private set; }
+            public InputBinding? bindingMask { get; private set; }
+            public string expectedControlType { get; private set; }
+            public InputControl selectedControl { get; private set; }
+            public ReadOnlyArray<InputControl> candidates => new ReadOnlyArray<InputControl>(m_Candidates);
+            public ReadOnlyArray<float> scores => new ReadOnlyArray<float>(m_Scores);
+            public ReadOnlyArray<float> magnitudes => new ReadOnlyArray<float>(m_Magnitudes);
+            public bool started { get; private set; }
+            public bool completed { get; private set; }
+            public bool canceled { get; private set; }
+            public double startTime { get; private set; }
+            public float timeout { get; private set; }
+            public float matchWaitTime { get; private set; }
+            public bool suppressMatchingEvents { get; private set; }
+            public bool generalizePath { get; private set; } = true;
+            public float magnitudeThreshold { get; private set; } = kDefaultMagnitudeThreshold;
+
+            /// <summary>Stand-in only: the binding index the rebind targets (-1: found through the binding mask).</summary>
+            public int targetBindingIndex { get; private set; } = -1;
+
+            /// <summary>Stand-in only: the path applied when the operation completed.</summary>
+            public string completedPath { get; private set; }
+
+            public RebindingOperation WithAction(InputAction action)
+            {
+                ThrowIfRebindInProgress();
+                if (action == null)
+                {
+                    throw new ArgumentNullException(nameof(action));
+                }
+                if (action.enabled)
+                {
+                    throw new InvalidOperationException($"Cannot rebind action '{action}' while it is enabled");
+                }
+                this.action = action;
+                if (string.IsNullOrEmpty(expectedControlType))
+                {
+                    if (!string.IsNullOrEmpty(action.expectedControlType))
+                    {
+                        expectedControlType = action.expectedControlType;
+                    }
+                    else if (action.type == InputActionType.Button)
+                    {
+                        expectedControlType = "Button";
+                    }
+                }
+                return this;
+            }
+
+            public RebindingOperation WithExpectedControlType(string controlType)
+            {
+                ThrowIfRebindInProgress();
+                expectedControlType = controlType;
+                return this;
+            }
+
+            public RebindingOperation WithExpectedControlType<TControl>() where TControl : InputControl
+            {
+                return WithExpectedControlType(typeof(TControl).Name.Replace("Control", string.Empty));
+            }
+
+            public RebindingOperation WithTargetBinding(int bindingIndex)
+            {
+                if (bindingIndex < 0)
+                {
+                    throw new ArgumentOutOfRangeException(nameof(bindingIndex));
+                }
+                targetBindingIndex = bindingIndex;
+                if (action != null && bindingIndex < action.bindings.Count && action.bindings[bindingIndex].isPartOfComposite)
+                {
+                    // Parts of composites are buttons except for axis composites' sticks, which the game doesn't rebind.
+                    expectedControlType = "Button";
+                }
+                return this;
+            }
+
+            public RebindingOperation WithBindingMask(InputBinding? bindingMask)
+            {
+                this.bindingMask = bindingMask;
+                return this;
+            }
+
+            public RebindingOperation WithBindingGroup(string group) => WithBindingMask(new InputBinding { groups = group });
+
+            public RebindingOperation WithoutGeneralizingPathOfSelectedControl()
+            {
+                generalizePath = false;
+                return this;
+            }
+
+            public RebindingOperation WithRebindAddingNewBinding(string group = null)
+            {
+                m_AddNewBinding = true;
+                m_AddNewBindingGroup = group;
+                return this;
+            }
+
+            public RebindingOperation WithMagnitudeHavingToBeGreaterThan(float magnitude)
+            {
+                magnitudeThreshold = magnitude;
+                return this;
+            }
+
+            public RebindingOperation WithoutIgnoringNoisyControls() => this;
+
+            public RebindingOperation WithControlsHavingToMatchPath(string path)
+            {
+                m_IncludePaths.Add(path);
+                return this;
+            }
+
+            public RebindingOperation WithControlsExcluding(string path)
+            {
+                m_ExcludePaths.Add(path);
+                return this;
+            }
+
+            public RebindingOperation WithCancelingThrough(string binding)
+            {
+                m_CancelPaths.Add(binding);
+                return this;
+            }
+
+            public RebindingOperation WithCancelingThrough(InputControl control) => WithCancelingThrough(control.bindingPath);
+
+            public RebindingOperation WithMatchingEventsBeingSuppressed(bool value = true)
+            {
+                suppressMatchingEvents = value;
+                return this;
+            }
+
+            public RebindingOperation WithTimeout(float timeInSeconds)
+            {
+                timeout = timeInSeconds;
+                return this;
+            }
+
+            public RebindingOperation OnComplete(Action<RebindingOperation> callback)
+            {
+                m_OnComplete = callback;
+                return this;
+            }
+
+            public RebindingOperation OnCancel(Action<RebindingOperation> callback)
+            {
+                m_OnCancel = callback;
+                return this;
+            }
+
+            public RebindingOperation OnPotentialMatch(Action<RebindingOperation> callback)
+            {
+                m_OnPotentialMatch = callback;
+                return this;
+            }
+
+            public RebindingOperation OnGeneratePath(Func<InputControl, string> callback)
+            {
+                m_OnGeneratePath = callback;
+                return this;
+            }
+
+            public RebindingOperation OnApplyBinding(Action<RebindingOperation, string> callback)
+            {
+                m_OnApplyBinding = callback;
+                return this;
+            }
+
+            public RebindingOperation OnMatchWaitForAnother(float seconds)
+            {
+                matchWaitTime = seconds;
+                return this;
+            }
+
+            /// <summary>Starts waiting for input; the stand-in lists the operation in <see cref="Pending"/>.</summary>
+            public RebindingOperation Start()
+            {
+                if (started)
+                {
+                    return this;
+                }
+                if (action != null && action.bindings.Count == 0 && !m_AddNewBinding)
+                {
+                    throw new InvalidOperationException($"Action '{action}' must have at least one binding in order to be able to perform rebinding");
+                }
+                if (action == null && m_OnApplyBinding == null)
+                {
+                    throw new InvalidOperationException("Must either have an action (call WithAction()) to apply binding to or have a custom callback to apply the binding (call OnApplyBinding())");
+                }
+                started = true;
+                completed = false;
+                canceled = false;
+                selectedControl = null;
+                completedPath = null;
+                m_Candidates.Clear();
+                m_Scores.Clear();
+                m_Magnitudes.Clear();
+                startTime = Time.realtimeSinceStartup;
+                if (!s_Pending.Contains(this))
+                {
+                    s_Pending.Add(this);
+                }
+                return this;
+            }
+
+            public void Cancel()
+            {
+                if (!started)
+                {
+                    return;
+                }
+                started = false;
+                canceled = true;
+                s_Pending.Remove(this);
+                m_OnCancel?.Invoke(this);
+            }
+
+            /// <summary>Completes with the best candidate (the first one added).</summary>
+            public void Complete()
+            {
+                if (!started)
+                {
+                    return;
+                }
+                if (m_Candidates.Count == 0)
+                {
+                    throw new InvalidOperationException("Cannot complete a rebinding operation that has no candidates");
+                }
+                selectedControl = m_Candidates[0];
+                Finish(GeneratePath(selectedControl, null));
+            }
+
+            /// <summary>
+            /// Stand-in only: the player actuated the control at <paramref name="path"/> (e.g. "&lt;Keyboard&gt;/k").
+            /// A canceling path cancels; an excluded path (or one outside WithControlsHavingToMatchPath) is ignored;
+            /// with OnPotentialMatch the control becomes a candidate and that callback decides; otherwise
+            /// the override is applied to the target binding and OnComplete fires.
+            /// </summary>
+            public void Complete(string path)
+            {
+                if (!started)
+                {
+                    throw new InvalidOperationException("The rebinding operation has not been started");
+                }
+                path = Normalise(path);
+                foreach (string cancel in m_CancelPaths)
+                {
+                    if (InputControlPath.MatchesPrefix(cancel, path))
+                    {
+                        Cancel();
+                        return;
+                    }
+                }
+                foreach (string exclude in m_ExcludePaths)
+                {
+                    if (InputControlPath.MatchesPrefix(exclude, path))
+                    {
+                        return;
+                    }
+                }
+                if (m_IncludePaths.Count > 0 && !m_IncludePaths.Exists(include => InputControlPath.MatchesPrefix(include, path)))
+                {
+                    return;
+                }
+                InputControl control = InputSystem.ResolveControl(path, false);
+                if (m_OnPotentialMatch != null && control != null)
+                {
+                    AddCandidate(control, 1f, 1f);
+                    m_OnPotentialMatch(this);
+                    return;
+                }
+                selectedControl = control;
+                Finish(GeneratePath(control, path));
+            }
+
+            public void AddCandidate(InputControl control, float score, float magnitude = -1)
+            {
+                if (control == null)
+                {
+                    throw new ArgumentNullException(nameof(control));
+                }
+                int index = m_Candidates.IndexOf(control);
+                if (index >= 0)
+                {
+                    m_Scores[index] = score;
+                    m_Magnitudes[index] = magnitude;
+                    return;
+                }
+                m_Candidates.Add(control);
+                m_Scores.Add(score);
+                m_Magnitudes.Add(magnitude);
+            }
+
+            public void RemoveCandidate(InputControl control)
+            {
+                int index = m_Candidates.IndexOf(control);
+                if (index < 0)
+                {
+                    return;
+                }
+                m_Candidates.RemoveAt(index);
+                m_Scores.RemoveAt(index);
+                m_Magnitudes.RemoveAt(index);
+            }
+
+            /// <summary>Clears the configuration so the operation can be set up again.</summary>
+            public RebindingOperation Reset()
+            {
+                Cancel();
+                action = null;
+                bindingMask = null;
+                expectedControlType = null;
+                targetBindingIndex = -1;
+                m_IncludePaths.Clear();
+                m_ExcludePaths.Clear();
+                m_CancelPaths.Clear();
+                m_OnComplete = null;
+                m_OnCancel = null;
+                m_OnPotentialMatch = null;
+                m_OnGeneratePath = null;
+                m_OnApplyBinding = null;
+                m_AddNewBinding = false;
+                canceled = false;
+                completed = false;
+                return this;
+            }
+
+            public void Dispose()
+            {
+                s_Pending.Remove(this);
+                started = false;
+                m_Candidates.Clear();
+            }
+
+            public override string ToString() => action != null ? $"Rebind '{action}'" : base.ToString();
+
+            internal static void ResetStatics()
+            {
+                s_Pending.Clear();
+            }
+
+            private void ThrowIfRebindInProgress()
+            {
+                if (started)
+                {
+                    throw new InvalidOperationException("Cannot reconfigure rebinding while operation is in progress");
+                }
+            }
+
+            private static string Normalise(string path)
+            {
+                if (string.IsNullOrEmpty(path) || path.StartsWith("<") || path.StartsWith("*"))
+                {
+                    return path;
+                }
+                // "/Keyboard/k" -> "<Keyboard>/k", as Unity generalises a selected control's path.
+                InputControlPath.Split(path, out string layout, out string controlPath);
+                return "<" + layout + ">/" + controlPath;
+            }
+
+            private string GeneratePath(InputControl control, string given)
+            {
+                if (m_OnGeneratePath != null && control != null)
+                {
+                    string generated = m_OnGeneratePath(control);
+                    if (!string.IsNullOrEmpty(generated))
+                    {
+                        return generated;
+                    }
+                }
+                return given ?? control?.bindingPath;
+            }
+
+            private void Finish(string path)
+            {
+                completedPath = path;
+                if (m_OnApplyBinding != null)
+                {
+                    m_OnApplyBinding(this, path);
+                }
+                else if (action != null)
+                {
+                    if (m_AddNewBinding)
+                    {
+                        action.AddBinding(path, groups: m_AddNewBindingGroup);
+                    }
+                    else
+                    {
+                        int index = targetBindingIndex;
+                        if (index < 0)
+                        {
+                            index = bindingMask.HasValue ? action.GetBindingIndex(bindingMask.Value) : 0;
+                        }
+                        if (index < 0)
+                        {
+                            throw new InvalidOperationException($"Cannot find binding matching '{bindingMask}' in '{action}'");
+                        }
+                        action.ApplyBindingOverride(index, path);
+                    }
+                }
+                started = false;
+                completed = true;
+                s_Pending.Remove(this);
+                m_OnComplete?.Invoke(this);
+            }
+        }
+    }
+}

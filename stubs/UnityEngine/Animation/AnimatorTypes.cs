@@ -1,0 +1,124 @@
+// Stand-in for the Unity engine: the small value types the Animator reports (state, transition and clip info) and its enums.
+namespace UnityEngine
+{
+    public struct AnimatorStateInfo
+    {
+        internal int shortHash;
+        internal int fullHash;
+        internal int tag;
+        internal float time;
+        internal float len;
+        internal float spd;
+        internal bool looping;
+
+        public bool IsName(string name)
+        {
+            int h = Animator.StringToHash(name);
+            return h != 0 && (h == shortHash || h == fullHash);
+        }
+
+        public bool IsTag(string tag) => Animator.StringToHash(tag) == this.tag;
+
+        public int shortNameHash => shortHash;
+        public int fullPathHash => fullHash;
+        public int nameHash => fullHash;
+        public int tagHash => tag;
+        public float normalizedTime => time;
+        public float length => len;
+        public float speed => spd;
+        public float speedMultiplier => 1f;
+        public bool loop => looping;
+    }
+
+    public struct AnimatorTransitionInfo
+    {
+        internal int name;
+        internal int full;
+        internal int user;
+        internal float time;
+        internal float dur;
+
+        public bool IsName(string name)
+        {
+            int h = Animator.StringToHash(name);
+            return h != 0 && (h == this.name || h == full);
+        }
+
+        public bool IsUserName(string name) => Animator.StringToHash(name) == user;
+
+        public int fullPathHash => full;
+        public int nameHash => name;
+        public int userNameHash => user;
+        public float normalizedTime => time;
+        public float duration => dur;
+        public bool anyState => false;
+        public DurationUnit durationUnit => DurationUnit.Fixed;
+    }
+
+    public enum DurationUnit
+    {
+        Fixed = 0,
+        Normalized = 1
+    }
+
+    public struct AnimatorClipInfo
+    {
+        internal AnimationClip clipValue;
+        internal float weightValue;
+
+        /// <summary>Stand-in only: a clip playing at a weight.</summary>
+        public AnimatorClipInfo(AnimationClip clip, float weight)
+        {
+            clipValue = clip;
+            weightValue = weight;
+        }
+
+        public AnimationClip clip => clipValue;
+        public float weight => weightValue;
+    }
+
+    public enum AnimatorCullingMode
+    {
+        AlwaysAnimate = 0,
+        CullUpdateTransforms = 1,
+        CullCompletely = 2
+    }
+
+    public enum AnimatorUpdateMode
+    {
+        Normal = 0,
+        AnimatePhysics = 1,
+        UnscaledTime = 2
+    }
+
+    public enum AvatarIKGoal
+    {
+        LeftFoot = 0,
+        RightFoot = 1,
+        LeftHand = 2,
+        RightHand = 3
+    }
+
+    public enum AvatarIKHint
+    {
+        LeftKnee = 0,
+        RightKnee = 1,
+        LeftElbow = 2,
+        RightElbow = 3
+    }
+
+    public enum HumanBodyBones
+    {
+        Hips = 0, LeftUpperLeg, RightUpperLeg, LeftLowerLeg, RightLowerLeg, LeftFoot, RightFoot, Spine, Chest, Neck, Head,
+        LeftShoulder, RightShoulder, LeftUpperArm, RightUpperArm, LeftLowerArm, RightLowerArm, LeftHand, RightHand,
+        LeftToes, RightToes, LeftEye, RightEye, Jaw, UpperChest = 54, LastBone = 55
+    }
+
+    public enum AnimatorControllerParameterType
+    {
+        Float = 1,
+        Int = 3,
+        Bool = 4,
+        Trigger = 9
+    }
+}

@@ -1,0 +1,20 @@
+// Stand-in for the Unity engine: UIBehaviour, the MonoBehaviour base of the UI components with their overridable messages.
+namespace UnityEngine.EventSystems
+{
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+        protected virtual void Awake() { }
+        protected virtual void OnEnable() { }
+        protected virtual void Start() { }
+        protected virtual void OnDisable() { }
+        protected virtual void OnDestroy() { }
+
+        public virtual bool IsActive() => isActiveAndEnabled;
+
+        public bool IsDestroyed() => this == null;
+
+        protected virtual void OnRectTransformDimensionsChange() { }
+        protected virtual void OnTransformParentChanged() { }
+        protected virtual void OnCanvasGroupChanged() { }
+    }
+}

@@ -1,0 +1,161 @@
+// Stand-in for the Unity engine: the legacy Input class; nothing is pressed unless the host says so with the stand-in-only SetKey/SetMouseButton/SetAxis/mousePosition.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum CursorLockMode
+    {
+        None = 0,
+        Locked = 1,
+        Confined = 2
+    }
+
+    public enum CursorMode
+    {
+        Auto = 0,
+        ForceSoftware = 1
+    }
+
+    public static class Cursor
+    {
+        public static bool visible { get; set; } = true;
+        public static CursorLockMode lockState { get; set; }
+
+        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { }
+
+        internal static void ResetStatics()
+        {
+            visible = true;
+            lockState = CursorLockMode.None;
+        }
+    }
+
+    public static class Input
+    {
+        /// <summary>A key's state: held, and the frames on which it went down or up.</summary>
+        private sealed class KeyState
+        {
+            public bool Held;
+            public Edge Down;
+            public Edge Up;
+        }
+
+        /// <summary>
+        /// An edge (press or release) counts for one frame: the frame on which it is first read,
+        /// if that is the frame it was set in or the next one (a host sets keys between frames).
+        /// </summary>
+        private sealed class Edge
+        {
+            public int SetFrame = int.MinValue;
+            public int SeenFrame = int.MinValue;
+
+            public void Mark()
+            {
+                SetFrame = Time.frameCount;
+                SeenFrame = int.MinValue;
+            }
+
+            public bool Read()
+            {
+                int now = Time.frameCount;
+                if (SetFrame == int.MinValue) return false;
+                if (SeenFrame != int.MinValue) return SeenFrame == now;
+                if (now == SetFrame || now == SetFrame + 1)
+                {
+                    SeenFrame = now;
+                    return true;
+                }
+                return false;
+            }
+        }
+
+        private static readonly Dictionary<KeyCode, KeyState> keys = new Dictionary<KeyCode, KeyState>();
+        private static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+
+        public static Vector3 mousePosition { get; set; }
+        public static Vector2 mouseScrollDelta { get; set; }
+        public static bool anyKey
+        {
+            get
+            {
+                foreach (KeyState k in keys.Values) if (k.Held) return true;
+                return false;
+            }
+        }
+
+        public static bool anyKeyDown
+        {
+            get
+            {
+                foreach (KeyState k in keys.Values) if (k.Down.Read()) return true;
+                return false;
+            }
+        }
+
+        public static string inputString => "";
+        public static bool mousePresent => true;
+        public static bool touchSupported => false;
+        public static int touchCount => 0;
+
+        private static KeyState State(KeyCode key)
+        {
+            if (!keys.TryGetValue(key, out KeyState s))
+            {
+                s = new KeyState { Down = new Edge(), Up = new Edge() };
+                keys[key] = s;
+            }
+            return s;
+        }
+
+        /// <summary>Stand-in only: presses (true) or releases (false) a key now.</summary>
+        public static void SetKey(KeyCode key, bool down)
+        {
+            KeyState s = State(key);
+            if (s.Held == down) return;
+            s.Held = down;
+            if (down) s.Down.Mark();
+            else s.Up.Mark();
+        }
+
+        /// <summary>Stand-in only: presses or releases a mouse button (0 left, 1 right, 2 middle).</summary>
+        public static void SetMouseButton(int button, bool down) => SetKey(KeyCode.Mouse0 + button, down);
+
+        /// <summary>Stand-in only: the value GetAxis/GetAxisRaw report for an axis.</summary>
+        public static void SetAxis(string axisName, float value) => axes[axisName] = value;
+
+        public static bool GetKey(KeyCode key) => keys.TryGetValue(key, out KeyState s) && s.Held;
+        public static bool GetKeyDown(KeyCode key) => keys.TryGetValue(key, out KeyState s) && s.Down.Read();
+        public static bool GetKeyUp(KeyCode key) => keys.TryGetValue(key, out KeyState s) && s.Up.Read();
+
+        public static bool GetKey(string name) => TryParse(name, out KeyCode k) && GetKey(k);
+        public static bool GetKeyDown(string name) => TryParse(name, out KeyCode k) && GetKeyDown(k);
+        public static bool GetKeyUp(string name) => TryParse(name, out KeyCode k) && GetKeyUp(k);
+
+        private static bool TryParse(string name, out KeyCode key) =>
+            System.Enum.TryParse(name?.Replace(" ", ""), true, out key);
+
+        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
+        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
+        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
+
+        public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out float v) ? v : 0f;
+        public static float GetAxisRaw(string axisName) => GetAxis(axisName);
+        public static bool GetButton(string buttonName) => GetAxis(buttonName) != 0f;
+        public static bool GetButtonDown(string buttonName) => false;
+        public static bool GetButtonUp(string buttonName) => false;
+
+        public static void ResetInputAxes()
+        {
+            axes.Clear();
+            foreach (KeyState s in keys.Values) s.Held = false;
+        }
+
+        internal static void ResetStatics()
+        {
+            keys.Clear();
+            axes.Clear();
+            mousePosition = Vector3.zero;
+            mouseScrollDelta = Vector2.zero;
+        }
+    }
+}
