@@ -77,6 +77,9 @@ public class GraveyardController : ProtectedSingletonBehavior<GraveyardControlle
 
         // OpenLevelEntrances removes itself from this callback, so it runs once per registration.
         SceneLoadWrapper<LevelGeneratorLoadWrapper>.AddLoadCallback(OpenLevelEntrances);
+        LevelGeneratorLoadWrapper.Load();
+        TrialLoadWrapper.Load();
+        MawLoadWrapper.Load();
         LODController.ProcessLODS(transform);
         MixerVolumeFader.FadeToVolume(VolumeParamType.MusicVolume, 1f, 1f);
         MixerVolumeFader.FadeToVolume(VolumeParamType.AmbienceVolume, 1f, 1f);

@@ -35,12 +35,9 @@ namespace BehaviorDesigner.Runtime.Tasks
         public virtual void OnStart() { }
         public virtual TaskStatus OnUpdate() => TaskStatus.Success;
         public virtual void OnLateUpdate() { }
-        public virtual void OnFixedUpdate() { }
         public virtual void OnEnd() { }
 
         public T GetComponent<T>() => Owner.GetComponent<T>();
-
-        public Component GetComponent(Type type) => Owner.GetComponent(type);
 
         internal Task CloneFor(Behavior owner)
         {
@@ -52,10 +49,6 @@ namespace BehaviorDesigner.Runtime.Tasks
     }
 
     public abstract class Action : Task
-    {
-    }
-
-    public abstract class Conditional : Task
     {
     }
 }

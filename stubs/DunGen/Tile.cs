@@ -39,8 +39,6 @@ namespace DunGen
 
         public Bounds Bounds => Placement.Bounds;
 
-        public IEnumerable<Doorway> UnusedDoorways => AllDoorways.Where(d => !UsedDoorways.Contains(d));
-
         public Doorway GetEntranceDoorway() => Entrance;
 
         public Doorway GetExitDoorway() => Exit;
@@ -54,8 +52,6 @@ namespace DunGen
                                .Distinct()
                                .ToList();
         }
-
-        public bool IsAdjacentTo(Tile other) => GetAdjactedTiles().Contains(other);
 
         /// <summary>World-space bounds of the tile as it stands: the override box, or its renderers and solid colliders.</summary>
         public Bounds CalculateBounds()

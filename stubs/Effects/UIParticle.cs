@@ -15,10 +15,5 @@ namespace Coffee.UIExtensions
             isPlaying = true;
             PlayCount++;
         }
-
-        public void Stop()
-        {
-            isPlaying = false;
-        }
     }
 }

@@ -5,9 +5,6 @@ namespace VLB
 {
     public class VolumetricLightBeamSD : MonoBehaviour
     {
-        public Color color = Color.white;
-        public float intensityGlobal = 1f;
-
         /// <summary>Nothing to rebuild in the stand-in.</summary>
         public void UpdateAfterManualPropertyChange()
         {

@@ -25,20 +25,13 @@ namespace KinematicCharacterController
     public struct HitStabilityReport
     {
         public bool IsStable;
-        public bool LedgeDetected;
-        public Vector3 InnerNormal;
-        public Vector3 OuterNormal;
     }
 
     public struct CharacterGroundingReport
     {
         public bool FoundAnyGround;
         public bool IsStableOnGround;
-        public bool SnappingPrevented;
         public Vector3 GroundNormal;
-        public Vector3 InnerGroundNormal;
-        public Vector3 OuterGroundNormal;
-        public Collider GroundCollider;
         public Vector3 GroundPoint;
     }
 }

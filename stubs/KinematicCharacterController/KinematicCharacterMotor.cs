@@ -1,5 +1,4 @@
 // Stand-in for Kinematic Character Controller: the character motor; each FixedUpdate it calls its ICharacterController's callbacks and moves the transform by the velocity it is given. Ground is a flat, stable floor at the height of the last warp or landing; no collision response.
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace KinematicCharacterController
@@ -43,10 +42,7 @@ namespace KinematicCharacterController
         public Vector3 TransientPosition { get; private set; }
         public Quaternion TransientRotation { get; private set; } = Quaternion.identity;
         public Vector3 BaseVelocity { get; set; }
-        public Vector3 Velocity => BaseVelocity;
         public Vector3 CharacterUp => TransientRotation * Vector3.up;
-        public Vector3 CharacterForward => TransientRotation * Vector3.forward;
-        public Vector3 CharacterRight => TransientRotation * Vector3.right;
 
         private void OnValidate()
         {
@@ -89,24 +85,10 @@ namespace KinematicCharacterController
             initialized = true;
         }
 
-        public void SetRotation(Quaternion rotation, bool bypassInterpolation = true)
-        {
-            TransientRotation = rotation;
-            transform.rotation = rotation;
-        }
-
-        public void SetPositionAndRotation(Vector3 position, Quaternion rotation, bool bypassInterpolation = true)
-        {
-            SetPosition(position, bypassInterpolation);
-            SetRotation(rotation, bypassInterpolation);
-        }
-
         public void ForceUnground(float time = 0.1f)
         {
             mustUngroundTime = time;
         }
-
-        public bool MustUnground() => mustUngroundTime > 0f;
 
         public Vector3 GetDirectionTangentToSurface(Vector3 direction, Vector3 surfaceNormal)
         {
@@ -177,7 +159,7 @@ namespace KinematicCharacterController
                     BaseVelocity = Vector3.ProjectOnPlane(BaseVelocity, CharacterUp);
                 }
 
-                var report = new HitStabilityReport { IsStable = true, InnerNormal = CharacterUp, OuterNormal = CharacterUp };
+                var report = new HitStabilityReport { IsStable = true };
                 CharacterController.OnGroundHit(null, CharacterUp, TransientPosition, ref report);
             }
 

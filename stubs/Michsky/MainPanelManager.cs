@@ -73,9 +73,6 @@ namespace Michsky.UI.Dark
             currentPanelIndex = index;
         }
 
-        /// <summary>Goes back to the home panel.</summary>
-        public void OpenFirstTab() => OpenPanel(0);
-
         public void ContinueGame()
         {
             onContinueGame.Invoke();

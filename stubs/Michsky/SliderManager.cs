@@ -1,4 +1,4 @@
-// Stand-in for Michsky Dark UI: the settings slider wrapper; saves its slider's value in PlayerPrefs under sliderTag.
+// Stand-in for Michsky Dark UI: the settings slider wrapper; keeps its slider's value in PlayerPrefs under sliderTag (defaultValue until one is saved).
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -22,20 +22,19 @@ namespace Michsky.UI.Dark
                 mainSlider = GetComponent<Slider>();
             }
 
-            if (saveValue)
+            if (saveValue && !PlayerPrefs.HasKey(sliderTag))
             {
-                if (PlayerPrefs.HasKey(sliderTag))
+                PlayerPrefs.SetFloat(sliderTag, defaultValue);
+            }
+
+            if (mainSlider != null)
+            {
+                if (saveValue)
                 {
                     mainSlider.value = PlayerPrefs.GetFloat(sliderTag);
                 }
-                else
-                {
-                    mainSlider.value = defaultValue;
-                    PlayerPrefs.SetFloat(sliderTag, mainSlider.value);
-                }
+                mainSlider.onValueChanged.AddListener(OnValueChanged);
             }
-
-            mainSlider.onValueChanged.AddListener(OnValueChanged);
         }
 
         private void OnValueChanged(float value)
@@ -54,10 +53,14 @@ namespace Michsky.UI.Dark
                 mainSlider = GetComponent<Slider>();
             }
 
-            mainSlider.value = value;
+            if (mainSlider != null)
+            {
+                mainSlider.value = value;
+                value = mainSlider.value;
+            }
             if (saveValue)
             {
-                PlayerPrefs.SetFloat(sliderTag, mainSlider.value);
+                PlayerPrefs.SetFloat(sliderTag, value);
             }
         }
     }

@@ -1,5 +1,6 @@
 // Stand-in for Steamworks.NET: friends API; the persona name is the machine's user name and overlay pages are recorded, not shown.
 using System;
+using UnityEngine;
 
 namespace Steamworks
 {
@@ -13,6 +14,11 @@ namespace Steamworks
         public static void ActivateGameOverlayToWebPage(string pchURL)
         {
             LastOverlayWebPage = pchURL;
+        }
+
+        static SteamFriends()
+        {
+            Engine.ResetHooks += ResetStatics;
         }
 
         internal static void ResetStatics()

@@ -1,5 +1,6 @@
 // Stand-in for Steamworks.NET: user stats and achievements, kept in memory for this run.
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace Steamworks
 {
@@ -24,12 +25,6 @@ namespace Steamworks
             return true;
         }
 
-        public static bool ClearAchievement(string pchName)
-        {
-            achieved.Remove(pchName);
-            return true;
-        }
-
         public static bool StoreStats()
         {
             StoreCount++;
@@ -37,6 +32,11 @@ namespace Steamworks
         }
 
         /// <summary>Stand-in only: forgets every achievement and store.</summary>
+        static SteamUserStats()
+        {
+            Engine.ResetHooks += ResetStatics;
+        }
+
         internal static void ResetStatics()
         {
             achieved.Clear();

@@ -3,32 +3,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Motion : Object
-    {
-    }
-
-    public enum WrapMode
-    {
-        Once = 1,
-        Loop = 2,
-        PingPong = 4,
-        Default = 0,
-        ClampForever = 8,
-        Clamp = 1
-    }
-
-    public class AnimationClip : Motion
+    public class AnimationClip : Object
     {
         private readonly List<AnimationEvent> eventList = new List<AnimationEvent>();
 
         /// <summary>Seconds; settable in the stand-in since no clip data exists.</summary>
         public float length { get; set; } = 1f;
-        public float frameRate { get; set; } = 60f;
-        public bool legacy { get; set; }
-        public bool isLooping { get; set; }
-        public bool empty => false;
-        public WrapMode wrapMode { get; set; }
-        public Bounds localBounds { get; set; }
 
         public AnimationEvent[] events
         {
@@ -44,8 +24,6 @@ namespace UnityEngine
         {
             if (evt != null) eventList.Add(evt);
         }
-
-        public void SampleAnimation(GameObject go, float time) { }
     }
 
     public class AnimationEvent
@@ -59,25 +37,9 @@ namespace UnityEngine
         public SendMessageOptions messageOptions { get; set; } = SendMessageOptions.RequireReceiver;
 
         /// <summary>Events fire only from a playing Animator; the stand-in plays none.</summary>
-        public bool isFiredByAnimation => false;
         public bool isFiredByAnimator => false;
-        public bool isFiredByLegacy => false;
-        public AnimationState animationState => null;
         public AnimatorStateInfo animatorStateInfo => default;
         public AnimatorClipInfo animatorClipInfo => default;
-    }
-
-    public class AnimationState
-    {
-        public string name { get; set; }
-        public AnimationClip clip { get; set; }
-        public float time { get; set; }
-        public float normalizedTime { get; set; }
-        public float speed { get; set; } = 1f;
-        public float weight { get; set; }
-        public bool enabled { get; set; }
-        public float length => clip != null ? clip.length : 0f;
-        public WrapMode wrapMode { get; set; }
     }
 
     public class RuntimeAnimatorController : Object

@@ -34,27 +34,7 @@ namespace UnityEngine
         public float speed { get; set; } = 1f;
         public bool applyRootMotion { get; set; }
         public AnimatorCullingMode cullingMode { get; set; }
-        public AnimatorUpdateMode updateMode { get; set; }
         public bool keepAnimatorStateOnDisable { get; set; }
-        public bool keepAnimatorControllerStateOnDisable { get => keepAnimatorStateOnDisable; set => keepAnimatorStateOnDisable = value; }
-        public bool fireEvents { get; set; } = true;
-        public bool logWarnings { get; set; } = true;
-        public bool stabilizeFeet { get; set; }
-        public Avatar avatar { get; set; }
-        public bool isHuman => avatar != null && avatar.isHuman;
-        public bool isInitialized => controller != null;
-        public bool hasBoundPlayables => false;
-        public bool hasRootMotion => false;
-        public Vector3 deltaPosition => Vector3.zero;
-        public Quaternion deltaRotation => Quaternion.identity;
-        public Vector3 velocity => Vector3.zero;
-        public Vector3 angularVelocity => Vector3.zero;
-        public Vector3 rootPosition { get => transform.position; set => transform.position = value; }
-        public Quaternion rootRotation { get => transform.rotation; set => transform.rotation = value; }
-        public Vector3 bodyPosition { get; set; }
-        public Quaternion bodyRotation { get; set; } = Quaternion.identity;
-        public float humanScale => 1f;
-        public float playbackTime { get; set; }
 
         public RuntimeAnimatorController runtimeAnimatorController
         {
@@ -123,9 +103,6 @@ namespace UnityEngine
         public void SetTrigger(int id) => bools[id] = true;
         public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
         public void ResetTrigger(int id) => bools[id] = false;
-
-        /// <summary>Stand-in only: whether a trigger is set.</summary>
-        public bool IsTriggerSet(string name) => GetBool(name);
 
         // ---- layers and states --------------------------------------------------------------
 
@@ -224,17 +201,6 @@ namespace UnityEngine
             Enter(GetLayer(index), stateNameHash, index, normalizedTime);
         }
 
-        public void PlayInFixedTime(string stateName, int layer = -1, float fixedTime = float.NegativeInfinity) =>
-            PlayInFixedTime(StringToHash(stateName), layer, fixedTime);
-
-        public void PlayInFixedTime(int stateNameHash, int layer = -1, float fixedTime = float.NegativeInfinity)
-        {
-            int index = layer < 0 ? 0 : layer;
-            Layer l = GetLayer(index);
-            Enter(l, stateNameHash, index, 0f);
-            if (!float.IsInfinity(fixedTime)) l.Start = clock - fixedTime;
-        }
-
         public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity, float normalizedTransitionTime = 0f) =>
             CrossFade(StringToHash(stateName), normalizedTransitionDuration, layer, normalizedTimeOffset, normalizedTransitionTime);
 
@@ -282,11 +248,6 @@ namespace UnityEngine
             SyncClock();
             ResetLayers();
         }
-
-        public void WriteDefaultValues() { }
-        public void StopPlayback() { }
-        public void StartPlayback() { }
-        public void ApplyBuiltinRootMotion() { }
 
         public bool IsInTransition(int layerIndex) => GetLayer(layerIndex).InTransition;
 
@@ -345,31 +306,7 @@ namespace UnityEngine
             return c == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo(c, 1f) };
         }
 
-        public void GetCurrentAnimatorClipInfo(int layerIndex, List<AnimatorClipInfo> clips)
-        {
-            clips.Clear();
-            clips.AddRange(GetCurrentAnimatorClipInfo(layerIndex));
-        }
-
-        public int GetCurrentAnimatorClipInfoCount(int layerIndex) => GetCurrentAnimatorClipInfo(layerIndex).Length;
-
-        public AnimatorClipInfo[] GetNextAnimatorClipInfo(int layerIndex)
-        {
-            Layer l = GetLayer(layerIndex);
-            AnimationClip c = l.InTransition ? ClipOf(l.NextShort) : null;
-            return c == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo(c, 1f) };
-        }
-
-        public bool HasState(int layerIndex, int stateID) => true;
-
         public string GetLayerName(int layerIndex) => layerIndex <= 0 ? "Base Layer" : "Layer " + layerIndex;
-
-        public int GetLayerIndex(string layerName)
-        {
-            if (layerName == "Base Layer") return 0;
-            if (layerName != null && layerName.StartsWith("Layer ") && int.TryParse(layerName.Substring(6), out int i)) return i;
-            return -1;
-        }
 
         public void SetLayerWeight(int layerIndex, float weight) => GetLayer(layerIndex).Weight = weight;
         public float GetLayerWeight(int layerIndex) => GetLayer(layerIndex).Weight;
@@ -377,27 +314,15 @@ namespace UnityEngine
         // ---- IK and bones (stored only) -----------------------------------------------------
 
         public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) => ikPositions[(int)goal] = goalPosition;
-        public Vector3 GetIKPosition(AvatarIKGoal goal) => ikPositions.TryGetValue((int)goal, out Vector3 v) ? v : Vector3.zero;
         public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation) => ikRotations[(int)goal] = goalRotation;
-        public Quaternion GetIKRotation(AvatarIKGoal goal) => ikRotations.TryGetValue((int)goal, out Quaternion q) ? q : Quaternion.identity;
         public void SetIKPositionWeight(AvatarIKGoal goal, float value) => ikWeights[(int)goal] = value;
-        public float GetIKPositionWeight(AvatarIKGoal goal) => ikWeights.TryGetValue((int)goal, out float w) ? w : 0f;
         public void SetIKRotationWeight(AvatarIKGoal goal, float value) => ikWeights[100 + (int)goal] = value;
-        public float GetIKRotationWeight(AvatarIKGoal goal) => ikWeights.TryGetValue(100 + (int)goal, out float w) ? w : 0f;
         public void SetIKHintPosition(AvatarIKHint hint, Vector3 hintPosition) => ikPositions[200 + (int)hint] = hintPosition;
-        public Vector3 GetIKHintPosition(AvatarIKHint hint) => ikPositions.TryGetValue(200 + (int)hint, out Vector3 v) ? v : Vector3.zero;
         public void SetIKHintPositionWeight(AvatarIKHint hint, float value) => ikWeights[200 + (int)hint] = value;
-        public float GetIKHintPositionWeight(AvatarIKHint hint) => ikWeights.TryGetValue(200 + (int)hint, out float w) ? w : 0f;
         public void SetLookAtPosition(Vector3 lookAtPosition) => ikPositions[300] = lookAtPosition;
         public void SetLookAtWeight(float weight, float bodyWeight = 0f, float headWeight = 1f, float eyesWeight = 0f, float clampWeight = 0.5f) => ikWeights[300] = weight;
 
         /// <summary>No avatar is bound, so no bone is found.</summary>
         public Transform GetBoneTransform(HumanBodyBones humanBoneId) => null;
-    }
-
-    public class Avatar : Object
-    {
-        public bool isHuman { get; set; }
-        public bool isValid { get; set; } = true;
     }
 }

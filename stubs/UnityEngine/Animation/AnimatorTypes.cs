@@ -9,7 +9,6 @@ namespace UnityEngine
         internal float time;
         internal float len;
         internal float spd;
-        internal bool looping;
 
         public bool IsName(string name)
         {
@@ -26,8 +25,6 @@ namespace UnityEngine
         public float normalizedTime => time;
         public float length => len;
         public float speed => spd;
-        public float speedMultiplier => 1f;
-        public bool loop => looping;
     }
 
     public struct AnimatorTransitionInfo
@@ -51,14 +48,6 @@ namespace UnityEngine
         public int userNameHash => user;
         public float normalizedTime => time;
         public float duration => dur;
-        public bool anyState => false;
-        public DurationUnit durationUnit => DurationUnit.Fixed;
-    }
-
-    public enum DurationUnit
-    {
-        Fixed = 0,
-        Normalized = 1
     }
 
     public struct AnimatorClipInfo
@@ -84,13 +73,6 @@ namespace UnityEngine
         CullCompletely = 2
     }
 
-    public enum AnimatorUpdateMode
-    {
-        Normal = 0,
-        AnimatePhysics = 1,
-        UnscaledTime = 2
-    }
-
     public enum AvatarIKGoal
     {
         LeftFoot = 0,
@@ -112,13 +94,5 @@ namespace UnityEngine
         Hips = 0, LeftUpperLeg, RightUpperLeg, LeftLowerLeg, RightLowerLeg, LeftFoot, RightFoot, Spine, Chest, Neck, Head,
         LeftShoulder, RightShoulder, LeftUpperArm, RightUpperArm, LeftLowerArm, RightLowerArm, LeftHand, RightHand,
         LeftToes, RightToes, LeftEye, RightEye, Jaw, UpperChest = 54, LastBone = 55
-    }
-
-    public enum AnimatorControllerParameterType
-    {
-        Float = 1,
-        Int = 3,
-        Bool = 4,
-        Trigger = 9
     }
 }

@@ -3,45 +3,10 @@ using UnityEngine.Audio;
 
 namespace UnityEngine
 {
-    public enum AudioRolloffMode
-    {
-        Logarithmic = 0,
-        Linear = 1,
-        Custom = 2
-    }
-
-    public enum AudioVelocityUpdateMode
-    {
-        Auto = 0,
-        Fixed = 1,
-        Dynamic = 2
-    }
-
-    public enum AudioDataLoadState
-    {
-        Unloaded = 0,
-        Loading = 1,
-        Loaded = 2,
-        Failed = 3
-    }
-
     public class AudioClip : Object
     {
         /// <summary>Seconds; settable in the stand-in since no sound data exists.</summary>
         public float length { get; set; } = 1f;
-        public int frequency { get; set; } = 44100;
-        public int channels { get; set; } = 2;
-        public int samples => Mathf.RoundToInt(length * frequency);
-        public bool preloadAudioData { get; set; } = true;
-        public bool loadInBackground { get; set; }
-        public AudioDataLoadState loadState => AudioDataLoadState.Loaded;
-        public bool LoadAudioData() => true;
-        public bool UnloadAudioData() => true;
-        public bool GetData(float[] data, int offsetSamples) => true;
-        public bool SetData(float[] data, int offsetSamples) => true;
-
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-            new AudioClip { name = name, channels = channels, frequency = frequency, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
     }
 
     public class AudioBehaviour : Behaviour
@@ -72,20 +37,6 @@ namespace UnityEngine
         public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
         public float spatialBlend { get; set; }
-        public float panStereo { get; set; }
-        public int priority { get; set; } = 128;
-        public float dopplerLevel { get; set; } = 1f;
-        public float spread { get; set; }
-        public float minDistance { get; set; } = 1f;
-        public float maxDistance { get; set; } = 500f;
-        public float reverbZoneMix { get; set; } = 1f;
-        public AudioRolloffMode rolloffMode { get; set; }
-        public AudioVelocityUpdateMode velocityUpdateMode { get; set; }
-        public bool bypassEffects { get; set; }
-        public bool bypassListenerEffects { get; set; }
-        public bool bypassReverbZones { get; set; }
-        public bool ignoreListenerVolume { get; set; }
-        public bool ignoreListenerPause { get; set; }
         public AudioMixerGroup outputAudioMixerGroup { get; set; }
 
         /// <summary>Stand-in only: how many PlayOneShot calls were made, and the last clip given.</summary>
@@ -122,8 +73,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isVirtual => false;
-
         /// <summary>Playback position in seconds.</summary>
         public float time
         {
@@ -140,12 +89,6 @@ namespace UnityEngine
             }
         }
 
-        public int timeSamples
-        {
-            get => clipValue != null ? Mathf.RoundToInt(time * clipValue.frequency) : 0;
-            set => time = clipValue != null && clipValue.frequency > 0 ? (float)value / clipValue.frequency : 0f;
-        }
-
         private void OnEnable()
         {
             if (playOnAwake && clipValue != null) Play();
@@ -157,8 +100,6 @@ namespace UnityEngine
         }
 
         public void Play() => PlayAt(Now, playing && !paused ? 0f : pausedTime);
-
-        public void Play(ulong delay) => PlayDelayed(delay / 44100f);
 
         public void PlayDelayed(float delay) => PlayAt(Now + Mathf.Max(0f, delay), playing && !paused ? 0f : pausedTime);
 
@@ -202,9 +143,6 @@ namespace UnityEngine
             lastOneShotClip = clip;
         }
 
-        public void SetScheduledStartTime(double time) => startAt = (float)time;
-        public void SetScheduledEndTime(double time) { }
-
         /// <summary>Makes a temporary object at the point that holds a source for the clip, destroyed after the clip's length.</summary>
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position) => PlayClipAtPoint(clip, position, 1f);
 
@@ -225,18 +163,11 @@ namespace UnityEngine
     {
         public static float volume { get; set; } = 1f;
         public static bool pause { get; set; }
-        public AudioVelocityUpdateMode velocityUpdateMode { get; set; }
 
         internal static void ResetStatics()
         {
             volume = 1f;
             pause = false;
         }
-    }
-
-    public class AudioReverbZone : Behaviour
-    {
-        public float minDistance { get; set; } = 10f;
-        public float maxDistance { get; set; } = 15f;
     }
 }

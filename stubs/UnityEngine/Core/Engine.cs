@@ -309,6 +309,7 @@ namespace UnityEngine
 
         internal static Type FindType(string fullName)
         {
+            ScanAssemblies();
             foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
             {
                 Type t = a.GetType(fullName, false);

@@ -125,6 +125,7 @@ namespace UnityEngine
                 Component.pendingOwner = null;
             }
             component.gameObjectRef = this;
+            SerializedFields.FillDefaults(component);
             if (component is Transform t)
             {
                 transformComponent = t;

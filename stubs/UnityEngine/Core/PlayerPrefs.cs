@@ -22,16 +22,17 @@ namespace UnityEngine
             {
                 if (values == null)
                 {
+                    // The path is read first: setting the default folder resets these values.
+                    string path = FilePath;
                     values = new Dictionary<string, object>();
-                    Load();
+                    Load(path);
                 }
                 return values;
             }
         }
 
-        private static void Load()
+        private static void Load(string path)
         {
-            string path = FilePath;
             if (!File.Exists(path))
             {
                 return;

@@ -35,6 +35,7 @@ namespace UnityEngine
                 return null;
             }
             var instance = (ScriptableObject)Activator.CreateInstance(type, true);
+            SerializedFields.FillDefaults(instance);
             Engine.RegisterScriptable(instance);
             return instance;
         }

@@ -93,6 +93,43 @@ namespace UnityEngine
             return IsStandIn(t) || t.IsDefined(typeof(SerializableAttribute), false);
         }
 
+        /// <summary>
+        /// As Unity's serializer does, a game type's serialized field of a string, array, list or
+        /// [Serializable] class is never null: null ones get an empty value (nested up to Unity's depth limit).
+        /// </summary>
+        public static void FillDefaults(object target, int depth = 0)
+        {
+            if (target == null || depth > 7)
+            {
+                return;
+            }
+            foreach (FieldInfo f in Fields(target.GetType()))
+            {
+                Type t = f.FieldType;
+                if (IsStandIn(f.DeclaringType) || f.GetValue(target) != null || typeof(Object).IsAssignableFrom(t) || t.IsValueType)
+                {
+                    continue;
+                }
+                if (t == typeof(string))
+                {
+                    f.SetValue(target, "");
+                }
+                else if (t.IsArray)
+                {
+                    f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
+                }
+                else
+                {
+                    object value = CreateInstance(t);
+                    f.SetValue(target, value);
+                    if (!IsListType(t))
+                    {
+                        FillDefaults(value, depth + 1);
+                    }
+                }
+            }
+        }
+
         public static object CreateInstance(Type t)
         {
             if (t.IsValueType)

@@ -10,18 +10,10 @@ namespace UnityEngine
         Confined = 2
     }
 
-    public enum CursorMode
-    {
-        Auto = 0,
-        ForceSoftware = 1
-    }
-
     public static class Cursor
     {
         public static bool visible { get; set; } = true;
         public static CursorLockMode lockState { get; set; }
-
-        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { }
 
         internal static void ResetStatics()
         {
@@ -72,30 +64,8 @@ namespace UnityEngine
         private static readonly Dictionary<KeyCode, KeyState> keys = new Dictionary<KeyCode, KeyState>();
         private static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
+        /// <summary>Settable in the stand-in (the host's pointer).</summary>
         public static Vector3 mousePosition { get; set; }
-        public static Vector2 mouseScrollDelta { get; set; }
-        public static bool anyKey
-        {
-            get
-            {
-                foreach (KeyState k in keys.Values) if (k.Held) return true;
-                return false;
-            }
-        }
-
-        public static bool anyKeyDown
-        {
-            get
-            {
-                foreach (KeyState k in keys.Values) if (k.Down.Read()) return true;
-                return false;
-            }
-        }
-
-        public static string inputString => "";
-        public static bool mousePresent => true;
-        public static bool touchSupported => false;
-        public static int touchCount => 0;
 
         private static KeyState State(KeyCode key)
         {
@@ -120,42 +90,24 @@ namespace UnityEngine
         /// <summary>Stand-in only: presses or releases a mouse button (0 left, 1 right, 2 middle).</summary>
         public static void SetMouseButton(int button, bool down) => SetKey(KeyCode.Mouse0 + button, down);
 
-        /// <summary>Stand-in only: the value GetAxis/GetAxisRaw report for an axis.</summary>
+        /// <summary>Stand-in only: the value GetAxis reports for an axis.</summary>
         public static void SetAxis(string axisName, float value) => axes[axisName] = value;
 
         public static bool GetKey(KeyCode key) => keys.TryGetValue(key, out KeyState s) && s.Held;
         public static bool GetKeyDown(KeyCode key) => keys.TryGetValue(key, out KeyState s) && s.Down.Read();
         public static bool GetKeyUp(KeyCode key) => keys.TryGetValue(key, out KeyState s) && s.Up.Read();
 
-        public static bool GetKey(string name) => TryParse(name, out KeyCode k) && GetKey(k);
-        public static bool GetKeyDown(string name) => TryParse(name, out KeyCode k) && GetKeyDown(k);
-        public static bool GetKeyUp(string name) => TryParse(name, out KeyCode k) && GetKeyUp(k);
-
-        private static bool TryParse(string name, out KeyCode key) =>
-            System.Enum.TryParse(name?.Replace(" ", ""), true, out key);
-
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
 
         public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out float v) ? v : 0f;
-        public static float GetAxisRaw(string axisName) => GetAxis(axisName);
-        public static bool GetButton(string buttonName) => GetAxis(buttonName) != 0f;
-        public static bool GetButtonDown(string buttonName) => false;
-        public static bool GetButtonUp(string buttonName) => false;
-
-        public static void ResetInputAxes()
-        {
-            axes.Clear();
-            foreach (KeyState s in keys.Values) s.Held = false;
-        }
 
         internal static void ResetStatics()
         {
             keys.Clear();
             axes.Clear();
             mousePosition = Vector3.zero;
-            mouseScrollDelta = Vector2.zero;
         }
     }
 }

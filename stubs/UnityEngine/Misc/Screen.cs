@@ -1,6 +1,4 @@
 // Stand-in for the Unity engine: Screen and QualitySettings as holders of the values the game sets and reads (a 1920x1080 display by default).
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
     public enum FullScreenMode
@@ -11,33 +9,11 @@ namespace UnityEngine
         Windowed = 3
     }
 
-    public enum ScreenOrientation
-    {
-        Portrait = 1,
-        PortraitUpsideDown = 2,
-        LandscapeLeft = 3,
-        LandscapeRight = 4,
-        AutoRotation = 5
-    }
-
-    public struct RefreshRate
-    {
-        public uint numerator;
-        public uint denominator;
-        public double value => denominator == 0 ? 0.0 : (double)numerator / denominator;
-    }
-
     public struct Resolution
     {
         public int width { get; set; }
         public int height { get; set; }
         public int refreshRate { get; set; }
-
-        public RefreshRate refreshRateRatio
-        {
-            get => new RefreshRate { numerator = (uint)refreshRate, denominator = 1 };
-            set => refreshRate = (int)System.Math.Round(value.value);
-        }
 
         public override string ToString() => $"{width} x {height} @ {refreshRate}Hz";
     }
@@ -79,10 +55,6 @@ namespace UnityEngine
             }
         }
 
-        public static int sleepTimeout { get; set; } = -1;
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-        public static Rect safeArea => new Rect(0f, 0f, widthValue, heightValue);
-
         public static void SetResolution(int width, int height, FullScreenMode fullscreenMode, int preferredRefreshRate = 0)
         {
             widthValue = width;
@@ -109,27 +81,6 @@ namespace UnityEngine
         All = 2
     }
 
-    public enum ShadowResolution
-    {
-        Low = 0,
-        Medium = 1,
-        High = 2,
-        VeryHigh = 3
-    }
-
-    public enum ShadowProjection
-    {
-        CloseFit = 0,
-        StableFit = 1
-    }
-
-    public enum AnisotropicFiltering
-    {
-        Disable = 0,
-        Enable = 1,
-        ForceEnable = 2
-    }
-
     public static class QualitySettings
     {
         private static readonly string[] levelNames = { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
@@ -138,25 +89,13 @@ namespace UnityEngine
         public static string[] names => (string[])levelNames.Clone();
         public static int GetQualityLevel() => level;
         public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) => level = Mathf.Clamp(index, 0, levelNames.Length - 1);
-        public static void IncreaseLevel(bool applyExpensiveChanges = false) => SetQualityLevel(level + 1);
-        public static void DecreaseLevel(bool applyExpensiveChanges = false) => SetQualityLevel(level - 1);
 
         public static ShadowQuality shadows { get; set; } = ShadowQuality.All;
-        public static ShadowResolution shadowResolution { get; set; } = ShadowResolution.High;
-        public static ShadowProjection shadowProjection { get; set; } = ShadowProjection.StableFit;
         public static float shadowDistance { get; set; } = 150f;
-        public static int shadowCascades { get; set; } = 4;
         public static int vSyncCount { get; set; } = 1;
         public static int antiAliasing { get; set; }
         public static float lodBias { get; set; } = 2f;
-        public static int maximumLODLevel { get; set; }
-        public static int pixelLightCount { get; set; } = 4;
         public static int masterTextureLimit { get; set; }
-        public static int globalTextureMipmapLimit { get => masterTextureLimit; set => masterTextureLimit = value; }
-        public static AnisotropicFiltering anisotropicFiltering { get; set; } = AnisotropicFiltering.ForceEnable;
-        public static bool softParticles { get; set; } = true;
-        public static bool realtimeReflectionProbes { get; set; } = true;
-        public static bool billboardsFaceCameraPosition { get; set; } = true;
 
         internal static void ResetStatics()
         {

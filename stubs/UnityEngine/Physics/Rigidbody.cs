@@ -24,21 +24,6 @@ namespace UnityEngine
         FreezeAll = 126
     }
 
-    public enum CollisionDetectionMode
-    {
-        Discrete = 0,
-        Continuous = 1,
-        ContinuousDynamic = 2,
-        ContinuousSpeculative = 3
-    }
-
-    public enum RigidbodyInterpolation
-    {
-        None = 0,
-        Interpolate = 1,
-        Extrapolate = 2
-    }
-
     public class Rigidbody : Component
     {
         private bool sleeping;
@@ -49,10 +34,9 @@ namespace UnityEngine
         public bool useGravity { get; set; } = true;
         public float mass { get; set; } = 1f;
         public float drag { get; set; }
+        public float angularDrag { get; set; } = 0.05f;
         public RigidbodyConstraints constraints { get; set; }
         public bool detectCollisions { get; set; } = true;
-        public RigidbodyInterpolation interpolation { get; set; }
-        public CollisionDetectionMode collisionDetectionMode { get; set; }
 
         public bool freezeRotation
         {

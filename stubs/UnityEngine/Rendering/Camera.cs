@@ -1,6 +1,4 @@
 // Stand-in for the Unity engine: Camera as a holder of its settings, with a simple perspective (or orthographic) model for the point conversions; nothing is rendered.
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
     public enum CameraClearFlags
@@ -12,32 +10,8 @@ namespace UnityEngine
         Nothing = 4
     }
 
-    public enum DepthTextureMode
-    {
-        None = 0,
-        Depth = 1,
-        DepthNormals = 2,
-        MotionVectors = 4
-    }
-
-    public enum RenderingPath
-    {
-        UsePlayerSettings = -1,
-        VertexLit = 0,
-        Forward = 1,
-        DeferredLighting = 2,
-        DeferredShading = 3
-    }
-
     public class Camera : Behaviour
     {
-        public enum MonoOrStereoscopicEye
-        {
-            Left = 0,
-            Right = 1,
-            Mono = 2
-        }
-
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
@@ -46,19 +20,10 @@ namespace UnityEngine
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
         public int cullingMask { get; set; } = -1;
-        public int eventMask { get; set; } = -1;
         public float depth { get; set; }
         public RenderTexture targetTexture { get; set; }
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
-        public bool allowHDR { get; set; } = true;
-        public bool allowMSAA { get; set; } = true;
-        public bool useOcclusionCulling { get; set; } = true;
         public bool clearStencilAfterLightingPass { get; set; }
-        public DepthTextureMode depthTextureMode { get; set; }
-        public RenderingPath renderingPath { get; set; } = RenderingPath.UsePlayerSettings;
-        public int targetDisplay { get; set; }
-        public float[] layerCullDistances { get; set; } = new float[32];
-        public bool layerCullSpherical { get; set; }
 
         /// <summary>The texture this camera renders into: its target texture, or a screen-sized stand-in.</summary>
         public RenderTexture activeTexture => targetTexture ?? (screenTexture ??= new RenderTexture(pixelWidth, pixelHeight, 24));
@@ -75,13 +40,8 @@ namespace UnityEngine
             set => aspectOverride = value;
         }
 
-        public void ResetAspect() => aspectOverride = float.NaN;
-
         public int pixelWidth => targetTexture != null ? targetTexture.width : Mathf.RoundToInt(Screen.width * rect.width);
         public int pixelHeight => targetTexture != null ? targetTexture.height : Mathf.RoundToInt(Screen.height * rect.height);
-        public int scaledPixelWidth => pixelWidth;
-        public int scaledPixelHeight => pixelHeight;
-        public Rect pixelRect => new Rect(0f, 0f, pixelWidth, pixelHeight);
 
         /// <summary>The first enabled camera on an active object tagged MainCamera.</summary>
         public static Camera main
@@ -96,30 +56,8 @@ namespace UnityEngine
             }
         }
 
-        public static Camera current => null;
-
-        public static Camera[] allCameras
-        {
-            get
-            {
-                var list = new List<Camera>();
-                foreach (Camera c in Object.FindObjectsOfType<Camera>())
-                {
-                    if (c != null && c.enabled && c.gameObject.activeInHierarchy) list.Add(c);
-                }
-                return list.ToArray();
-            }
-        }
-
-        public static int allCamerasCount => allCameras.Length;
-
         public void Render() => renderCount++;
-        public void RenderDontRestore() => renderCount++;
         public void SetTargetBuffers(RenderBuffer colorBuffer, RenderBuffer depthBuffer) { }
-        public void SetTargetBuffers(RenderBuffer[] colorBuffer, RenderBuffer depthBuffer) { }
-        public void ResetProjectionMatrix() { }
-        public void ResetWorldToCameraMatrix() { }
-        public void ResetCullingMatrix() { }
 
         // ---- conversions --------------------------------------------------------------------
 
@@ -137,8 +75,6 @@ namespace UnityEngine
             return new Vector3(0.5f + local.x / (2f * halfW), 0.5f + local.y / (2f * halfH), local.z);
         }
 
-        public Vector3 WorldToViewportPoint(Vector3 position, MonoOrStereoscopicEye eye) => WorldToViewportPoint(position);
-
         public Vector3 ViewportToWorldPoint(Vector3 position)
         {
             HalfSize(position.z, out float halfW, out float halfH);
@@ -151,8 +87,6 @@ namespace UnityEngine
             Vector3 v = WorldToViewportPoint(position);
             return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
         }
-
-        public Vector3 WorldToScreenPoint(Vector3 position, MonoOrStereoscopicEye eye) => WorldToScreenPoint(position);
 
         public Vector3 ScreenToWorldPoint(Vector3 position) =>
             ViewportToWorldPoint(ScreenToViewportPoint(position));
@@ -171,7 +105,5 @@ namespace UnityEngine
         }
 
         public Ray ScreenPointToRay(Vector3 position) => ViewportPointToRay(ScreenToViewportPoint(position));
-
-        public Ray ScreenPointToRay(Vector3 position, MonoOrStereoscopicEye eye) => ScreenPointToRay(position);
     }
 }

@@ -17,19 +17,7 @@ namespace UnityEngine
         Callback = 3
     }
 
-    public enum ParticleSystemSimulationSpace
-    {
-        Local = 0,
-        World = 1,
-        Custom = 2
-    }
 
-    public enum ParticleSystemScalingMode
-    {
-        Hierarchy = 0,
-        Local = 1,
-        Shape = 2
-    }
 
     public enum ParticleSystemCurveMode
     {
@@ -48,36 +36,8 @@ namespace UnityEngine
         RandomColor = 4
     }
 
-    public enum ParticleSystemShapeType
-    {
-        Sphere = 0,
-        Hemisphere = 2,
-        Cone = 4,
-        Box = 5,
-        Mesh = 6,
-        Circle = 10,
-        Edge = 12
-    }
-
-    public enum ParticleSystemRenderMode
-    {
-        Billboard = 0,
-        Stretch = 1,
-        HorizontalBillboard = 2,
-        VerticalBillboard = 3,
-        Mesh = 4,
-        None = 5
-    }
-
     public class ParticleSystemRenderer : Renderer
     {
-        public ParticleSystemRenderMode renderMode { get; set; }
-        public Mesh mesh { get; set; }
-        public Material trailMaterial { get; set; }
-        public float minParticleSize { get; set; }
-        public float maxParticleSize { get; set; } = 0.5f;
-        public float lengthScale { get; set; } = 2f;
-        public float velocityScale { get; set; }
     }
 
     public class ParticleSystem : Component
@@ -96,57 +56,18 @@ namespace UnityEngine
         {
             public float duration = 5f;
             public bool loop = true;
-            public bool prewarm;
             public bool playOnAwake = true;
-            public MinMaxCurve startDelay = 0f;
             public MinMaxCurve startLifetime = 5f;
             public MinMaxCurve startSpeed = 5f;
             public MinMaxCurve startSize = 1f;
-            public MinMaxCurve startRotation = 0f;
             public MinMaxGradient startColor = Color.white;
-            public MinMaxCurve gravityModifier = 0f;
             public float simulationSpeed = 1f;
             public bool useUnscaledTime;
-            public ParticleSystemSimulationSpace simulationSpace;
-            public Transform customSimulationSpace;
-            public ParticleSystemScalingMode scalingMode = ParticleSystemScalingMode.Local;
             public int maxParticles = 1000;
             public ParticleSystemStopAction stopAction;
-            public bool emissionEnabled = true;
-            public MinMaxCurve rateOverTime = 10f;
-            public MinMaxCurve rateOverDistance = 0f;
-            public readonly List<Burst> bursts = new List<Burst>();
-            public bool shapeEnabled = true;
-            public ParticleSystemShapeType shapeType = ParticleSystemShapeType.Cone;
-            public float radius = 1f;
-            public float angle = 25f;
-            public float arc = 360f;
-            public Vector3 shapePosition;
-            public Vector3 shapeRotation;
-            public Vector3 shapeScale = Vector3.one;
-            public bool colorOverLifetimeEnabled;
-            public MinMaxGradient colorOverLifetime = Color.white;
-            public bool sizeOverLifetimeEnabled;
-            public MinMaxCurve sizeOverLifetime = 1f;
-            public bool velocityOverLifetimeEnabled;
-            public MinMaxCurve velX = 0f, velY = 0f, velZ = 0f;
-            public bool noiseEnabled;
-            public MinMaxCurve noiseStrength = 1f;
-            public bool trailsEnabled;
-            public MinMaxCurve trailLifetime = 1f;
         }
 
         public MainModule main => new MainModule(s);
-        public EmissionModule emission => new EmissionModule(s);
-        public ShapeModule shape => new ShapeModule(s);
-        public ColorOverLifetimeModule colorOverLifetime => new ColorOverLifetimeModule(s);
-        public SizeOverLifetimeModule sizeOverLifetime => new SizeOverLifetimeModule(s);
-        public VelocityOverLifetimeModule velocityOverLifetime => new VelocityOverLifetimeModule(s);
-        public NoiseModule noise => new NoiseModule(s);
-        public TrailModule trails => new TrailModule(s);
-
-        public bool useAutoRandomSeed { get; set; } = true;
-        public uint randomSeed { get; set; }
 
         private float Now => s.useUnscaledTime ? Time.unscaledTime : Time.time;
 
@@ -186,21 +107,13 @@ namespace UnityEngine
         public bool isStopped { get { Refresh(); return !playing; } }
         public bool isPaused => playing && paused;
 
-        /// <summary>Particles given by Emit, plus the bursts and the rate over time while emitting, capped at maxParticles.</summary>
+        /// <summary>The particles given by Emit while alive (no emission is simulated), capped at maxParticles.</summary>
         public int particleCount
         {
             get
             {
                 Refresh();
-                if (!playing) return 0;
-                int n = emitted;
-                if (emitting && s.emissionEnabled)
-                {
-                    float t = Mathf.Min(((paused ? pausedAt : Now) - startTime) * s.simulationSpeed, s.startLifetime.constantMax);
-                    n += Mathf.FloorToInt(s.rateOverTime.constantMax * Mathf.Max(0f, t));
-                    foreach (Burst b in s.bursts) n += (int)b.count.constantMax;
-                }
-                return Mathf.Min(n, s.maxParticles);
+                return playing ? Mathf.Min(emitted, s.maxParticles) : 0;
             }
         }
 
@@ -286,16 +199,6 @@ namespace UnityEngine
             }
         }
 
-        public bool IsAlive() => IsAlive(true);
-        public bool IsAlive(bool withChildren)
-        {
-            foreach (ParticleSystem p in Targets(withChildren))
-            {
-                if (!p.isStopped) return true;
-            }
-            return false;
-        }
-
         public void Emit(int count)
         {
             Refresh();
@@ -309,63 +212,7 @@ namespace UnityEngine
             emitted += count;
         }
 
-        public void Emit(EmitParams emitParams, int count) => Emit(count);
-
-        public void Simulate(float t, bool withChildren = true, bool restart = true, bool fixedTimeStep = true)
-        {
-            foreach (ParticleSystem p in Targets(withChildren))
-            {
-                if (restart || !p.playing)
-                {
-                    p.playing = true;
-                    p.emitting = true;
-                    p.emitted = 0;
-                }
-                p.paused = true;
-                p.pausedAt = p.Now;
-                p.startTime = p.Now - t;
-            }
-        }
-
         public static void ResetPreMappedBufferMemory() { }
-        public static void SetMaximumPreMappedBufferCounts(int vertexBuffersCount, int indexBuffersCount) { }
-
-        public struct EmitParams
-        {
-            public Vector3 position { get; set; }
-            public Vector3 velocity { get; set; }
-            public float startLifetime { get; set; }
-            public float startSize { get; set; }
-            public Color32 startColor { get; set; }
-            public bool applyShapeToPosition { get; set; }
-        }
-
-        public struct Burst
-        {
-            public Burst(float time, short count)
-            {
-                this.time = time;
-                this.count = count;
-                cycleCount = 1;
-                repeatInterval = 0.01f;
-                probability = 1f;
-            }
-
-            public Burst(float time, MinMaxCurve count)
-            {
-                this.time = time;
-                this.count = count;
-                cycleCount = 1;
-                repeatInterval = 0.01f;
-                probability = 1f;
-            }
-
-            public float time { get; set; }
-            public MinMaxCurve count { get; set; }
-            public int cycleCount { get; set; }
-            public float repeatInterval { get; set; }
-            public float probability { get; set; }
-        }
 
         public struct MinMaxCurve
         {
@@ -524,107 +371,18 @@ namespace UnityEngine
 
             public float duration { get => s.duration; set => s.duration = value; }
             public bool loop { get => s.loop; set => s.loop = value; }
-            public bool prewarm { get => s.prewarm; set => s.prewarm = value; }
             public bool playOnAwake { get => s.playOnAwake; set => s.playOnAwake = value; }
-            public MinMaxCurve startDelay { get => s.startDelay; set => s.startDelay = value; }
-            public float startDelayMultiplier { get => s.startDelay.constantMax; set => s.startDelay = value; }
             public MinMaxCurve startLifetime { get => s.startLifetime; set => s.startLifetime = value; }
             public float startLifetimeMultiplier { get => s.startLifetime.constantMax; set => s.startLifetime = value; }
             public MinMaxCurve startSpeed { get => s.startSpeed; set => s.startSpeed = value; }
             public float startSpeedMultiplier { get => s.startSpeed.constantMax; set => s.startSpeed = value; }
             public MinMaxCurve startSize { get => s.startSize; set => s.startSize = value; }
             public float startSizeMultiplier { get => s.startSize.constantMax; set => s.startSize = value; }
-            public MinMaxCurve startRotation { get => s.startRotation; set => s.startRotation = value; }
             public MinMaxGradient startColor { get => s.startColor; set => s.startColor = value; }
-            public MinMaxCurve gravityModifier { get => s.gravityModifier; set => s.gravityModifier = value; }
-            public float gravityModifierMultiplier { get => s.gravityModifier.constantMax; set => s.gravityModifier = value; }
             public float simulationSpeed { get => s.simulationSpeed; set => s.simulationSpeed = value; }
             public bool useUnscaledTime { get => s.useUnscaledTime; set => s.useUnscaledTime = value; }
-            public ParticleSystemSimulationSpace simulationSpace { get => s.simulationSpace; set => s.simulationSpace = value; }
-            public Transform customSimulationSpace { get => s.customSimulationSpace; set => s.customSimulationSpace = value; }
-            public ParticleSystemScalingMode scalingMode { get => s.scalingMode; set => s.scalingMode = value; }
             public int maxParticles { get => s.maxParticles; set => s.maxParticles = value; }
             public ParticleSystemStopAction stopAction { get => s.stopAction; set => s.stopAction = value; }
-        }
-
-        public struct EmissionModule
-        {
-            private readonly Settings s;
-            internal EmissionModule(Settings s) { this.s = s; }
-
-            public bool enabled { get => s.emissionEnabled; set => s.emissionEnabled = value; }
-            public MinMaxCurve rateOverTime { get => s.rateOverTime; set => s.rateOverTime = value; }
-            public float rateOverTimeMultiplier { get => s.rateOverTime.constantMax; set => s.rateOverTime = value; }
-            public MinMaxCurve rateOverDistance { get => s.rateOverDistance; set => s.rateOverDistance = value; }
-            public float rateOverDistanceMultiplier { get => s.rateOverDistance.constantMax; set => s.rateOverDistance = value; }
-            public int burstCount { get => s.bursts.Count; set { while (s.bursts.Count > value) s.bursts.RemoveAt(s.bursts.Count - 1); while (s.bursts.Count < value) s.bursts.Add(new Burst(0f, 30)); } }
-            public void SetBursts(Burst[] bursts) { s.bursts.Clear(); s.bursts.AddRange(bursts); }
-            public int GetBursts(Burst[] bursts) { int n = System.Math.Min(bursts.Length, s.bursts.Count); s.bursts.CopyTo(0, bursts, 0, n); return n; }
-            public void SetBurst(int index, Burst burst) => s.bursts[index] = burst;
-            public Burst GetBurst(int index) => s.bursts[index];
-        }
-
-        public struct ShapeModule
-        {
-            private readonly Settings s;
-            internal ShapeModule(Settings s) { this.s = s; }
-
-            public bool enabled { get => s.shapeEnabled; set => s.shapeEnabled = value; }
-            public ParticleSystemShapeType shapeType { get => s.shapeType; set => s.shapeType = value; }
-            public float radius { get => s.radius; set => s.radius = value; }
-            public float angle { get => s.angle; set => s.angle = value; }
-            public float arc { get => s.arc; set => s.arc = value; }
-            public Vector3 position { get => s.shapePosition; set => s.shapePosition = value; }
-            public Vector3 rotation { get => s.shapeRotation; set => s.shapeRotation = value; }
-            public Vector3 scale { get => s.shapeScale; set => s.shapeScale = value; }
-        }
-
-        public struct ColorOverLifetimeModule
-        {
-            private readonly Settings s;
-            internal ColorOverLifetimeModule(Settings s) { this.s = s; }
-
-            public bool enabled { get => s.colorOverLifetimeEnabled; set => s.colorOverLifetimeEnabled = value; }
-            public MinMaxGradient color { get => s.colorOverLifetime; set => s.colorOverLifetime = value; }
-        }
-
-        public struct SizeOverLifetimeModule
-        {
-            private readonly Settings s;
-            internal SizeOverLifetimeModule(Settings s) { this.s = s; }
-
-            public bool enabled { get => s.sizeOverLifetimeEnabled; set => s.sizeOverLifetimeEnabled = value; }
-            public MinMaxCurve size { get => s.sizeOverLifetime; set => s.sizeOverLifetime = value; }
-            public float sizeMultiplier { get => s.sizeOverLifetime.constantMax; set => s.sizeOverLifetime = value; }
-        }
-
-        public struct VelocityOverLifetimeModule
-        {
-            private readonly Settings s;
-            internal VelocityOverLifetimeModule(Settings s) { this.s = s; }
-
-            public bool enabled { get => s.velocityOverLifetimeEnabled; set => s.velocityOverLifetimeEnabled = value; }
-            public MinMaxCurve x { get => s.velX; set => s.velX = value; }
-            public MinMaxCurve y { get => s.velY; set => s.velY = value; }
-            public MinMaxCurve z { get => s.velZ; set => s.velZ = value; }
-        }
-
-        public struct NoiseModule
-        {
-            private readonly Settings s;
-            internal NoiseModule(Settings s) { this.s = s; }
-
-            public bool enabled { get => s.noiseEnabled; set => s.noiseEnabled = value; }
-            public MinMaxCurve strength { get => s.noiseStrength; set => s.noiseStrength = value; }
-        }
-
-        public struct TrailModule
-        {
-            private readonly Settings s;
-            internal TrailModule(Settings s) { this.s = s; }
-
-            public bool enabled { get => s.trailsEnabled; set => s.trailsEnabled = value; }
-            public MinMaxCurve lifetime { get => s.trailLifetime; set => s.trailLifetime = value; }
         }
     }
 }

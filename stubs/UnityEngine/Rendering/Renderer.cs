@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine: renderers as holders of their materials, property block and draw settings; nothing is drawn.
-using System.Collections.Generic;
 using UnityEngine.Rendering;
 
 namespace UnityEngine
@@ -13,20 +12,7 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
         public bool receiveShadows { get; set; } = true;
-        public bool forceRenderingOff { get; set; }
-        public bool allowOcclusionWhenDynamic { get; set; } = true;
         public int sortingOrder { get; set; }
-        public int sortingLayerID { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public int rendererPriority { get; set; }
-        public uint renderingLayerMask { get; set; } = 1;
-        public int lightmapIndex { get; set; } = -1;
-        public Vector4 lightmapScaleOffset { get; set; }
-        public LightProbeUsage lightProbeUsage { get; set; } = LightProbeUsage.BlendProbes;
-        public ReflectionProbeUsage reflectionProbeUsage { get; set; } = ReflectionProbeUsage.BlendProbes;
-        public MotionVectorGenerationMode motionVectorGenerationMode { get; set; }
-        public Transform probeAnchor { get; set; }
-        public bool isPartOfStaticBatch => false;
 
         /// <summary>No camera draws here: a renderer counts as visible while enabled on an active object.</summary>
         public bool isVisible => enabled && gameObject != null && gameObject.activeInHierarchy;
@@ -108,82 +94,23 @@ namespace UnityEngine
             return shared[i];
         }
 
-        public void GetSharedMaterials(List<Material> m)
-        {
-            m.Clear();
-            m.AddRange(shared);
-        }
-
-        public void GetMaterials(List<Material> m)
-        {
-            m.Clear();
-            m.AddRange(materials);
-        }
-
-        public void SetSharedMaterials(List<Material> m) => sharedMaterials = m.ToArray();
-        public void SetMaterials(List<Material> m) => sharedMaterials = m.ToArray();
-
-        public bool HasPropertyBlock() => !block.isEmpty;
-
         public void GetPropertyBlock(MaterialPropertyBlock properties) => properties.values.CopyFrom(block.values);
-        public void GetPropertyBlock(MaterialPropertyBlock properties, int materialIndex) => GetPropertyBlock(properties);
 
         public void SetPropertyBlock(MaterialPropertyBlock properties)
         {
             if (properties == null) block.Clear();
             else block.values.CopyFrom(properties.values);
         }
-
-        public void SetPropertyBlock(MaterialPropertyBlock properties, int materialIndex) => SetPropertyBlock(properties);
-
-        public void ResetBounds() => localBoundsOverride = null;
-        public void ResetLocalBounds() => localBoundsOverride = null;
     }
 
     public class MeshRenderer : Renderer
     {
-        public Mesh additionalVertexStreams { get; set; }
-        public int subMeshStartIndex => 0;
     }
 
     public class SkinnedMeshRenderer : Renderer
     {
-        private readonly Dictionary<int, float> blendShapes = new Dictionary<int, float>();
-
-        public Mesh sharedMesh { get; set; }
         public Transform rootBone { get; set; }
         public Transform[] bones { get; set; } = new Transform[0];
-        public bool updateWhenOffscreen { get; set; }
-        public SkinQuality quality { get; set; }
-        public bool skinnedMotionVectors { get; set; } = true;
-
-        public float GetBlendShapeWeight(int index) => blendShapes.TryGetValue(index, out float w) ? w : 0f;
-        public void SetBlendShapeWeight(int index, float value) => blendShapes[index] = value;
-
-        public void BakeMesh(Mesh mesh) { }
-        public void BakeMesh(Mesh mesh, bool useScale) { }
-    }
-
-    public enum SkinQuality
-    {
-        Auto = 0,
-        Bone1 = 1,
-        Bone2 = 2,
-        Bone4 = 4
-    }
-
-    public enum LineAlignment
-    {
-        View = 0,
-        TransformZ = 1
-    }
-
-    public enum LineTextureMode
-    {
-        Stretch = 0,
-        Tile = 1,
-        DistributePerSegment = 2,
-        RepeatPerSegment = 3
     }
 
     public class LineRenderer : Renderer
@@ -207,16 +134,9 @@ namespace UnityEngine
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
         public float widthMultiplier { get; set; } = 1f;
-        public AnimationCurve widthCurve { get; set; }
         public Color startColor { get; set; } = Color.white;
         public Color endColor { get; set; } = Color.white;
         public Gradient colorGradient { get; set; }
-        public int numCornerVertices { get; set; }
-        public int numCapVertices { get; set; }
-        public LineAlignment alignment { get; set; }
-        public LineTextureMode textureMode { get; set; }
-        public bool generateLightingData { get; set; }
-        public float shadowBias { get; set; }
 
         public void SetPosition(int index, Vector3 position) => points[index] = position;
         public Vector3 GetPosition(int index) => points[index];
@@ -233,25 +153,5 @@ namespace UnityEngine
             System.Array.Copy(points, positions, n);
             return n;
         }
-
-        public void Simplify(float tolerance) { }
-    }
-
-    public class TrailRenderer : Renderer
-    {
-        public float time { get; set; } = 5f;
-        public bool emitting { get; set; } = true;
-        public bool autodestruct { get; set; }
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
-        public float widthMultiplier { get; set; } = 1f;
-        public Color startColor { get; set; } = Color.white;
-        public Color endColor { get; set; } = Color.white;
-        public Gradient colorGradient { get; set; }
-        public float minVertexDistance { get; set; } = 0.1f;
-        public int positionCount => 0;
-
-        public void Clear() { }
-        public void AddPosition(Vector3 position) { }
     }
 }

@@ -39,8 +39,6 @@ namespace UnityEngine.Rendering.PostProcessing
             value = x;
         }
 
-        public virtual void Interp(T from, T to, float t) => value = t > 0f ? to : from;
-
         internal override ParameterOverride Copy() => (ParameterOverride)MemberwiseClone();
 
         public static implicit operator T(ParameterOverride<T> prop) => prop.value;
@@ -48,12 +46,6 @@ namespace UnityEngine.Rendering.PostProcessing
 
     [Serializable]
     public sealed class FloatParameter : ParameterOverride<float>
-    {
-        public override void Interp(float from, float to, float t) => value = from + (to - from) * t;
-    }
-
-    [Serializable]
-    public sealed class IntParameter : ParameterOverride<int>
     {
     }
 
@@ -65,27 +57,6 @@ namespace UnityEngine.Rendering.PostProcessing
     [Serializable]
     public sealed class ColorParameter : ParameterOverride<Color>
     {
-        public override void Interp(Color from, Color to, float t) => value = Color.Lerp(from, to, t);
-    }
-
-    [Serializable]
-    public sealed class Vector2Parameter : ParameterOverride<Vector2>
-    {
-    }
-
-    [Serializable]
-    public sealed class Vector4Parameter : ParameterOverride<Vector4>
-    {
-    }
-
-    [Serializable]
-    public sealed class TextureParameter : ParameterOverride<Texture>
-    {
-    }
-
-    [Serializable]
-    public sealed class SplineParameter : ParameterOverride<AnimationCurve>
-    {
     }
 
     [Serializable]
@@ -94,25 +65,6 @@ namespace UnityEngine.Rendering.PostProcessing
         public bool active = true;
         public BoolParameter enabled = new BoolParameter { value = false };
 
-        public void SetAllOverridesTo(bool state, bool excludeEnabled = true)
-        {
-            foreach (ParameterOverride p in Parameters())
-            {
-                if (excludeEnabled && ReferenceEquals(p, enabled)) continue;
-                p.overrideState = state;
-            }
-        }
-
-        public virtual bool IsEnabledAndSupported(PostProcessRenderContext context) => enabled.value;
-
-        internal IEnumerable<ParameterOverride> Parameters()
-        {
-            foreach (FieldInfo f in GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
-            {
-                if (typeof(ParameterOverride).IsAssignableFrom(f.FieldType) && f.GetValue(this) is ParameterOverride p) yield return p;
-            }
-        }
-
         /// <summary>A new settings object of the same type with copies of this one's values.</summary>
         internal PostProcessEffectSettings Copy()
         {
@@ -120,23 +72,12 @@ namespace UnityEngine.Rendering.PostProcessing
             copy.name = name;
             foreach (FieldInfo f in GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
             {
-                if (f.DeclaringType == typeof(Object) || f.IsInitOnly) continue;
-                if (!typeof(PostProcessEffectSettings).IsAssignableFrom(f.DeclaringType)) continue;
+                if (f.IsInitOnly || !typeof(PostProcessEffectSettings).IsAssignableFrom(f.DeclaringType)) continue;
                 object v = f.GetValue(this);
                 f.SetValue(copy, v is ParameterOverride p ? p.Copy() : v);
             }
             return copy;
         }
-    }
-
-    public sealed class PostProcessRenderContext
-    {
-    }
-
-    public enum AmbientOcclusionMode
-    {
-        ScalableAmbientObscurance = 0,
-        MultiScaleVolumetricObscurance = 1
     }
 
     [Serializable]
@@ -145,8 +86,6 @@ namespace UnityEngine.Rendering.PostProcessing
         public FloatParameter intensity = new FloatParameter { value = 0f };
         public ColorParameter color = new ColorParameter { value = Color.black };
         public FloatParameter radius = new FloatParameter { value = 0.25f };
-        public FloatParameter thicknessModifier = new FloatParameter { value = 1f };
-        public BoolParameter ambientOnly = new BoolParameter { value = true };
     }
 
     [Serializable]
@@ -155,46 +94,11 @@ namespace UnityEngine.Rendering.PostProcessing
         public BoolParameter colored = new BoolParameter { value = true };
         public FloatParameter intensity = new FloatParameter { value = 0f };
         public FloatParameter size = new FloatParameter { value = 1f };
-        public FloatParameter lumContrib = new FloatParameter { value = 0.8f };
-    }
-
-    [Serializable]
-    public sealed class Bloom : PostProcessEffectSettings
-    {
-        public FloatParameter intensity = new FloatParameter { value = 0f };
-        public FloatParameter threshold = new FloatParameter { value = 1f };
-        public FloatParameter softKnee = new FloatParameter { value = 0.5f };
-        public ColorParameter color = new ColorParameter { value = Color.white };
-    }
-
-    [Serializable]
-    public sealed class Vignette : PostProcessEffectSettings
-    {
-        public ColorParameter color = new ColorParameter { value = Color.black };
-        public Vector2Parameter center = new Vector2Parameter { value = new Vector2(0.5f, 0.5f) };
-        public FloatParameter intensity = new FloatParameter { value = 0f };
-        public FloatParameter smoothness = new FloatParameter { value = 0.2f };
-        public FloatParameter roundness = new FloatParameter { value = 1f };
-        public BoolParameter rounded = new BoolParameter { value = false };
-    }
-
-    [Serializable]
-    public sealed class ColorGrading : PostProcessEffectSettings
-    {
-        public FloatParameter temperature = new FloatParameter { value = 0f };
-        public FloatParameter tint = new FloatParameter { value = 0f };
-        public ColorParameter colorFilter = new ColorParameter { value = Color.white };
-        public FloatParameter hueShift = new FloatParameter { value = 0f };
-        public FloatParameter saturation = new FloatParameter { value = 0f };
-        public FloatParameter brightness = new FloatParameter { value = 0f };
-        public FloatParameter postExposure = new FloatParameter { value = 0f };
-        public FloatParameter contrast = new FloatParameter { value = 0f };
     }
 
     public sealed class PostProcessProfile : ScriptableObject
     {
         public List<PostProcessEffectSettings> settings = new List<PostProcessEffectSettings>();
-        public bool isDirty = true;
 
         public T AddSettings<T>() where T : PostProcessEffectSettings => (T)AddSettings(typeof(T));
 
@@ -205,27 +109,8 @@ namespace UnityEngine.Rendering.PostProcessing
             effect.name = type.Name;
             effect.enabled.value = true;
             settings.Add(effect);
-            isDirty = true;
             return effect;
         }
-
-        public PostProcessEffectSettings AddSettings(PostProcessEffectSettings effect)
-        {
-            if (HasSettings(effect.GetType())) throw new InvalidOperationException("Effect already exists in the stack");
-            settings.Add(effect);
-            isDirty = true;
-            return effect;
-        }
-
-        public void RemoveSettings<T>() where T : PostProcessEffectSettings => RemoveSettings(typeof(T));
-
-        public void RemoveSettings(Type type)
-        {
-            settings.RemoveAll(s => s != null && s.GetType() == type);
-            isDirty = true;
-        }
-
-        public bool HasSettings<T>() where T : PostProcessEffectSettings => HasSettings(typeof(T));
 
         public bool HasSettings(Type type)
         {
@@ -268,7 +153,6 @@ namespace UnityEngine.Rendering.PostProcessing
     {
         public PostProcessProfile sharedProfile;
         public bool isGlobal;
-        public float blendDistance;
         public float weight = 1f;
         public float priority;
 
@@ -281,23 +165,13 @@ namespace UnityEngine.Rendering.PostProcessing
             {
                 if (internalProfile == null)
                 {
-                    internalProfile = sharedProfile != null ? sharedProfile.Copy() : CreateInstance();
+                    internalProfile = sharedProfile != null ? sharedProfile.Copy() : ScriptableObject.CreateInstance<PostProcessProfile>();
                 }
                 return internalProfile;
             }
             set => internalProfile = value;
         }
 
-        private static PostProcessProfile CreateInstance() => ScriptableObject.CreateInstance<PostProcessProfile>();
-
         public bool HasInstantiatedProfile() => internalProfile != null;
-    }
-
-    public sealed class PostProcessLayer : MonoBehaviour
-    {
-        public Transform volumeTrigger;
-        public LayerMask volumeLayer;
-        public bool stopNaNPropagation = true;
-        public bool finalBlitToCameraTarget;
     }
 }
