@@ -74,6 +74,13 @@ public static class Boot
         Host.Build("DelayedActionController", go => go.AddComponent<DelayedActionController>());
         Host.Build("CoroutineRunner", go => go.AddComponent<CoroutineRunner>());
         Host.Build("TimeScaleController", go => go.AddComponent<TimeScaleController>());
+        Host.Build("UnlockState", go => Host.Add<UnlockState>(go,
+            ("weaponInfusionUnlock", Resources.Load<UnlockData>("UnlockData/WeaponInfusion")),
+            ("vitalityInfusionUnlock", Resources.Load<UnlockData>("UnlockData/VitalityInfusion")),
+            ("partingGiftUnlock", Resources.Load<UnlockData>("UnlockData/PartingGift")),
+            ("pinsAndNeedlesUnlock", Resources.Load<UnlockData>("UnlockData/PinsAndNeedles")),
+            ("minorEssenceCapUnlocks", new[] { Resources.Load<UnlockData>("UnlockData/MinorEssenceCap") }),
+            ("majorEssenceCapUnlocks", new[] { Resources.Load<UnlockData>("UnlockData/MajorEssenceCap") })));
         Host.Build("Global", go => Host.Add<Global>(go,
             ("gameInput", Host.GameInput()),
             ("startingClass", Resources.Load<PlayerClassData>("PlayerClassData/Struggler")),
