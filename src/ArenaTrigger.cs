@@ -36,7 +36,11 @@ public class ArenaTrigger : MonoBehaviour
 
 	private void OnDestroy()
 	{
-		EndArena();
+		// Only a running arena (the trigger is enabled from StartArena to EndArena) is ended.
+		if (enabled)
+		{
+			EndArena();
+		}
 	}
 
 	private void Update()

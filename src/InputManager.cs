@@ -20,7 +20,20 @@ public static class InputManager
     private static InputActionAsset trackedAsset;
     private static bool inputsEnabled = true;
 
-    public static InputType CurrentInputType { get; private set; } = InputType.Mouse;
+    private static InputType currentInputType = InputType.Mouse;
+
+    /// <summary>
+    /// Reading it starts following the devices (prompts read it before any button is polled).
+    /// </summary>
+    public static InputType CurrentInputType
+    {
+        get
+        {
+            Initialize();
+            return currentInputType;
+        }
+        private set => currentInputType = value;
+    }
 
     public static bool InputsEnabled => inputsEnabled;
 
@@ -181,7 +194,7 @@ public static class InputManager
             return;
         }
 
-        if (inputType != CurrentInputType)
+        if (inputType != currentInputType)
         {
             CurrentInputType = inputType;
             OnInputChanged(inputType);

@@ -15,7 +15,7 @@ public class WeaponSpawner : MonoBehaviour
         };
         if (SpawnBestWeapons)
         {
-            // Only two rarities come out: Legendary for a roll above 85, otherwise Uncommon.
+            // Only two rarities come out: Legendary for a roll above 85, otherwise Rare.
             var rarity = (int)(MathFormulas.GetItemRollWithRarityBonus() > 85 ? ItemStats.ItemRarity.Legendary : ItemStats.ItemRarity.Rare);
             options.ItemRarityOverride = (ItemStats.ItemRarity?)rarity;
             // Adds 1 to 3 levels, since the integer Random.Range excludes its upper bound.

@@ -114,10 +114,8 @@ namespace HitDetection
             {
                 if (hitbox)
                 {
-                    // Every pass reads the damage already multiplied and floored by earlier
-                    // hitboxes, so with a multiplier of 1.5 and base 10 the first hitbox gets 15,
-                    // the second 22, the third 33.
-                    float damage = tempHitData.Damage;
+                    // Each pass multiplies the base damage, so every hitbox gets the same value.
+                    float damage = hitData.Damage;
                     damage *= DamageMultiplier;
                     tempHitData.Damage = Mathf.FloorToInt(damage);
                     tempHitData.Unblockable = unblockable;

@@ -17,6 +17,17 @@ namespace Shaders
         {
             // Starts fully transparent until the first health update.
             mat.SetFloat(Opacity, 0f);
+            PlayerLogic.PlayerHealth.UpdatePlayerHealthEvent += OnUpdatePlayerHealth;
+        }
+
+        private void OnDestroy()
+        {
+            PlayerLogic.PlayerHealth.UpdatePlayerHealthEvent -= OnUpdatePlayerHealth;
+        }
+
+        private void OnUpdatePlayerHealth(HealthData healthData)
+        {
+            UpdateHealth(healthData.CurrentHealth, healthData.MaxHealth);
         }
 
         private void OnRenderImage(RenderTexture src, RenderTexture dest)

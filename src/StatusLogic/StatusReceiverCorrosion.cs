@@ -6,6 +6,7 @@ namespace StatusLogic
     {
         protected override void OnAddReceiver(GameObject requester)
         {
+            UI.AreaEffectIndicatorUI.ShowCorrosiveIndicator(true);
         }
 
         /// <summary>
@@ -14,6 +15,8 @@ namespace StatusLogic
         protected override void OnRemoveReceiver(GameObject requester)
         {
             UI.DirectionalIndicatorUI.RemoveCorrosionIndicator(requester);
+            if (Requesters.Count < 1)
+                UI.AreaEffectIndicatorUI.ShowCorrosiveIndicator(false);
         }
     }
 }

@@ -7,6 +7,7 @@ namespace StatusLogic
     {
         protected override void OnAddReceiver(GameObject requester)
         {
+            AreaEffectIndicatorUI.ShowPoisonIndicator(true);
         }
 
         /// <summary>
@@ -15,6 +16,8 @@ namespace StatusLogic
         protected override void OnRemoveReceiver(GameObject requester)
         {
             DirectionalIndicatorUI.RemovePoisonIndicator(requester);
+            if (Requesters.Count < 1)
+                AreaEffectIndicatorUI.ShowPoisonIndicator(false);
         }
     }
 }

@@ -22,6 +22,8 @@ namespace StatusLogic
 
         protected override void OnAddReceiver(GameObject requester)
         {
+            if (IsPlayer)
+                AreaEffectIndicatorUI.ShowSlowIndicator(true);
         }
 
         /// <summary>
@@ -33,7 +35,11 @@ namespace StatusLogic
             DirectionalIndicatorUI.RemoveSlowIndicator(requester);
             
             if (Requesters.Count < 1)
+            {
                 SetDefaults(); // reset if there are no more active sources
+                if (IsPlayer)
+                    AreaEffectIndicatorUI.ShowSlowIndicator(false);
+            }
         }
         
         /// <summary>

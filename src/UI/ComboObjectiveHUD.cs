@@ -302,6 +302,11 @@ namespace UI
 			ObjectiveIcon.color = priorityComboPerformed ? HighlightColor : Color.white;
 			IconScaleBounce.enabled = priorityComboPerformed;
 
+			if (priorityComboPerformed)
+			{
+				combosExecutedTotal++;
+			}
+
 			HUDText.text = ComboData.GetComboText(ComboIconToggle, HighlightColor);
 		}
 

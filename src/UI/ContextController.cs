@@ -49,6 +49,7 @@ namespace UI
 
         public static void ActivateStatsTutorialPrompt()
         {
+            if (Instance) Instance.DoActivateStatsTutorialPrompt();
         }
 
         /// <summary>

@@ -12,6 +12,7 @@ namespace BehaviorDesigner.Runtime
         /// OnLateUpdate each LateUpdate; when it returns Success or Failure it ends and the next one starts,
         /// wrapping round to the first. Disabling the tree ends the running task; the tree then starts over.
         /// </summary>
+        [SerializeReference]
         public List<Task> Tasks = new List<Task>();
 
         private readonly Dictionary<string, SharedVariable> variables = new Dictionary<string, SharedVariable>();

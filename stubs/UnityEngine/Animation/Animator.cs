@@ -119,7 +119,14 @@ namespace UnityEngine
             SyncClock();
             if (layers.Count == 0) ResetLayers();
             if (index < 0) index = 0;
-            while (layers.Count <= index) layers.Add(new Layer { Weight = 0f });
+            while (layers.Count <= index)
+            {
+                // Each layer of a controller starts in its default state, as layer 0 does.
+                var added = new Layer { Weight = 0f };
+                layers.Add(added);
+                string start = controller?.defaultState;
+                if (!string.IsNullOrEmpty(start)) Enter(added, start, 0);
+            }
             return layers[index];
         }
 

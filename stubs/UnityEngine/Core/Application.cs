@@ -35,7 +35,7 @@ namespace UnityEngine
 
         public static string temporaryCachePath => System.IO.Path.GetTempPath().TrimEnd('/', '\\');
 
-        public static bool isPlaying => true;
+        public static bool isPlaying => !Engine.Validating;
 
         public static bool isEditor => false;
 

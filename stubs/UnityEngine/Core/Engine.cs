@@ -195,6 +195,8 @@ namespace UnityEngine
         /// <summary>The editor step: calls OnValidate on each component of the hierarchy, inactive ones included.</summary>
         public static void Validate(GameObject root)
         {
+            // The editor validates outside play mode: Application.isPlaying is false meanwhile.
+            Validating = true;
             foreach (GameObject go in Preorder(root).ToArray())
             {
                 foreach (Component c in go.components.ToArray())
@@ -205,7 +207,11 @@ namespace UnityEngine
                     }
                 }
             }
+            Validating = false;
         }
+
+        /// <summary>True during Validate (the editor step, outside play mode).</summary>
+        internal static bool Validating { get; private set; }
 
         // ---------------- Registry ----------------
 

@@ -219,6 +219,19 @@ namespace UnityEngine
             return false;
         }
 
+        private static Object Blank(Type type)
+        {
+            if (type.IsAbstract) return null;
+            if (typeof(ScriptableObject).IsAssignableFrom(type)) return ScriptableObject.CreateInstance(type);
+            if (type == typeof(GameObject)) return Engine.CreatePrefab("Blank");
+            if (typeof(Component).IsAssignableFrom(type))
+            {
+                GameObject prefab = Engine.CreatePrefab("Blank" + type.Name);
+                return prefab.GetComponent(type) ?? prefab.AddComponent(type);
+            }
+            return type.GetConstructor(Type.EmptyTypes) != null ? (Object)Activator.CreateInstance(type) : null;
+        }
+
         private static object Read(JsonElement e, Type type, object existing)
         {
             if (typeof(Object).IsAssignableFrom(type))
@@ -234,7 +247,8 @@ namespace UnityEngine
                             Object found = instanceId == 0 ? null : Engine.FindByInstanceId(instanceId) ?? Resources.FindCached(instanceId);
                             return found != null && type.IsInstanceOfType(found) ? found : null;
                         }
-                        return existing;
+                        // {} in an asset file: a blank placeholder for art the data has none of (a clip, a prefab).
+                        return existing ?? Blank(type);
                     case JsonValueKind.Null:
                         return null;
                     default:

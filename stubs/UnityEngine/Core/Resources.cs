@@ -34,6 +34,7 @@ namespace UnityEngine
                     continue;
                 }
                 object fresh = SerializedFields.CreateInstance(asset.GetType());
+                SerializedFields.FillDefaults(fresh);
                 Cloner.CopyFields(fresh, asset, asset.GetType(), new Dictionary<object, object>(ReferenceEqualityComparer.Instance));
                 using JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file), new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip });
                 JsonUtility.Overwrite(doc.RootElement, asset);

@@ -52,7 +52,8 @@ namespace UnityEngine
                         {
                             continue;
                         }
-                        if (IsSerializableType(f.FieldType))
+                        // [SerializeReference] keeps polymorphic values (abstract or interface element types).
+                        if (IsSerializableType(f.FieldType) || f.IsDefined(typeof(SerializeReference), false) && !f.FieldType.IsValueType)
                         {
                             result.Add(f);
                         }

@@ -1,0 +1,181 @@
+using System.Linq;
+using Quests;
+using Tests.Rooms;
+using UI;
+using UnityEngine;
+using Xunit;
+using ProgressState = UI.ProgressBlock.ProgressState;
+using Objective = Quests.QuestObjectiveData.QuestObjectiveType;
+using Reward = Quests.QuestRewardData.QuestRewardType;
+
+namespace Tests.Perks
+{
+    /// <summary>
+    /// Quests: made for the levels completed before, started on entering the level, counted on
+    /// the HUD, completed, and their reward claimed.
+    /// </summary>
+    public class QuestTests : GameTest
+    {
+        private static QuestObjectiveHUD hud;
+        private static UnlockUI unlockUI;
+
+        /// <summary>
+        /// The level scene of a run with the quest pieces: the given quest saved in the session, or
+        /// the given levels completed in earlier runs.
+        /// </summary>
+        private static void Level(QuestData saved, params string[] completed)
+        {
+            GameRig.Global();
+            if (saved != null)
+            {
+                Global.SessionProgressData.IsValid = true;
+                Global.SessionProgressData.QuestDatum.Add(saved);
+            }
+            foreach (string level in completed)
+            {
+                Global.SaveLevelProgress(level, ProgressState.VisitedCompleted);
+            }
+            GameRig.Session();
+            Host.Build("ChallengeOrbController", go => go.AddComponent<ChallengeOrbs.ChallengeOrbController>());
+            PlayerRig.Build();
+            RoomsRig.Singletons();
+            unlockUI = PerkRig.UnlockUI();
+            hud = PerkRig.Quests();
+            PerkRig.PerkIcons();
+            Engine.Step();
+        }
+
+        /// <summary>
+        /// As a level transition does on entering the level.
+        /// </summary>
+        private static void Enter(string level)
+        {
+            LevelProgressKey key = Global.GetLevelProgressKeyByName(level);
+            GameSession.SetCurrentLevelProgressKey(key);
+            QuestController.ActivateQuest(key);
+        }
+
+        [Fact]
+        public void AQuestStartedOnEnteringItsLevelCountsParriesCompletesAndGivesItsReward()
+        {
+            Level(new QuestData("DungeonA2", Objective.Parries, Reward.MaxPassiveSkill));
+            QuestData quest = Assert.Single(QuestController.Quests);
+            PlayerLogic.Player.PlayerStats.PermanentPerkLevels[PerkDataPermanent.PermanentPerkType.Haste] = 0;
+
+            Enter("DungeonA2");
+            Engine.Step();
+            Assert.Equal(QuestData.QuestState.Started, quest.MyState);
+            Assert.True(hud.Root.activeSelf);
+            Assert.Equal("Riposte", unlockUI.TitleText.text);
+
+            for (int parry = 0; parry < 3; parry++)
+            {
+                // As the player's guard reports each parry.
+                QuestObjectiveHUD.UpdateObjectiveCounter(-1);
+            }
+            Assert.Equal(QuestData.QuestState.Completed, quest.MyState);
+            Assert.False(hud.Root.activeSelf);
+            Assert.Equal("MaxPassiveSkill", unlockUI.TitleText.text);
+
+            // Back with the quest giver: the reward entry of the perk offered is claimed.
+            QuestController.RefreshQuests();
+            Assert.Equal(new[] { PerkDataPermanent.PermanentPerkType.Haste }, quest.PassiveSkillSelections);
+            QuestRewardTab tab = PerkRig.RewardTab();
+            tab.LoadData(quest);
+            tab.PerkDataPermanent = Global.GetPermanentPerkData(PerkDataPermanent.PermanentPerkType.Haste);
+            tab.ClaimReward();
+
+            Assert.Equal(QuestData.QuestState.Returned, quest.MyState);
+            Assert.True(PlayerLogic.Player.MaxedPermanentPerkType(PerkDataPermanent.PermanentPerkType.Haste));
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void QuestsAreMadeForCompletedLevelsWithDistinctPicksPerLetter()
+        {
+            Level(null, "DungeonA3", "CaveA2");
+
+            Assert.Equal(new[] { "DungeonA3", "CaveA2" }, QuestController.Quests.Select(q => q.MyLevelKey));
+            Assert.NotEqual(QuestController.Quests[0].MyObjectiveType, QuestController.Quests[1].MyObjectiveType);
+            Assert.NotEqual(QuestController.Quests[0].MyRewardType, QuestController.Quests[1].MyRewardType);
+            // Divine Retribution is never a quest's reward.
+            Assert.DoesNotContain(QuestController.Quests, q => q.MyRewardType == Reward.DivineRetribution);
+            AssertNoExceptions();
+        }
+
+        [Theory]
+        [InlineData(Objective.NoDamage, QuestData.QuestState.Completed)]
+        [InlineData(Objective.Parries, QuestData.QuestState.Failed)]
+        public void LeavingTheLevelEndsTheQuest(Objective objective, QuestData.QuestState state)
+        {
+            Level(new QuestData("DungeonA2", objective, Reward.GoldEssence));
+            Enter("DungeonA2");
+            Engine.Step();
+
+            QuestController.EndLevelQuest();
+
+            Assert.Equal(state, QuestController.Quests[0].MyState);
+            // A quest ended once is not started again.
+            Enter("DungeonA2");
+            Assert.Equal(state, QuestController.Quests[0].MyState);
+        }
+
+        [Fact]
+        public void AKillQuestInALevelOfTooFewEnemiesFailsAtOnce()
+        {
+            Level(new QuestData("DungeonA2", Objective.KillEnemies, Reward.GoldEssence));
+
+            Enter("DungeonA2");
+
+            Assert.Equal(QuestData.QuestState.Failed, QuestController.Quests[0].MyState);
+            Assert.Equal(Objective.None, QuestController.ActiveQuestObjective);
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void AGoldRewardPaysTheAmountSetOnActivation()
+        {
+            Level(new QuestData("DungeonA2", Objective.NoDamage, Reward.GoldEssence));
+            Enter("DungeonA2");
+            QuestController.EndLevelQuest();
+            QuestData quest = QuestController.Quests[0];
+            PlayerLogic.PlayerInventory.Essence = 0;
+
+            QuestRewardTab tab = PerkRig.RewardTab();
+            tab.LoadData(quest);
+            tab.ClaimReward();
+
+            Assert.True(quest.RewardAmount > 0);
+            Assert.Equal(quest.RewardAmount, PlayerLogic.PlayerInventory.Essence);
+            Assert.Equal(QuestData.QuestState.Returned, quest.MyState);
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void HelenaOffersACompletedQuestAndHandsInTheRewardChosen()
+        {
+            Level(new QuestData("DungeonA2", Objective.Parries, Reward.MaxPassiveSkill) { MyState = QuestData.QuestState.Completed });
+            PlayerLogic.Player.PlayerStats.PermanentPerkLevels[PerkDataPermanent.PermanentPerkType.Vigor] = 1;
+            DialogueUI dialogue = PerkRig.DialogueUI();
+            QuestGiver helena = PerkRig.Helena();
+            Engine.Step();
+            Assert.True(helena.QuestRewardIndicator.activeSelf);
+
+            helena.StartDialogue();
+            Assert.True(dialogue.CanvasRoot.activeSelf);
+            DialogueTab questTab = dialogue.DialogueTabParent.GetComponentsInChildren<DialogueTab>().Single(t => t.QuestData != null);
+            Assert.Equal("MaxPassiveSkill", questTab.TopicText.text);
+            questTab.ActivateTab(true);
+            QuestRewardTab reward = Assert.Single(dialogue.QuestRewardParent.GetComponentsInChildren<QuestRewardTab>());
+            Assert.Equal("Vigor", reward.RewardTitle.text);
+            reward.ClaimReward();
+
+            Assert.Equal(QuestData.QuestState.Returned, QuestController.Quests[0].MyState);
+            Assert.True(PlayerLogic.Player.MaxedPermanentPerkType(PerkDataPermanent.PermanentPerkType.Vigor));
+            // Helena gains the objective's experience (Riposte: 50) and has no more reward to give.
+            Assert.Equal(50, Global.MetaProgressData.HelenaQuestData.MyTotalExperience);
+            Assert.False(helena.QuestRewardIndicator.activeSelf);
+            AssertNoExceptions();
+        }
+    }
+}
