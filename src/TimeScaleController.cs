@@ -13,6 +13,7 @@ public class TimeScaleController : ProtectedSingletonBehavior<TimeScaleControlle
     public const float NormalFixedDeltaTime = 0.0133f;
     
     private Coroutine timeScaleCoroutine;
+    private float slowMotionTimeScale;
     private bool doNotAllowPause;
 
     public static bool DoNotAllowPause => Instance && Instance.doNotAllowPause;
@@ -26,9 +27,9 @@ public class TimeScaleController : ProtectedSingletonBehavior<TimeScaleControlle
 
     private void Update()
     {
-        // While slow motion runs, its coroutine owns the time scale; otherwise the scale is 0 when
+        // While slow motion runs, its coroutine sets the base scale; otherwise the scale is 0 when
         // paused and 1 when not.
-        Time.timeScale = GameSession.GamePaused ? 0f : SlowMotion ? Time.timeScale : 1f;
+        Time.timeScale = GameSession.GamePaused ? 0f : SlowMotion ? slowMotionTimeScale : 1f;
         // Applied after the base value each frame, so the test slowdown stacks with slow motion.
         Time.timeScale *=  TestModeController.TestTimeScaleMultiplier;
     }
@@ -78,7 +79,7 @@ public class TimeScaleController : ProtectedSingletonBehavior<TimeScaleControlle
     private IEnumerator DisableTimeScale(float timeScaleDuration = 0.1f)
     {
         float lerpTime = timeScaleDuration;
-        Time.timeScale = 0.1f;
+        Time.timeScale = slowMotionTimeScale = 0.1f;
         Time.fixedDeltaTime = 0.00133f;
         float ogFov = Player.PlayerCam.fieldOfView;
         float slowDownTime = 0f;
@@ -106,7 +107,7 @@ public class TimeScaleController : ProtectedSingletonBehavior<TimeScaleControlle
             {
                 speedUpTime += Time.unscaledDeltaTime;
                 // Halfway through the ease, scale is 0.55 and fixed step about 0.0073.
-                Time.timeScale = Mathf.Lerp(0.1f, 1f, speedUpTime / lerpTime);
+                slowMotionTimeScale = Mathf.Lerp(0.1f, 1f, speedUpTime / lerpTime);
                 Time.fixedDeltaTime = Mathf.Lerp(0.00133f, NormalFixedDeltaTime, speedUpTime / lerpTime);
             }
             

@@ -195,8 +195,10 @@ namespace UnityEngine
         /// <summary>The editor step: calls OnValidate on each component of the hierarchy, inactive ones included.</summary>
         public static void Validate(GameObject root)
         {
-            // The editor validates outside play mode: Application.isPlaying is false meanwhile.
+            // The editor validates outside play mode: Application.isPlaying is false meanwhile, and
+            // the object being edited counts as active (the host keeps it inactive until its Awake).
             Validating = true;
+            ValidatingRoot = root;
             foreach (GameObject go in Preorder(root).ToArray())
             {
                 foreach (Component c in go.components.ToArray())
@@ -208,10 +210,13 @@ namespace UnityEngine
                 }
             }
             Validating = false;
+            ValidatingRoot = null;
         }
 
         /// <summary>True during Validate (the editor step, outside play mode).</summary>
         internal static bool Validating { get; private set; }
+
+        internal static GameObject ValidatingRoot { get; private set; }
 
         // ---------------- Registry ----------------
 

@@ -80,7 +80,7 @@ namespace UnityEngine
         {
             get
             {
-                if (!activeSelfValue)
+                if (!activeSelfValue && Engine.ValidatingRoot != this)
                 {
                     return false;
                 }

@@ -37,6 +37,8 @@ namespace Tests.Combat
 
             Input("Block").Release();
             Host.StepUntil(() => false, 10);
+            Assert.False(IK.GetBool("Blocking"));
+            PlayerRig.EndClip(Player);
             Assert.False(PlayerActionController.InAction<PlayerActionBlock>());
             Assert.True(Host.StepUntil(() => GuardMeter >= 5f, 200));
             AssertNoExceptions();

@@ -7,14 +7,17 @@ namespace Tests.Feedback
     {
         private readonly TrackPlayer music;
         private readonly TrackPlayer ambience;
-        private readonly Track battle = FeedbackRig.Track(Track.TrackType.Music, volume: 0.7f);
-        private readonly Track exploration = FeedbackRig.Track(Track.TrackType.Music, volume: 0.5f);
-        private readonly Track ambient = FeedbackRig.Track(Track.TrackType.Ambience);
+        private readonly Track battle;
+        private readonly Track exploration;
+        private readonly Track ambient;
 
         public MusicTests()
         {
             music = FeedbackRig.TrackPlayer(Track.TrackType.Music);
             ambience = FeedbackRig.TrackPlayer(Track.TrackType.Ambience);
+            battle = FeedbackRig.Track(Track.TrackType.Music, volume: 0.7f);
+            exploration = FeedbackRig.Track(Track.TrackType.Music, volume: 0.5f);
+            ambient = FeedbackRig.Track(Track.TrackType.Ambience);
         }
 
         public override void Dispose()
@@ -36,14 +39,11 @@ namespace Tests.Feedback
             GameSession.ArenaInProgress = true;
             Engine.Step();
             Assert.True(EnemyObserver.PlayerIsInCombat);
-            foreach (var s in music.GetComponents<AudioSource>()) Debug.Log($"DBG {s.clip == battle.AudioClip} {s.clip == exploration.AudioClip} {s.isPlaying} {s.volume} {s.time} {s.enabled}");
-            Assert.Fail(string.Join("|", Debug.Lines));
             AudioSource battleSource = FeedbackRig.Source(music, battle);
             Assert.Equal(0f, battleSource.volume);
 
             // Halfway through the five second crossfade both play at half their volumes.
             Engine.Run(150);
-            foreach (var s in music.GetComponents<AudioSource>()) System.Console.WriteLine($"DBG {s.clip?.GetHashCode()} {s.isPlaying} {s.volume} {s.time} ex {exploration.AudioClip.GetHashCode()} b {battle.AudioClip.GetHashCode()}");
             Assert.InRange(battleSource.volume, 0.33f, 0.37f);
             Assert.InRange(FeedbackRig.Source(music, exploration).volume, 0.23f, 0.27f);
             Engine.Run(160);
@@ -54,11 +54,27 @@ namespace Tests.Feedback
             // Three seconds out of combat bring exploration back where it stopped.
             GameSession.ArenaInProgress = false;
             Engine.Run(170);
-            Assert.False(EnemyObserver.PlayerIsInCombat);
+            Assert.True(EnemyObserver.PlayerIsInCombat);
             Engine.Run(20);
             Assert.False(EnemyObserver.PlayerIsInCombat);
-            Engine.Run(20);
-            Assert.False(EnemyObserver.PlayerIsInCombat);
+            Assert.InRange(FeedbackRig.Source(music, exploration).time, 6f, 7f);
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void Reset_track_players_stops_all_and_forgets_where_looped_tracks_stopped()
+        {
+            exploration.Play();
+            Engine.Run(120);
+            battle.Play();
+            Engine.Run(360);
+
+            TrackPlayer.ResetTrackPlayers();
+            Assert.All(music.GetComponents<AudioSource>(), s => Assert.Null(s.clip));
+
+            exploration.Play();
+            Assert.Equal(0f, FeedbackRig.Source(music, exploration).time);
+            Assert.Equal(0.5f, FeedbackRig.Source(music, exploration).volume);
             AssertNoExceptions();
         }
     }

@@ -1,22 +1,23 @@
 using ChallengeOrbs;
 using HitDetection;
-using PlayerActionLogic;
 using PlayerLogic;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Tests.Hits
 {
+    /// <summary>
+    /// What a hit on the player costs: the guard's share, the challenge orbs' rules, and what
+    /// health regains. Enemy hitboxes hold the health band their OnValidate sets (half to twice
+    /// the damage as hundredths of max health), which floors the final damage.
+    /// </summary>
     public class DamageRuleTests : GameTest
     {
-        private readonly ITestOutputHelper o;
-        private PlayerLogic.Player player;
-        private PlayerHealth health;
+        private readonly PlayerLogic.Player player;
+        private readonly PlayerHealth health;
 
-        public DamageRuleTests(ITestOutputHelper o)
+        public DamageRuleTests()
         {
-            this.o = o;
             GameRig.Global();
             GameRig.Session();
             player = PlayerRig.Build();
@@ -25,7 +26,8 @@ namespace Tests.Hits
             Engine.Run(5);
         }
 
-        private int Claw(int damage, float force = 1f)
+        /// <summary>An enemy's claw of the given damage and force swung into the player; the damage dealt.</summary>
+        private int Claw(int damage, float force = 1f, int? seed = null)
         {
             HitboxActivator claw = HitRig.Attacker("Claw", damage);
             HitData hitData = claw.HitData;
@@ -33,34 +35,93 @@ namespace Tests.Hits
             claw.HitData = hitData;
             claw.SetHitSource(HitSource.Enemy, "Ghoul(Clone)");
             int dealt = -1;
-            PlayerLogic.Player.Transform.GetComponent<Hurtbox>().ConfirmHitEvent += (c, h, d) => { dealt = d.Damage; o.WriteLine("blocked " + d.Blocked + " ratio " + d.DurabilityRatio + " dmg " + d.Damage + " " + h.name); };
-            PlayerLogic.Player.Transform.GetComponent<Hurtbox>().ProcessHitDataEvent += a => o.WriteLine("process " + a.HitData.Damage);
+            player.GetComponent<Hurtbox>().ConfirmHitEvent += (_, _, data) => dealt = data.Damage;
+            if (seed.HasValue)
+            {
+                Random.InitState(seed.Value);
+            }
             claw.enabled = true;
             HitRig.Sweep(claw.GetComponentInChildren<Hitbox>());
             return dealt;
         }
 
-        [Fact]
-        public void Scratch()
+        private static void Press(string action, int frames)
         {
-            PlayerRig.Action("Player/EquipUnarmed").Press();
-            Engine.Run(2);
-            PlayerRig.Action("Player/EquipUnarmed").Release();
+            PlayerRig.Action("Player/" + action).Press();
+            Engine.Run(frames);
+        }
+
+        private static void Curse(ChallengeOrbData.ChallengeType type)
+        {
+            PlayerLogic.Player.PlayerStats.ChallengeOrbPickUpDatum.Add(new ChallengeOrbPickUpData(
+                Resources.Load<ChallengeOrbData>("ChallengeOrbData/" + type), Resources.Load<ChallengeBuffData>("ChallengeBuffData/AttackBoost"), 0));
+        }
+
+        private float GuardMeter => Host.Get<float>(player.GetComponent<PlayerGuard>(), "currentGuardMeter");
+
+        // Raw 40 less the Struggler's defence (x0.806) is 33 unguarded; the band floors it at 20.
+        [Theory]
+        [InlineData(true, 1f, 0)]    // a held block with a weapon takes it all on the guard
+        [InlineData(false, 1f, 20)]  // bare hands let half through (16), lifted to the band's floor
+        [InlineData(true, 50f, 30)]  // a force past the meter (5) breaks the guard: |5-50|/50 = 0.9 goes through
+        public void A_held_guard_lets_through_its_share_of_the_hit(bool armed, float force, int expected)
+        {
+            if (!armed)
+            {
+                Press("EquipUnarmed", 2);
+                PlayerRig.Action("Player/EquipUnarmed").Release();
+                Engine.Run(60);
+            }
+            // Held past the 0.4 s parry window.
+            Press("Block", 40);
+
+            Assert.Equal(expected, Claw(40, force));
+            Assert.Equal(1f - expected / 100f, health.GetHealthRatio(), 3);
+            AssertNoExceptions();
+        }
+
+        // EnemyCrit (25) crits when the 1-100 roll is under 25: seed 45 rolls 24, seed 1 rolls 25.
+        [Theory]
+        [InlineData(45, 49)]
+        [InlineData(1, 33)]
+        public void Enemy_crit_multiplies_an_enemy_hit_by_one_and_a_half_under_its_chance(int seed, int expected)
+        {
+            Curse(ChallengeOrbData.ChallengeType.EnemyCrit);
+
+            Assert.Equal(expected, Claw(40, seed: seed));
+        }
+
+        [Fact]
+        public void Crushing_blows_make_a_blocked_enemy_hit_cost_a_quarter_more_guard()
+        {
+            Curse(ChallengeOrbData.ChallengeType.CrushingBlows);
+            Press("Block", 40);
+
+            Claw(40, 2f);
+
+            Assert.Equal(5f - 2f * 1.25f, GuardMeter, 3);
+        }
+
+        // Claw 70 leaves 43%, claw 40 leaves 67%.
+        [Theory]
+        [InlineData(true, 70, 1f)]
+        [InlineData(true, 40, 0.67f)]
+        [InlineData(false, 70, 0.43f)]
+        public void Regenerator_refills_health_after_five_seconds_at_or_below_half(bool regenerator, int damage, float expected)
+        {
+            if (regenerator)
+            {
+                Global.SessionProgressData.SpecialPerks.Add(PerkDataEquip.EquipPerkType.Regenerator);
+                PlayerLogic.Player.RefreshPerks();
+            }
+            Claw(damage);
+            float hurt = health.GetHealthRatio();
+
+            Engine.Run(270);
+            Assert.Equal(hurt, health.GetHealthRatio());
             Engine.Run(60);
-            o.WriteLine("equipped " + PlayerWeaponController.EquippedWeaponContainer.Equipped);
-            PlayerRig.Action("Player/Block").Press();
-            Engine.Run(40);
-            o.WriteLine("blocking " + PlayerActionController.InAction<PlayerActionBlock>());
-            o.WriteLine("def " + PlayerLogic.Player.PlayerStats.DefenseTotal + " dr " + MathFormulas.GetDamageReduction(PlayerLogic.Player.PlayerStats.DefenseTotal) + " lvl " + GameSession.CurrentOverallLevel);
-            o.WriteLine("meter " + Host.Get<float>(player.GetComponent<PlayerGuard>(), "currentGuardMeter") + " last " + Host.Get<float>(player.GetComponent<PlayerGuard>(), "lastGuardMeter"));
-            var hd = HitData.Default; hd.Damage = 60; hd.Source = HitSource.Enemy;
-            o.WriteLine("take " + player.GetComponent<PlayerHitReceiver>().TakeDamage(hd));
-            o.WriteLine("def " + PlayerLogic.Player.PlayerStats.DefenseTotal + " hasfists " + PlayerLogic.Player.HasPerkType(PerkDataEquip.EquipPerkType.FistsOfSteel));
-            int d = Claw(60, 1f);
-            o.WriteLine("meter " + Host.Get<float>(player.GetComponent<PlayerGuard>(), "currentGuardMeter"));
-            o.WriteLine("dealt " + d + " ratio " + health.GetHealthRatio());
-            for (int seed = 0; seed < 400; seed++) { Random.InitState(seed); int r = Random.Range(1, 101); if (r == 24 || r == 25) o.WriteLine("seed " + seed + " " + r); }
-            foreach (var e in Debug.Exceptions) o.WriteLine(e.ToString());
+            Assert.Equal(expected, health.GetHealthRatio(), 3);
+            AssertNoExceptions();
         }
     }
 }

@@ -28,75 +28,23 @@ namespace Tests.Menus
             Engine.Step();
         }
 
-        private static ProgressBlock Block(GameObject parent, string name, LevelProgressKey key, Sprite completed = null)
-        {
-            GameObject go = Host.Child(parent, name, typeof(Image));
-            ProgressBlock block = go.AddComponent<ProgressBlock>();
-            block.LevelProgressKey = key;
-            block.MyImage = go.GetComponent<Image>();
-            block.VisitedCompletedSprite = completed;
-            foreach (string field in new[] { "CurrentLocationParentGameObject", "IndicatorParentGameObject", "TechniqueIndicatorGameObject", "QuestReturnedGameObject", "QuestCompleteGameObject", "QuestFailedGameObject" })
-            {
-                Host.Set(block, field, MenuRig.Empty(go, field));
-            }
-            foreach (string field in new[] { "BorderImage", "LocationImage", "BackgroundImage" })
-            {
-                Host.Set(block, field, MenuRig.Image(go, field));
-            }
-            block.IndicatorSmall = MenuRig.Image(MenuRig.Empty(go, "Small"), "Icon");
-            block.IndicatorLarge = MenuRig.Image(MenuRig.Empty(go, "Large"), "Icon");
-            block.CanvasGroup = go.AddComponent<CanvasGroup>();
-            block.CanvasGroupUnlocks = MenuRig.Empty(go, "Unlocks").AddComponent<CanvasGroup>();
-            return block;
-        }
-
         /// <summary>A run in progress (level A2 of the dungeon, A1 completed) and the game UI: main menu with its options, progress map, tooltip, class select.</summary>
         private void StartRun()
         {
             GameRig.Global();
             Engine.Step();
-            var profile = ScriptableObject.CreateInstance<PostProcessProfile>();
-            profile.AddSettings<Grain>();
-            profile.AddSettings<PostProcessOutline>();
-            Host.Build("GameSession", go => Host.Add<GameSession>(go, ("postProcessVolume", Host.Add<PostProcessVolume>(go, ("sharedProfile", profile)))));
+            GameUIRig.Session();
             GameSession.SetCurrentLevelProgressKey(Key("DungeonA1"));
             GameSession.SetCurrentLevelProgressKey(Key("DungeonA2"));
             Global.SaveLevelProgress("DungeonA1", ProgressBlock.ProgressState.VisitedCompleted);
 
-            GameObject scene = Host.Build("GameUIRoot", null);
-            QualityManager options = OptionsTests.BuildOptions(scene.transform, profile, new AudioMixer());
-            ClassSelectTests.BuildClassSelect(out _);
-            Host.Build("Tooltip", go => Host.Add<TooltipUI>(go, ("TooltipText", MenuRig.Text(go, "Text")), ("RootTransform", MenuRig.Empty(go, "Root").transform)));
-            GameObject progressRoot = Host.Build("ProgressUI", go =>
+            GameUI gameUI = GameUIRig.Build(dungeon =>
             {
-                GameObject canvas = MenuRig.Empty(go, "Canvas");
-                GameObject dungeon = MenuRig.Empty(canvas, "Dungeon");
-                visitedBlock = Block(dungeon, "DungeonA1", Key("DungeonA1"), completedSprite);
-                hereBlock = Block(dungeon, "DungeonA2", Key("DungeonA2"));
-                Host.Add<ProgressUI>(go,
-                    ("CanvasRoot", canvas),
-                    ("DifficultyText", MenuRig.Text(go, "Difficulty")),
-                    ("TimeText", MenuRig.Text(go, "Time")),
-                    ("mawProgressBlock", Block(go, "Maw", null)),
-                    ("trialEndProgressBlock", Block(go, "TrialEnd", null)),
-                    ("dungeonProgressBlockParent", dungeon.transform),
-                    ("caveProgressBlockParent", MenuRig.Empty(canvas, "Cave").transform),
-                    ("forestProgressBlockParent", MenuRig.Empty(canvas, "Forest").transform),
-                    ("trialProgressBlockParent", MenuRig.Empty(canvas, "Trial").transform));
-                canvas.SetActive(false);
+                visitedBlock = GameUIRig.Block(dungeon, "DungeonA1", Key("DungeonA1"), completedSprite);
+                hereBlock = GameUIRig.Block(dungeon, "DungeonA2", Key("DungeonA2"));
             });
-            Host.Build("GameUI", go =>
-            {
-                gameplayCanvas = Host.Child(go, "Gameplay", typeof(Canvas)).GetComponent<Canvas>();
-                mainMenu = Host.Child(go, "MainMenu", typeof(Canvas)).GetComponent<Canvas>();
-                var panels = Host.Child(go, "MainPanelManager").AddComponent<MainPanelManager>();
-                panels.QualityManager = options;
-                Host.Add<GameUI>(go,
-                    ("pauseMenus", new[] { mainMenu.gameObject, progressRoot.GetComponent<ProgressUI>().CanvasRoot }),
-                    ("gameplayCanvas", gameplayCanvas),
-                    ("mainMenuUI", mainMenu),
-                    ("mainPanelManager", panels));
-            });
+            gameplayCanvas = GameUIRig.GameplayCanvas(gameUI);
+            mainMenu = GameUI.MainMenuUI;
             Engine.Run(2);
         }
 

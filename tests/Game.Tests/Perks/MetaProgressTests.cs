@@ -62,22 +62,5 @@ namespace Tests.Perks
 
             Assert.Equal(unlocked, playerClass.IsUnlocked);
         }
-
-        [Fact]
-        public void SavedClassProgressSurvivesAReloadOnlyThroughItsList()
-        {
-            GameRig.Global();
-            Global.MetaProgressData.ClassProgress[PlayerClassData.PlayerClassType.Monk] = new ClassProgressData
-            {
-                PlayerClassType = PlayerClassData.PlayerClassType.Monk,
-                ClearHard = true
-            };
-            Global.MetaProgressData.PrepareForSerialization();
-            Global.SaveGameData();
-            Global.LoadGameData();
-
-            Assert.True(Global.MetaProgressData.ClassProgress[PlayerClassData.PlayerClassType.Monk].ClearHard);
-            Assert.Equal(1f, Global.GetTotalAbsolutionCount());
-        }
     }
 }

@@ -184,7 +184,7 @@ namespace Tests.Perks
         /// </summary>
         public static QuestObjectiveHUD Quests()
         {
-            Host.Build("QuestController", go => go.AddComponent<Quests.QuestController>());
+            Host.Build("QuestController", go => go.AddComponent<global::Quests.QuestController>());
             return Host.Build("QuestObjectiveHUD", go =>
             {
                 GameObject root = Host.Child(go, "Root");
@@ -244,15 +244,50 @@ namespace Tests.Perks
         /// <summary>
         /// Helena, the quest giver, with her reward indicator and look per level.
         /// </summary>
-        public static Quests.QuestGiver Helena()
+        public static global::Quests.QuestGiver Helena()
         {
-            return Host.Build("Helena", go => Host.Add<Quests.QuestGiver>(go,
-                ("MyQuestGiver", Quests.QuestGiver.QuestGiverType.Helena),
+            return Host.Build("Helena", go => Host.Add<global::Quests.QuestGiver>(go,
+                ("MyQuestGiver", global::Quests.QuestGiver.QuestGiverType.Helena),
                 ("QuestRewardIndicator", Host.Child(go, "RewardIndicator")),
                 ("LevelUpDing", Host.Child(go, "LevelUpDing")),
                 ("LevelModelVariants", new[] { Host.Child(go, "Model0"), Host.Child(go, "Model1") }),
                 ("DialogueData", new DialogueData[0]),
-                ("UnlockableQuests", new Quests.UnlockableQuest[0]))).GetComponent<Quests.QuestGiver>();
+                ("UnlockableQuests", new Quests.UnlockableQuest[0]))).GetComponent<global::Quests.QuestGiver>();
+        }
+
+        /// <summary>
+        /// The stats screen (closed) with its stat rows and its perk and challenge orb tab prefabs.
+        /// </summary>
+        public static StatsUI StatsScreen()
+        {
+            TextMeshProUGUI Text(GameObject parent, string name) => Host.Child(parent, name, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+            Image Img(GameObject parent, string name) => Host.Child(parent, name, typeof(Image)).GetComponent<Image>();
+            GameObject perkTab = Host.Prefab("PerkTab", go => Host.Add<PerkTab>(go,
+                ("TitleText", Text(go, "Title")), ("LevelText", Text(go, "Level")), ("LevelParent", Host.Child(go, "LevelParent").transform),
+                ("PerkImage", Img(go, "Image")), ("PerkBorder", Img(go, "Border")), ("SelectHighlight", Img(go, "Select"))));
+            GameObject orbTab = Host.Prefab("ChallengeOrbTab", go => Host.Add<ChallengeOrbTab>(go,
+                ("ChallengeNameText", Text(go, "Name")), ("ChallengeCurse", Img(go, "Curse")), ("ChallengeBuff", Img(go, "Buff")),
+                ("ChallengeCurseBorder", Img(go, "CurseBorder")), ("SelectHighlight", Img(go, "Select"))));
+            return Host.Build("StatsUI", go =>
+            {
+                GameObject canvas = Host.Child(go, "Canvas");
+                StatsUI ui = go.AddComponent<StatsUI>();
+                foreach (string field in new[] { "weaponSlot1", "weaponSlot2", "helmet", "armor", "boots", "gloves", "health", "luck", "attack", "defense", "speed", "sinLevel" })
+                {
+                    StatTab tab = Tests.Menus.MenuRig.StatTab(canvas, field);
+                    tab.DurabilityProgressBar = PlayerRig.Bar(tab.gameObject, "Durability");
+                    Host.Set(ui, field, tab);
+                }
+                Host.Set(ui, "specialAbilityIcon", Img(canvas, "AbilityIcon"));
+                Host.Set(ui, "specialAbilityText", Text(canvas, "AbilityText"));
+                Host.Set(ui, "specialAbilityTooltip", Host.Child(canvas, "AbilityTooltip").AddComponent<SpecialAbilityTooltip>());
+                Host.Set(ui, "challengeOrbTabRoot", Host.Child(canvas, "Orbs").transform);
+                Host.Set(ui, "perkTabsRoot", Host.Child(canvas, "Perks").transform);
+                Host.Set(ui, "perkTabPrefab", perkTab.GetComponent<PerkTab>());
+                Host.Set(ui, "challengeOrbTabPrefab", orbTab.GetComponent<ChallengeOrbTab>());
+                Host.Set(ui, "canvasRoot", canvas);
+                canvas.SetActive(false);
+            }).GetComponent<StatsUI>();
         }
     }
 }

@@ -151,23 +151,35 @@ namespace Tests.Perks
             AssertNoExceptions();
         }
 
-        [Fact]
-        public void HelenaOffersACompletedQuestAndHandsInTheRewardChosen()
+        private static QuestGiver helena;
+
+        /// <summary>
+        /// A run whose saved quest is completed, Helena and her dialogue window; the dialogue
+        /// opened (as the use button on Helena does) and the quest's topic chosen.
+        /// </summary>
+        private static QuestRewardTab[] HandIn(Reward reward, System.Action<PlayerLogic.PlayerStats> held)
         {
-            Level(new QuestData("DungeonA2", Objective.Parries, Reward.MaxPassiveSkill) { MyState = QuestData.QuestState.Completed });
-            PlayerLogic.Player.PlayerStats.PermanentPerkLevels[PerkDataPermanent.PermanentPerkType.Vigor] = 1;
+            Level(new QuestData("DungeonA2", Objective.Parries, reward) { MyState = QuestData.QuestState.Completed });
+            held(PlayerLogic.Player.PlayerStats);
             DialogueUI dialogue = PerkRig.DialogueUI();
-            QuestGiver helena = PerkRig.Helena();
+            helena = PerkRig.Helena();
             Engine.Step();
             Assert.True(helena.QuestRewardIndicator.activeSelf);
 
             helena.StartDialogue();
             Assert.True(dialogue.CanvasRoot.activeSelf);
             DialogueTab questTab = dialogue.DialogueTabParent.GetComponentsInChildren<DialogueTab>().Single(t => t.QuestData != null);
-            Assert.Equal("MaxPassiveSkill", questTab.TopicText.text);
+            Assert.Equal(reward.ToString(), questTab.TopicText.text);
             questTab.ActivateTab(true);
-            QuestRewardTab reward = Assert.Single(dialogue.QuestRewardParent.GetComponentsInChildren<QuestRewardTab>());
+            return dialogue.QuestRewardParent.GetComponentsInChildren<QuestRewardTab>();
+        }
+
+        [Fact]
+        public void HelenaOffersACompletedQuestAndHandsInTheRewardChosen()
+        {
+            QuestRewardTab reward = Assert.Single(HandIn(Reward.MaxPassiveSkill, stats => stats.PermanentPerkLevels[PerkDataPermanent.PermanentPerkType.Vigor] = 1));
             Assert.Equal("Vigor", reward.RewardTitle.text);
+
             reward.ClaimReward();
 
             Assert.Equal(QuestData.QuestState.Returned, QuestController.Quests[0].MyState);
@@ -176,6 +188,36 @@ namespace Tests.Perks
             Assert.Equal(50, Global.MetaProgressData.HelenaQuestData.MyTotalExperience);
             Assert.False(helena.QuestRewardIndicator.activeSelf);
             AssertNoExceptions();
+        }
+
+        [Fact]
+        public void ACurseRewardOffersTheUnpurgedCursesAndPurgesTheOneChosen()
+        {
+            QuestRewardTab[] rewards = HandIn(Reward.RemoveCurse, stats =>
+            {
+                stats.ChallengeOrbPickUpDatum.Add(new ChallengeOrbs.ChallengeOrbPickUpData(PerkRig.Curse(ChallengeOrbs.ChallengeOrbData.ChallengeType.EnemyCrit), PerkRig.Boon(ChallengeOrbs.ChallengeBuffData.ChallengeBuff.LuckBoost), 10));
+                stats.ChallengeOrbPickUpDatum.Add(new ChallengeOrbs.ChallengeOrbPickUpData(PerkRig.Curse(ChallengeOrbs.ChallengeOrbData.ChallengeType.FasterEnemies), PerkRig.Boon(ChallengeOrbs.ChallengeBuffData.ChallengeBuff.SpeedBoost), 10, true));
+            });
+            QuestRewardTab reward = Assert.Single(rewards);
+
+            reward.ClaimReward();
+
+            Assert.False(PlayerLogic.Player.HasChallengeOrb(ChallengeOrbs.ChallengeOrbData.ChallengeType.EnemyCrit));
+            Assert.Equal(QuestData.QuestState.Returned, QuestController.Quests[0].MyState);
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void OnlyCompletedQuestsOfTheLastRunAreCarriedIntoTheNext()
+        {
+            GameRig.Global();
+            Global.ActiveProgressData.CompletedQuestsData.Add(new QuestData(null, Objective.None, Reward.GoldEssence) { MyState = QuestData.QuestState.Completed });
+            Global.ActiveProgressData.CompletedQuestsData.Add(new QuestData(null, Objective.None, Reward.RareArmor) { MyState = QuestData.QuestState.Returned });
+            GameRig.Session();
+            PerkRig.Quests();
+
+            Assert.Equal(Reward.GoldEssence, Assert.Single(QuestController.Quests).MyRewardType);
+            Assert.Empty(Global.ActiveProgressData.CompletedQuestsData);
         }
     }
 }

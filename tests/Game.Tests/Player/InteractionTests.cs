@@ -7,11 +7,6 @@ namespace Tests.Player
 {
     public class InteractionTests : GameTest
     {
-        public override void Dispose()
-        {
-            System.IO.File.AppendAllLines("/tmp/player-exc.txt", System.Linq.Enumerable.Select(Debug.Exceptions, e => e.ToString()));
-            base.Dispose();
-        }
 
         private static ContextController Start()
         {

@@ -98,7 +98,9 @@ public static partial class PlayerRig
                 object value = null;
                 if (field.FieldType == typeof(AudioSource))
                 {
-                    value = go.GetComponent<AudioSource>() ?? go.AddComponent<AudioSource>();
+                    var source = go.GetComponent<AudioSource>() ?? go.AddComponent<AudioSource>();
+                    source.clip = new AudioClip { length = 5f };
+                    value = source;
                 }
                 else if (field.FieldType == typeof(GameObject))
                 {
@@ -189,5 +191,54 @@ public static partial class PlayerRig
             Host.Add<SideWeaponLogic.FistWeaponController>(go, ("clawsWeaponData", claws),
                 ("caestusWeaponData", new SideWeaponLogic.FistWeaponData()), ("hitSfx", ScriptableObject.CreateInstance<SfxGroup>()));
         }, player.transform);
+    }
+
+    /// <summary>
+    /// A projectile prefab: body, sphere collider, its Hitbox and the Projectile with the given damage.
+    /// </summary>
+    public static Projectile ProjectilePrefab(string name, int damage)
+    {
+        return Host.Prefab(name, go =>
+        {
+            var body = go.AddComponent<Rigidbody>();
+            body.isKinematic = true;
+            var sphere = go.AddComponent<SphereCollider>();
+            Host.Add<Hitbox>(go, ("myColliders", new List<Collider> { sphere }));
+            HitData hitData = HitData.Default;
+            hitData.Damage = damage;
+            Host.Add<Projectile>(go, ("HitData", hitData), ("projectileCollider", sphere), ("componentsToDisable", new Behaviour[0]),
+                ("gameObjectsToDisable", new GameObject[0]), ("hitSfx", ScriptableObject.CreateInstance<SfxGroup>()));
+        }).GetComponent<Projectile>();
+    }
+
+    /// <summary>
+    /// A staff: the melee weapon with a ProjectileWeapon child firing the given projectile, one
+    /// durability point a cast.
+    /// </summary>
+    public static WeaponPickUp Staff(string name, ProjectileBase projectile, bool useActiveFrames = false)
+    {
+        WeaponPickUp staff = Sword(name, 5);
+        staff.DurabilityStats.DurabilityCostUseMinMax = new Vector2Int(1, 1);
+        GameObject caster = Host.Child(staff.gameObject, "Caster");
+        Host.Set(staff, "projectileWeapon", Host.Add<ProjectileWeapon>(caster, ("projectileBase", projectile), ("useActiveFrames", useActiveFrames)));
+        Host.Prepare(staff.gameObject);
+        return staff;
+    }
+
+    /// <summary>
+    /// The level's ProcController with its parry hitboxes and the fireball projectile.
+    /// </summary>
+    public static ProcController Procs()
+    {
+        return Host.Build("ProcController", go =>
+        {
+            Hitbox Box(string n)
+            {
+                GameObject box = Host.Child(go, n, typeof(Rigidbody), typeof(BoxCollider));
+                return Host.Add<Hitbox>(box, ("myColliders", new List<Collider> { box.GetComponent<BoxCollider>() }));
+            }
+            Host.Add<ProcController>(go, ("parryStunHitbox", Box("ParryStun")), ("parryExplosionHitbox", Box("ParryExplosion")),
+                ("fireballProjectile", ProjectilePrefab("Fireball", 20)));
+        }).GetComponent<ProcController>();
     }
 }

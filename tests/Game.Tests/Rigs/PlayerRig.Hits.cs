@@ -88,13 +88,17 @@ public static partial class PlayerRig
             canvasRoot.SetActive(false);
             GameObject buttons = Host.Child(canvasRoot, "Buttons");
             MortalSelectable Choice(string n) => Host.Child(buttons, n, typeof(Button), typeof(MortalSelectable)).GetComponent<MortalSelectable>();
-            Choice("NewGame");
-            Choice("EndGame");
+            MortalSelectable newGame = Choice("NewGame"), endGame = Choice("EndGame"), statsButton = Choice("Stats"), progress = Choice("Progress");
             var group = Host.Add<GameOverSelectableGroup>(buttons,
                 ("backInputActionReference", InputActionReference.Create(Global.GameInput.FindAction("UI/CloseMenu", true))),
-                ("statsSelectable", Choice("Stats")),
-                ("progressSelectable", Choice("Progress")),
+                ("statsSelectable", statsButton),
+                ("progressSelectable", progress),
                 ("deathScreenCanvas", canvasRoot.GetComponent<Canvas>()));
+            // The buttons' persistent OnClick listeners.
+            newGame.GetComponent<Button>().onClick.AddListener(group.NewGameButton);
+            endGame.GetComponent<Button>().onClick.AddListener(group.EndGameButton);
+            statsButton.GetComponent<Button>().onClick.AddListener(group.StatsButton);
+            progress.GetComponent<Button>().onClick.AddListener(group.ProgressButton);
             Host.Add<GameOverUI>(go,
                 ("headerText", Text("Header")),
                 ("stats", Text("Stats")),

@@ -209,12 +209,7 @@ namespace Tests.Rooms
         /// </summary>
         public static GameObject EnemyPrefab()
         {
-            return Host.Prefab("Enemy", go =>
-            {
-                go.layer = LayerUtility.EnemyLayer;
-                typeof(EnemyRig).GetMethod("Setup", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { go });
-                go.GetComponent<BehaviorDesigner.Runtime.BehaviorTree>().Tasks = new List<BehaviorDesigner.Runtime.Tasks.Task>();
-            });
+            return EnemyRig.Prefab(null).gameObject;
         }
 
         /// <summary>

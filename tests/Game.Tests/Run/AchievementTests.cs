@@ -40,8 +40,14 @@ namespace Tests.Run
             Global.HardMode = hardMode;
             SteamManager.Initialized = steam;
 
-            Global.SaveLevelProgress(level, UI.ProgressBlock.ProgressState.VisitedCompleted);
-            Global.HardMode = false;
+            try
+            {
+                Global.SaveLevelProgress(level, UI.ProgressBlock.ProgressState.VisitedCompleted);
+            }
+            finally
+            {
+                Global.HardMode = false;
+            }
 
             SteamUserStats.GetAchievement(level, out bool plain);
             SteamUserStats.GetAchievement(level + "_Hard", out bool hard);

@@ -60,6 +60,29 @@ namespace Tests.Run
             AssertNoExceptions();
         }
 
+        [Theory]
+        [InlineData(true, true)]
+        [InlineData(false, true)]
+        [InlineData(true, false)]
+        public void TheProfileGravestoneShowsThePersonaAndTheModesCounts(bool steam, bool hardMode)
+        {
+            GameRig.Global();
+            Global.HardMode = hardMode;
+            Global.ActiveProgressData.Deaths = 4;
+            Global.ActiveProgressData.Victories = 2;
+            Global.HardMode = !hardMode;
+            Global.ActiveProgressData.Deaths = 9;
+            Global.HardMode = hardMode;
+            SteamManager.Initialized = steam;
+            var stone = Host.Build("Gravestone", go => Host.Add<Gravestone>(go, ("Header", "Here lies"), ("UseProfile", true))).GetComponent<Gravestone>();
+
+            string header = stone.GetHeader(), description = stone.GetDescription();
+            Global.HardMode = false;
+
+            Assert.Equal(steam ? System.Environment.UserName : "Here lies", header);
+            Assert.Equal("May you never rest...\nDeaths: 4\nVictories: 2", description);
+        }
+
         [Fact]
         public void ReachingTheTransitionEntersTheNextLevelAndSavesThePreviousAsCompleted()
         {

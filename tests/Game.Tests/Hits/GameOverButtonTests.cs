@@ -1,0 +1,101 @@
+using SceneLogic;
+using Tests.Run;
+using UI;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests.Hits
+{
+    public class GameOverButtonTests : GameTest
+    {
+        private PlayerLogic.Player player;
+
+        /// <summary>
+        /// A run in a level: Global, the session, the quests, the game UI, the player, the graveyard
+        /// (its start loads the level, trial and maw scenes) and the game-over screen; then the
+        /// screen opened as the player's death (or the victory) opens it.
+        /// </summary>
+        private GameOverUI GameOver(bool victory)
+        {
+            GameRig.Global();
+            GameUIRig.Session();
+            Host.Build("QuestController", go => go.AddComponent<Quests.QuestController>());
+            GameUIRig.Build();
+            player = PlayerRig.Build();
+            Boot.Wrapper<MainMenuLoadWrapper>("MainMenu");
+            Boot.Wrapper<GraveyardLoadWrapper>("Graveyard");
+            RunRig.Graveyard(player, trial: RunRig.TrialContent);
+            GameOverUI screen = PlayerRig.GameOver();
+            Assert.True(Host.StepUntil(() => LevelGeneratorLoadWrapper.ContentActive && TrialLoadWrapper.Exists && MawLoadWrapper.Exists));
+            Engine.Step();
+
+            GameOverUI.Activate(new DeathStats { KilledBy = "Ghoul", Kills = 3, LevelProgressKey = RunRig.Key("DungeonA2") }, victory);
+            Assert.True(Host.StepUntil(() => GameOverUI.Active, 120));
+            return screen;
+        }
+
+        private static void Click(string button) => GameObject.Find(button).GetComponent<Button>().onClick.Invoke();
+
+        [Fact]
+        public void NewGameAfterADeathOpensTheClassSelect()
+        {
+            GameOver(false);
+
+            Click("NewGame");
+
+            Assert.True(PlayerClassUI.Activated);
+            Assert.False(GameObject.Find("EndGame").GetComponent<Button>().interactable);
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void NewGameAfterAVictoryStartsTheNextRoundInTheGraveyard()
+        {
+            GameOver(true);
+
+            Click("NewGame");
+
+            Assert.Equal(2, Global.SessionProgressData.CurrentRound);
+            Assert.Equal(0, GameSession.AreasCompleted);
+            Assert.Single(PlayerLogic.Player.PlayerStats.ChallengeOrbPickUpDatum);
+            Assert.Equal(2, SaveLoadFile.Load().AllSessionProgressData[Global.SessionSaveSlotIndex].CurrentRound);
+            Assert.True(Host.StepUntil(() => SceneManager.GetSceneByName("Graveyard").isLoaded, 600));
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void EndGameClearsTheRunAndReturnsToTheMainMenu()
+        {
+            GameOver(false);
+            Global.SessionProgressData.CurrentOverallLevel = 7;
+
+            Click("EndGame");
+
+            Assert.Equal(0, Global.SessionProgressData.CurrentOverallLevel);
+            Assert.True(Host.StepUntil(() => MainMenuLoadWrapper.ContentActive, 600));
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void ProgressOpensTheMapOverTheHiddenScreenAndBackReturns()
+        {
+            GameOverUI screen = GameOver(false);
+            Canvas deathCanvas = Host.Get<GameObject>(screen, "canvasRoot").GetComponent<Canvas>();
+
+            Click("Progress");
+            Assert.True(ProgressUI.Active);
+            Assert.False(deathCanvas.enabled);
+
+            Global.GameInput.FindAction("UI/CloseMenu").Press();
+            Engine.Step();
+            Global.GameInput.FindAction("UI/CloseMenu").Release();
+            Engine.Step();
+            Assert.False(ProgressUI.Active);
+            Assert.True(deathCanvas.enabled);
+            Assert.True(GameObject.Find("NewGame").GetComponent<Button>().interactable);
+            AssertNoExceptions();
+        }
+    }
+}
