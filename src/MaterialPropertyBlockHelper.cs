@@ -25,12 +25,10 @@ public static class MaterialPropertyBlockHelper {
         
         if (renderer == null) return Color.clear;
 
-        // Tests the shared block before loading this renderer's block, so the answer depends on
-        // whichever renderer was written last.
+        renderer.GetPropertyBlock(MaterialPropertyBlockInstance);
         if (!MaterialPropertyBlockInstance.HasColor(nameID)) {
             return renderer.sharedMaterial.HasColor(nameID) ? renderer.sharedMaterial.GetColor(nameID) : Color.clear;
         }
-        renderer.GetPropertyBlock(MaterialPropertyBlockInstance);
         return MaterialPropertyBlockInstance.GetColor(nameID);
     }
 }

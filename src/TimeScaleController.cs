@@ -107,7 +107,7 @@ public class TimeScaleController : ProtectedSingletonBehavior<TimeScaleControlle
             {
                 speedUpTime += Time.unscaledDeltaTime;
                 // Halfway through the ease, scale is 0.55 and fixed step about 0.0073.
-                slowMotionTimeScale = Mathf.Lerp(0.1f, 1f, speedUpTime / lerpTime);
+                Time.timeScale = slowMotionTimeScale = Mathf.Lerp(0.1f, 1f, speedUpTime / lerpTime);
                 Time.fixedDeltaTime = Mathf.Lerp(0.00133f, NormalFixedDeltaTime, speedUpTime / lerpTime);
             }
             

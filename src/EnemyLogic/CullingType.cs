@@ -5,6 +5,8 @@ namespace EnemyLogic
     /// </summary>
     public enum CullingType
     {
+        // The zero value is culled by tile and distance (EnemyBehaviour sets None for pursuers).
+        Normal,
         None,
         Arena
     }

@@ -88,6 +88,8 @@ namespace Tests.Combat
             projectile.HitData = HitData.Default;
             Host.Set(projectile, special == typeof(SpecialProjectiles.SpiritDrill) ? "DrillHitboxes" : "MaceWeaponTrail",
                 special == typeof(SpecialProjectiles.SpiritDrill) ? new[] { hitbox } : body.AddComponent<Ara.AraTrail>());
+            ParticleSystem sparks = Host.Prefab("Sparks", p => p.AddComponent<ParticleSystem>()).GetComponent<ParticleSystem>();
+            Host.Set(projectile, "EffectsPlayer", Host.Add<EffectsPlayer>(body, ("particleEffect", sparks)));
             WeaponPickUp prefab = PlayerRig.Staff("Staff", projectile);
             body.transform.SetParent(prefab.transform.Find("Caster"), false);
             Host.Prepare(prefab.gameObject);
@@ -102,12 +104,44 @@ namespace Tests.Combat
             Clip("PerformAction", "CastSpell");
             Host.StepUntil(() => false, 20);
 
-            Hurtbox target = Tests.Hits.HitRig.Target("Enemy", live.transform.position);
+            Hurtbox target = Tests.Hits.HitRig.Target("Enemy", live.MyColliders[0].bounds.center);
             int damage = 0;
             target.ConfirmHitEvent += (_, _, hit) => damage = hit.Damage;
             Tests.Hits.HitRig.Sweep(live);
             Assert.True(damage > 0);
             Assert.True(staff.DurabilityStats.CurrentDurability < full);
+            AssertNoExceptions();
+        }
+    
+        [Fact]
+        public void ABloodRitualSnaresTheEnemiesInRangeAndBurstsThemOnTheCast()
+        {
+            GameObject ritualPrefab = Host.Prefab("Ritual", null);
+            GameObject root = Host.Child(ritualPrefab, "Root", typeof(SphereCollider));
+            root.GetComponent<SphereCollider>().isTrigger = true;
+            ParticleSystem snare = Host.Prefab("Snare", p => p.AddComponent<ParticleSystem>()).GetComponent<ParticleSystem>();
+            Host.Add<StatusLogic.StatusTriggerSlowBloodRitual>(root, ("BloodSnareEffectsPlayer", Host.Add<EffectsPlayer>(root, ("particleEffect", snare))));
+            var ritual = Host.Add<SpecialProjectiles.BloodRitual>(ritualPrefab, ("rootTransform", root.transform));
+            WeaponPickUp prefab = PlayerRig.Staff("Staff", ritual);
+            ritualPrefab.transform.SetParent(prefab.transform.Find("Caster"), false);
+            Host.Prepare(prefab.gameObject);
+            Begin(prefab);
+            EnemyLogic.EnemyBehaviour enemy = EnemyRig.Build(PlayerLogic.Player.Transform.position + new Vector3(0f, 0f, 1.5f));
+            var receiver = enemy.GetComponent<EnemyLogic.EnemyHitReceiver>();
+            int hits = 0;
+            receiver.HitReceivedEvent += _ => hits++;
+            DurabilityStats durability = PlayerWeaponController.EquippedWeaponContainer.WeaponPickUp.DurabilityStats;
+
+            Input("Swing").Press();
+            Host.StepUntil(() => false, 50);
+            int beforeCast = durability.CurrentDurability;
+            Input("Swing").Release();
+            Engine.Step();
+            Clip("BeginActiveFrames", "HeavyAttack");
+            Clip("PerformAction", "CastSpell");
+
+            Assert.True(hits > 0);
+            Assert.True(durability.CurrentDurability < beforeCast);
             AssertNoExceptions();
         }
     }

@@ -10,7 +10,7 @@ namespace Tests.Enemies
 {
     public class EliteAndSpawnTests : GameTest
     {
-        private static void Attributes(GameObject enemy, params EnemyAttribute[] attributes)
+        internal static void Attributes(GameObject enemy, params EnemyAttribute[] attributes)
         {
             var data = ScriptableObject.CreateInstance<EnemyAttributeData>();
             Host.Set(data, "enemyAttributes", new List<EnemyAttribute>(attributes));
@@ -19,7 +19,7 @@ namespace Tests.Enemies
             Host.Set(enemy.GetComponent<EnemyBehaviour>(), "attributeData", data);
         }
 
-        private static T Attribute<T>() where T : EnemyAttribute => Host.Prefab(typeof(T).Name, go => go.AddComponent<T>()).GetComponent<T>();
+        internal static T Attribute<T>() where T : EnemyAttribute => Host.Prefab(typeof(T).Name, go => go.AddComponent<T>()).GetComponent<T>();
 
         private static int TorsoHealth(EnemyBehaviour enemy) => Host.Get<HealthData>(EnemyRig.Part(enemy, "Torso"), "healthData").CurrentHealth;
 

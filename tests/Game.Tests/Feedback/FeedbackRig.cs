@@ -37,6 +37,10 @@ namespace Tests.Feedback
         public static AudioSource[] Playing() =>
             Object.FindObjectsOfType<AudioSource>().Where(s => s.isPlaying).ToArray();
 
+        /// <summary>The sources playing one of the group's options.</summary>
+        public static AudioSource[] Playing(SfxGroup group) =>
+            Playing().Where(s => group.SfxOptions.Any(o => o.AudioClip == s.clip)).ToArray();
+
         public static Track Track(Track.TrackType type, bool loop = true, float volume = 1f, float length = 60f)
         {
             var track = ScriptableObject.CreateInstance<Track>();

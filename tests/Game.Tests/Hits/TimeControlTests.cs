@@ -1,13 +1,11 @@
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Tests.Hits
 {
     public class TimeControlTests : GameTest
     {
-        private readonly ITestOutputHelper o;
-        public TimeControlTests(ITestOutputHelper o) { this.o = o; }
+        private static readonly KeyCode[] TestModeChord = { KeyCode.LeftShift, KeyCode.LeftControl, KeyCode.RightShift, KeyCode.RightControl };
 
         private static void Tap(KeyCode key)
         {
@@ -26,7 +24,7 @@ namespace Tests.Hits
         }
 
         [Fact]
-        public void ScratchPause()
+        public void A_pause_in_slow_motion_stops_time_and_its_clock_and_resuming_slows_again()
         {
             GameRig.Global();
             GameUIRig.Session();
@@ -35,35 +33,54 @@ namespace Tests.Hits
             Engine.Run(3);
             TimeScaleController.SlowMo(0.1f);
             Engine.Step();
-            o.WriteLine("slow " + Time.timeScale);
+
             MainMenuKey();
-            o.WriteLine("paused " + Time.timeScale + " " + GameSession.GamePaused + " slowmo " + TimeScaleController.SlowMotion);
             Engine.Run(30);
-            o.WriteLine("paused30 " + Time.timeScale + " slowmo " + TimeScaleController.SlowMotion);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.True(TimeScaleController.SlowMotion);
+
+            // The hold goes on at a tenth (not frozen), then eases back.
             MainMenuKey();
-            for (int i = 0; i < 16; i++) { o.WriteLine("f" + i + " " + Time.timeScale + " slowmo " + TimeScaleController.SlowMotion + " dt " + Time.deltaTime + " udt " + Time.unscaledDeltaTime); Engine.Step(); }
-            foreach (var e in Debug.Exceptions) o.WriteLine(e.ToString());
+            Assert.Equal(0.1f, Time.timeScale, 3);
+            Assert.True(Host.StepUntil(() => !TimeScaleController.SlowMotion, 20));
+            Engine.Step();
+            Assert.Equal(1f, Time.timeScale);
+            AssertNoExceptions();
         }
 
         [Fact]
-        public void ScratchTest()
+        public void The_test_slowdown_runs_the_game_at_a_tenth_and_stacks_with_slow_motion()
         {
             GameRig.Global();
             GameRig.Session();
             PlayerRig.Build();
             Host.Build("TestModeController", go => go.AddComponent<TestModeController>());
             Engine.Run(3);
-            foreach (var k in new[] { KeyCode.LeftShift, KeyCode.LeftControl, KeyCode.RightShift, KeyCode.RightControl }) Input.SetKey(k, true);
+            // Both shifts and both controls held, then Z, turn test mode on in a build.
+            foreach (KeyCode key in TestModeChord)
+            {
+                Input.SetKey(key, true);
+            }
             Tap(KeyCode.Z);
-            foreach (var k in new[] { KeyCode.LeftShift, KeyCode.LeftControl, KeyCode.RightShift, KeyCode.RightControl }) Input.SetKey(k, false);
-            o.WriteLine("testmode " + TestModeController.TestMode);
+            foreach (KeyCode key in TestModeChord)
+            {
+                Input.SetKey(key, false);
+            }
+
             Tap(KeyCode.H);
-            o.WriteLine("scale " + Time.timeScale);
             Engine.Run(5);
-            o.WriteLine("scale " + Time.timeScale);
+            Assert.Equal(0.1f, Time.timeScale, 4);
+
             TimeScaleController.SlowMo(0.1f);
-            for (int i = 0; i < 16; i++) { o.WriteLine("f" + i + " " + Time.timeScale + " slowmo " + TimeScaleController.SlowMotion); Engine.Step(); }
-            foreach (var e in Debug.Exceptions) o.WriteLine(e.ToString());
+            Engine.Run(3);
+            Assert.Equal(0.01f, Time.timeScale, 4);
+            Assert.True(Host.StepUntil(() => !TimeScaleController.SlowMotion, 20));
+            Engine.Step();
+            Assert.Equal(0.1f, Time.timeScale, 4);
+
+            Tap(KeyCode.H);
+            Assert.Equal(1f, Time.timeScale);
+            AssertNoExceptions();
         }
     }
 }

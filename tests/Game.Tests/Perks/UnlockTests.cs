@@ -97,11 +97,12 @@ namespace Tests.Perks
 
             Global.HardMode = true;
             Engine.Step();
+            bool unlockedInHardMode = PerkRig.Unlock("WeaponInfusion").IsUnlocked();
+            Global.HardMode = false;
 
-            Assert.False(PerkRig.Unlock("WeaponInfusion").IsUnlocked());
+            Assert.False(unlockedInHardMode);
             Assert.Equal(stillShownInHardMode, on.activeSelf);
             Assert.Equal(!stillShownInHardMode, off.activeSelf);
-            Global.HardMode = false;
         }
     }
 }

@@ -50,6 +50,10 @@ public static partial class PlayerRig
         {
             playerClass.SpecialAbility = AbilityData();
         }
+        else if (playerClass.SpecialAbility.Prefab == null)
+        {
+            playerClass.SpecialAbility.Prefab = AbilityData().Prefab;
+        }
         if (playerClass.StartingWeapon == null)
         {
             playerClass.StartingWeapon = WeaponPrefab("StartingWeapon");

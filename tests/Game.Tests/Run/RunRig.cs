@@ -9,7 +9,7 @@ namespace Tests.Run
     /// The run's scenes as the code asks for them: the graveyard hub, the level generator, the
     /// trial and the maw, with blank placeholders where art is missing.
     /// </summary>
-    public static class RunRig
+    public static partial class RunRig
     {
         /// <summary>
         /// The loaded key of that name (the game compares keys by reference).
@@ -38,7 +38,10 @@ namespace Tests.Run
             GameRig.Session();
             Host.Build("QuestController", go => go.AddComponent<Quests.QuestController>());
             GameUI();
-            return PlayerRig.Build();
+            var player = PlayerRig.Build();
+            // The player prefab's room culling holds a blank doorway vision blocker.
+            Host.Set(player.GetComponent<AdaptableAdjacentRoomCulling>(), "DoorwayVisionBlockerPrefab", Host.Prefab("VisionBlocker", null).transform);
+            return player;
         }
 
         /// <summary>
@@ -111,11 +114,24 @@ namespace Tests.Run
         /// Each flow is a start tile with the player spawn, a tile with the transition to the
         /// second level, and a goal tile.
         /// </summary>
-        public static void LevelContent(GameObject go)
+        public static void LevelContent(GameObject go) => LevelContent(go, null);
+
+        /// <summary>
+        /// The level content with the given room setup run on each tile prefab.
+        /// </summary>
+        public static void LevelContent(GameObject go, Action<GameObject> room)
         {
-            GameObject start = Host.Prefab("StartTile", t => Host.Child(t, "PlayerSpawn", typeof(PlayerSpawn)).transform.localPosition = new Vector3(1f, 0f, 2f));
-            GameObject middle = Host.Prefab("TransitionTile", t => Host.Child(t, "LevelTransition", typeof(LevelTransition)));
-            GameObject goal = Host.Prefab("GoalTile", null);
+            GameObject start = Host.Prefab("StartTile", t =>
+            {
+                Host.Child(t, "PlayerSpawn", typeof(PlayerSpawn)).transform.localPosition = new Vector3(1f, 0f, 2f);
+                room?.Invoke(t);
+            });
+            GameObject middle = Host.Prefab("TransitionTile", t =>
+            {
+                Host.Child(t, "LevelTransition", typeof(LevelTransition));
+                room?.Invoke(t);
+            });
+            GameObject goal = Host.Prefab("GoalTile", room);
             var flow = Asset<DunGen.Graph.DungeonFlow>("Flow");
             flow.MainPathTiles.AddRange(new[] { start, middle, goal });
             DunGen.RuntimeDungeon Area(string area)
@@ -138,12 +154,14 @@ namespace Tests.Run
         }
 
         /// <summary>
-        /// A run entered from the graveyard through the dungeon portal, in level A1.
+        /// A run entered from the graveyard through the dungeon portal, in level A1 (of the given
+        /// level content).
         /// </summary>
-        public static PlayerLogic.Player InDungeonA1()
+        public static PlayerLogic.Player InDungeonA1() => InDungeonA1(Run(), LevelContent);
+
+        public static PlayerLogic.Player InDungeonA1(PlayerLogic.Player player, Action<GameObject> level)
         {
-            var player = Run();
-            Graveyard(player, LevelContent);
+            Graveyard(player, level);
             Xunit.Assert.True(Host.StepUntil(() => LevelGeneratorLoadWrapper.ContentActive));
             Portal("DungeonPortal").UnityEvent_GoThroughPortal();
             Xunit.Assert.True(Host.StepUntil(() => GameSession.CurrentLevelProgressKey == Key("DungeonA1"), 10));
