@@ -79,6 +79,7 @@ namespace Tests.Combat
         [Theory]
         [InlineData(typeof(SpecialProjectiles.SpectralMace))]
         [InlineData(typeof(SpecialProjectiles.SpiritDrill))]
+        [InlineData(typeof(SpecialProjectiles.BloodCross))]
         public void AStaffSpecialStrikesWithItsHitboxAndSpendsDurability(System.Type special)
         {
             GameObject holder = Host.Prefab("Holder", null);
@@ -86,10 +87,19 @@ namespace Tests.Combat
             Hitbox hitbox = Host.Add<Hitbox>(body, ("myColliders", new System.Collections.Generic.List<Collider> { body.GetComponent<CapsuleCollider>() }));
             var projectile = (ProjectileBase)body.AddComponent(special);
             projectile.HitData = HitData.Default;
-            Host.Set(projectile, special == typeof(SpecialProjectiles.SpiritDrill) ? "DrillHitboxes" : "MaceWeaponTrail",
-                special == typeof(SpecialProjectiles.SpiritDrill) ? new[] { hitbox } : body.AddComponent<Ara.AraTrail>());
-            ParticleSystem sparks = Host.Prefab("Sparks", p => p.AddComponent<ParticleSystem>()).GetComponent<ParticleSystem>();
-            Host.Set(projectile, "EffectsPlayer", Host.Add<EffectsPlayer>(body, ("particleEffect", sparks)));
+            if (special == typeof(SpecialProjectiles.SpectralMace))
+            {
+                Host.Set(projectile, "MaceWeaponTrail", body.AddComponent<Ara.AraTrail>());
+            }
+            else
+            {
+                Host.Set(projectile, special == typeof(SpecialProjectiles.SpiritDrill) ? "DrillHitboxes" : "hitboxes", new[] { hitbox });
+            }
+            if (special != typeof(SpecialProjectiles.BloodCross))
+            {
+                ParticleSystem sparks = Host.Prefab("Sparks", p => p.AddComponent<ParticleSystem>()).GetComponent<ParticleSystem>();
+                Host.Set(projectile, "EffectsPlayer", Host.Add<EffectsPlayer>(body, ("particleEffect", sparks)));
+            }
             WeaponPickUp prefab = PlayerRig.Staff("Staff", projectile);
             body.transform.SetParent(prefab.transform.Find("Caster"), false);
             Host.Prepare(prefab.gameObject);

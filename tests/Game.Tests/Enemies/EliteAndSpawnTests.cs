@@ -56,15 +56,7 @@ namespace Tests.Enemies
             GameRig.Global();
             GameRig.Session();
             EnemyRig.Level();
-            Projectile bolt = Host.Prefab("Bolt", go =>
-            {
-                var body = go.AddComponent<Rigidbody>();
-                body.isKinematic = true;
-                var collider = go.AddComponent<SphereCollider>();
-                Host.Add<Hitbox>(go, ("myColliders", new List<Collider> { collider }), ("myRigidbody", body));
-                Host.Add<Projectile>(go, ("projectileCollider", collider), ("componentsToDisable", new Behaviour[0]),
-                    ("gameObjectsToDisable", new GameObject[0]), ("HitData", HitData.Default));
-            }).GetComponent<Projectile>();
+            Projectile bolt = EnemyRig.Bolt();
             GameObject player = PlayerRig.Build(new Vector3(0f, 0f, 2f)).gameObject;
             GameObject chest = new GameObject("Chest");
             chest.transform.SetParent(player.transform, false);

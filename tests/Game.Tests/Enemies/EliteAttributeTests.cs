@@ -1,10 +1,7 @@
-using System.Collections.Generic;
 using System.Linq;
 using ChallengeOrbs;
 using EnemyAttributes;
 using EnemyLogic;
-using EnemyLogic.Attributes;
-using HitDetection;
 using StatusLogic;
 using Tests.Perks;
 using UnityEngine;
@@ -81,19 +78,6 @@ namespace Tests.Enemies
             });
         }
 
-        private static Projectile Bolt()
-        {
-            return Host.Prefab("Bolt", go =>
-            {
-                var body = go.AddComponent<Rigidbody>();
-                body.isKinematic = true;
-                var collider = go.AddComponent<SphereCollider>();
-                Host.Add<Hitbox>(go, ("myColliders", new List<Collider> { collider }), ("myRigidbody", body));
-                Host.Add<Projectile>(go, ("projectileCollider", collider), ("componentsToDisable", new Behaviour[0]),
-                    ("gameObjectsToDisable", new GameObject[0]), ("HitData", HitData.Default));
-            }).GetComponent<Projectile>();
-        }
-
         /// <summary>
         /// The aura rises only with the target within 1 unit, the bolt flies only beyond it; the
         /// spawned object lands at the target wherever it is.
@@ -107,7 +91,7 @@ namespace Tests.Enemies
             GameObject acid = Host.Prefab("Acid", null);
             EnemyBehaviour enemy = EnemyRig.Build(Vector3.zero, go => EliteAndSpawnTests.Attributes(go,
                 Host.Prefab("Aura", a => Host.Add<EnemyAttributeAura>(a, ("CooldownRange", Vector2.zero), ("LingeringAreaOfEffect", AuraPrefab()))).GetComponent<EnemyAttributeAura>(),
-                Host.Prefab("Bolts", a => Host.Add<EnemyAttributeProjectile>(a, ("CooldownRange", new Vector2(0.5f, 0.5f)), ("ProjectilePrefab", Bolt()))).GetComponent<EnemyAttributeProjectile>(),
+                Host.Prefab("Bolts", a => Host.Add<EnemyAttributeProjectile>(a, ("CooldownRange", new Vector2(0.5f, 0.5f)), ("ProjectilePrefab", EnemyRig.Bolt()))).GetComponent<EnemyAttributeProjectile>(),
                 Host.Prefab("Spawner", a => Host.Add<EnemyAttributeSpawnObject>(a, ("CooldownRange", new Vector2(0.5f, 0.5f)), ("SpawnPrefab", acid))).GetComponent<EnemyAttributeSpawnObject>()));
             enemy.Initialize(elite: true);
             PlayerLogic.Player player = PlayerRig.Build(new Vector3(0f, 0f, distance));

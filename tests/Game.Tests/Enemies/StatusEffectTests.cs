@@ -82,5 +82,35 @@ namespace Tests.Enemies
             Assert.False(Indicator(hud, "poisonAreaIndicator").activeSelf);
             AssertNoExceptions();
         }
+        [Fact]
+        public void CorrosiveGroundWearsThePlayersArmorWhileInside()
+        {
+            GameRig.Global();
+            GameRig.Session();
+            AreaEffectIndicatorUI hud = Hud();
+            PlayerLogic.Player player = PlayerRig.Build(new Vector3(5f, 0f, 0f));
+            player.gameObject.AddComponent<StatusReceiverCorrosion>();
+            Trigger<StatusTriggerCorrosion>(Vector3.zero);
+            Equipment helmet = Object.Instantiate(Tests.Rooms.RoomsRig.EquipmentPrefab("Helmet", Equipment.EquipmentType.Helmet)).GetComponent<Equipment>();
+            Engine.Run(2);
+            PlayerLogic.Player.PlayerInventory.Equip(helmet);
+            DurabilityStats armor = helmet.DurabilityStats;
+            int durability = armor.CurrentDurability;
+
+            player.transform.position = Vector3.zero;
+            Engine.Run(10);
+            Assert.Equal(durability, armor.CurrentDurability);
+            Assert.True(Indicator(hud, "corrosiveAreaIndicator").activeSelf);
+            Engine.Run(10);
+            Assert.True(armor.CurrentDurability < durability);
+
+            player.transform.position = new Vector3(5f, 0f, 0f);
+            Engine.Run(2);
+            durability = armor.CurrentDurability;
+            Engine.Run(30);
+            Assert.Equal(durability, armor.CurrentDurability);
+            Assert.False(Indicator(hud, "corrosiveAreaIndicator").activeSelf);
+            AssertNoExceptions();
+        }
     }
 }

@@ -78,6 +78,7 @@ namespace Tests.Feedback
 
             Press(KeyCode.F2);
             Assert.True(PlayerLogic.Player.IsDead);
+            AssertNoExceptions();
         }
     }
 }

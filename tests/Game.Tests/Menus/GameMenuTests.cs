@@ -1,10 +1,6 @@
-using Michsky.UI.Dark;
 using UI;
 using UnityEngine;
-using UnityEngine.Audio;
 using UnityEngine.InputSystem;
-using UnityEngine.Rendering.PostProcessing;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Tests.Menus

@@ -68,6 +68,17 @@ public static class EnemyRig
         return root.GetComponent<EnemyBehaviour>();
     }
 
+    /// <summary>A projectile prefab: kinematic body, sphere collider, hitbox, no art.</summary>
+    public static Projectile Bolt() => Host.Prefab("Bolt", go =>
+    {
+        var body = go.AddComponent<Rigidbody>();
+        body.isKinematic = true;
+        var collider = go.AddComponent<SphereCollider>();
+        Host.Add<Hitbox>(go, ("myColliders", new List<Collider> { collider }), ("myRigidbody", body));
+        Host.Add<Projectile>(go, ("projectileCollider", collider), ("componentsToDisable", new Behaviour[0]),
+            ("gameObjectsToDisable", new GameObject[0]), ("HitData", HitData.Default));
+    }).GetComponent<Projectile>();
+
     public static BodyPart Part(EnemyBehaviour enemy, string name) =>
         enemy.transform.Find(name).GetComponent<BodyPart>();
 

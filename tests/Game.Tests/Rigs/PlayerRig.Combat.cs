@@ -226,7 +226,20 @@ public static partial class PlayerRig
     }
 
     /// <summary>
-    /// The level's ProcController with its parry hitboxes and the fireball projectile.
+    /// A legendary item whose one allowed perk is the given one, rolled as it drops and worn.
+    /// </summary>
+    public static Equipment Wear(PerkDataEquip.EquipPerkType perk, Equipment.EquipmentType type = Equipment.EquipmentType.Armor)
+    {
+        var item = Object.Instantiate(Tests.Rooms.RoomsRig.EquipmentPrefab(perk.ToString(), type, perk)).GetComponent<Equipment>();
+        item.RarityOverride = ItemStats.ItemRarity.Legendary;
+        Engine.Step();
+        Player.PlayerInventory.Equip(item, false);
+        return item;
+    }
+
+    /// <summary>
+    /// The level's ProcController with its parry hitboxes, the fireball and explosion projectiles, the ice that
+    /// freezes and Sin Ward's blood cross.
     /// </summary>
     public static ProcController Procs()
     {
@@ -238,7 +251,20 @@ public static partial class PlayerRig
                 return Host.Add<Hitbox>(box, ("myColliders", new List<Collider> { box.GetComponent<BoxCollider>() }));
             }
             Host.Add<ProcController>(go, ("parryStunHitbox", Box("ParryStun")), ("parryExplosionHitbox", Box("ParryExplosion")),
-                ("fireballProjectile", ProjectilePrefab("Fireball", 20)));
+                ("fireballProjectile", ProjectilePrefab("Fireball", 20)), ("explosionProjectile", ProjectilePrefab("Explosion", 20)),
+                ("freezeEffectsPlayer", Host.Add<EffectsPlayer>(go, ("particleEffect",
+                    Host.Prefab("Ice", ice =>
+                    {
+                        ice.AddComponent<ParticleSystem>();
+                        var timer = Host.Add<TimedActivation>(ice, ("ObjectsToActivate", new GameObject[0]), ("ObjectsToDeactivate", new GameObject[0]));
+                        Host.Add<EnemyLogic.EnemyFreeze>(ice, ("TimedActivation", timer));
+                    }).GetComponent<ParticleSystem>()))),
+                ("bloodCrossSinWardProjectile", Host.Prefab("SinWard", cross =>
+                {
+                    HitData hitData = HitData.Default;
+                    hitData.Damage = 10;
+                    Host.Add<SpecialProjectiles.BloodCross>(cross, ("hitboxes", new[] { Hitbox(cross, "Cross") }), ("HitData", hitData));
+                }).GetComponent<SpecialProjectiles.BloodCross>()));
         }).GetComponent<ProcController>();
     }
 }

@@ -7,28 +7,40 @@ namespace Tests.Run
 {
     public class LevelRoomTests : GameTest
     {
+        private static void MoveTo(PlayerLogic.Player player, Vector3 position)
+        {
+            player.GetComponent<KinematicCharacterMotor>().SetPosition(position);
+            Engine.Step();
+        }
+
         [Fact]
         public void GenerationGivesTheRoomsTheirLevelsParTimeAndEnemiesAndTheirPlatesOpenTheExit()
         {
             var player = RunRig.InDungeonA1(RunRig.Run(), RunRig.RoomLevel(true));
-            var tiles = Object.FindObjectOfType<DunGen.Dungeon>().MainPathTiles;
-            RoomEventHandler Room(int i) => tiles[i].GetComponent<RoomEventHandler>();
+            var dungeon = Object.FindObjectOfType<DunGen.Dungeon>();
+            var tiles = dungeon.MainPathTiles;
+            RoomEventHandler Room(DunGen.Tile tile) => tile.GetComponent<RoomEventHandler>();
+            RoomEventHandler branch = Room(dungeon.BranchPathTiles[0]);
 
-            // The tiles after the transition belong to the second level.
-            Assert.Same(RunRig.Key("DungeonA1"), Room(0).MyLevelProgressKey);
-            Assert.Same(RunRig.Key("DungeonA2"), Room(1).MyLevelProgressKey);
-            Assert.Same(RunRig.Key("DungeonA2"), Room(2).MyLevelProgressKey);
-            Assert.Equal(10, LevelTransitionController.LevelParTime);
-            Assert.Equal(3, LevelTransitionController.LevelEnemies);
-            Assert.Equal(3, Room(0).EnemySpawner.AliveEnemies.Count);
-            Assert.Equal(9, Object.FindObjectsOfType<EnemyBehaviour>().Length);
+            // The tiles after the transition belong to the second level; the branch to its main tile's.
+            Assert.Same(RunRig.Key("DungeonA1"), Room(tiles[0]).MyLevelProgressKey);
+            Assert.Same(RunRig.Key("DungeonA2"), Room(tiles[1]).MyLevelProgressKey);
+            Assert.Same(RunRig.Key("DungeonA2"), Room(tiles[2]).MyLevelProgressKey);
+            Assert.Same(RunRig.Key("DungeonA1"), branch.MyLevelProgressKey);
+            Assert.True(branch.BranchRoom);
+            Assert.Equal(20, LevelTransitionController.LevelParTime);
+            Assert.Equal(6, LevelTransitionController.LevelEnemies);
+            Assert.Equal(3, Room(tiles[0]).EnemySpawner.AliveEnemies.Count);
+            Assert.Equal(12, Object.FindObjectsOfType<EnemyBehaviour>().Length);
             Assert.Same(tiles[0], PlayerLogic.Player.GetPlayerTile());
 
+            // The start room's exit opens once the plates of the room and of its branch are pressed
+            // (a seed whose rolls start no arena).
             Door exit = tiles[0].Exit.GetComponentInChildren<Door>();
+            Random.InitState(1);
+            MoveTo(player, Room(tiles[0]).FloorPlates[0].transform.position);
             Assert.False(exit.IsOpen);
-            Random.InitState(3);
-            player.GetComponent<KinematicCharacterMotor>().SetPosition(Room(0).FloorPlates[0].transform.position);
-            Engine.Step();
+            MoveTo(player, branch.FloorPlates[0].transform.position);
             Assert.True(exit.IsOpen);
             AssertNoExceptions();
         }

@@ -7,10 +7,11 @@ namespace Tests.Run
     public class MawTests : GameTest
     {
         [Fact]
-        public void TheMawsBossArenaSavesTheMawAndItsLiftShowsTheEndBook()
+        public void TheMawsBossArenaSavesTheMawAndItsLiftShowsTheEndBookThenTheVictory()
         {
             var player = RunRig.Run(save => save.AreasCompleted = 3);
             var books = RunRig.StoryBooks();
+            var gameOver = PlayerRig.GameOver();
             RunRig.Graveyard(player, maw: RunRig.MawContent);
             Assert.True(Host.StepUntil(() => MawLoadWrapper.Exists && LevelGeneratorLoadWrapper.ContentActive));
             Engine.Step();
@@ -38,6 +39,15 @@ namespace Tests.Run
             Global.GameInput.FindAction("UI/NextPage").Press();
             Engine.Step();
             Assert.Equal("Truly.", books.StoryText.text);
+
+            // Past the last page the text fades and the victory game over opens.
+            Global.GameInput.FindAction("UI/NextPage").Release();
+            Engine.Run(70);
+            Global.GameInput.FindAction("UI/NextPage").Press();
+            Assert.True(Host.StepUntil(() => UI.GameOverUI.Active, 300));
+            Assert.Equal("Absolution", Host.Get<TMPro.TextMeshProUGUI>(gameOver, "headerText").text);
+            Assert.Equal(1, Global.ActiveProgressData.Victories);
+            Assert.True(Global.SessionProgressData.IsValid);
             AssertNoExceptions();
         }
     }

@@ -45,8 +45,8 @@ namespace Tests.Run
         }
 
         /// <summary>
-        /// The game UI with its save notice, loading spinner and portal effects; its menus play no
-        /// part here, so the component is left disabled (Awake only).
+        /// The game UI with its gameplay canvas, save notice, loading spinner and portal effects; its
+        /// menus play no part here, so the component is left disabled (Awake only).
         /// </summary>
         public static void GameUI()
         {
@@ -54,6 +54,7 @@ namespace Tests.Run
             {
                 Host.Add<UI.GameUI>(go,
                     ("mainMenuUI", Host.Child(go, "MainMenu", typeof(Canvas)).GetComponent<Canvas>()),
+                    ("gameplayCanvas", Host.Child(go, "Gameplay", typeof(Canvas)).GetComponent<Canvas>()),
                     ("saveProgress", Host.Child(go, "SaveProgress")),
                     ("levelLoadingIndicator", Host.Child(go, "Spinner"))).enabled = false;
                 UIParticle Fx(string n) => Host.Child(go, n, typeof(UIParticle)).GetComponent<UIParticle>();
@@ -117,7 +118,8 @@ namespace Tests.Run
         public static void LevelContent(GameObject go) => LevelContent(go, null);
 
         /// <summary>
-        /// The level content with the given room setup run on each tile prefab.
+        /// The level content with the given room setup run on each tile prefab, and then a branch of
+        /// one such room off the start tile.
         /// </summary>
         public static void LevelContent(GameObject go, Action<GameObject> room)
         {
@@ -134,6 +136,10 @@ namespace Tests.Run
             GameObject goal = Host.Prefab("GoalTile", room);
             var flow = Asset<DunGen.Graph.DungeonFlow>("Flow");
             flow.MainPathTiles.AddRange(new[] { start, middle, goal });
+            if (room != null)
+            {
+                flow.Branches.Add(new DunGen.Graph.DungeonFlow.Branch { Tiles = { Host.Prefab("BranchTile", room) } });
+            }
             DunGen.RuntimeDungeon Area(string area)
             {
                 GameObject dungeon = Host.Child(go, area);

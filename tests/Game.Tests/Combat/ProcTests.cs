@@ -1,0 +1,133 @@
+using EnemyLogic;
+using HitDetection;
+using PlayerLogic;
+using SpecialProjectiles;
+using UnityEngine;
+using Xunit;
+using Perk = PerkDataEquip.EquipPerkType;
+
+namespace Tests.Combat
+{
+    /// <summary>ProcController's procs, each set off by a perk on worn equipment.</summary>
+    public class ProcTests : CombatTest
+    {
+        private ProcController procs;
+
+        private void BeginWith(params Perk[] perks)
+        {
+            Begin(PlayerRig.Sword("Sword", 10));
+            procs = PlayerRig.Procs();
+            Engine.Step();
+            for (int i = 0; i < perks.Length; i++)
+            {
+                PlayerRig.Wear(perks[i], i == 0 ? Equipment.EquipmentType.Armor : Equipment.EquipmentType.Helmet);
+            }
+        }
+
+        private static int Strike(Hitbox hitbox, Vector3 at)
+        {
+            Hurtbox target = Tests.Hits.HitRig.Target("Enemy", at);
+            int damage = 0;
+            target.ConfirmHitEvent += (_, _, hit) => damage = hit.Damage;
+            Tests.Hits.HitRig.Sweep(hitbox);
+            return damage;
+        }
+
+        [Fact]
+        public void SinWardRaisesOneBloodCrossThatStrikesUntilTheItemComesOff()
+        {
+            BeginWith(Perk.SinWard);
+            Equipment second = PlayerRig.Wear(Perk.SinWard, Equipment.EquipmentType.Boots);
+
+            BloodCross cross = Assert.Single(Object.FindObjectsOfType<BloodCross>());
+            Assert.Same(PlayerLogic.Player.PersistentSpellParent, cross.transform.parent);
+            Hitbox hitbox = cross.GetComponentInChildren<Hitbox>();
+            Assert.True(Strike(hitbox, hitbox.MyColliders[0].bounds.center) > 0);
+
+            PlayerLogic.Player.PlayerInventory.UnEquip(second);
+            Assert.True(cross);
+            PlayerLogic.Player.PlayerInventory.UnEquip(PlayerLogic.Player.PlayerInventory.Equipment[0]);
+            Engine.Step();
+            Assert.False(cross);
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void IcyVeinsFreezesAnEnemyWhoseBlowIsBlockedAndWearsTheItem()
+        {
+            BeginWith(Perk.IcyVeins);
+            Equipment item = PlayerLogic.Player.PlayerInventory.Equipment[0];
+            int full = item.DurabilityStats.CurrentDurability;
+            EnemyBehaviour enemy = EnemyRig.Build(Player.transform.position + Player.transform.forward);
+            Input("Block").Press();
+            Host.StepUntil(() => false, 40);
+
+            HitboxActivator weapon = EnemyRig.Weapon(enemy);
+            Hitbox blade = Host.Get<Hitbox[]>(weapon, "hitboxes")[0];
+            blade.transform.position = Player.transform.position;
+            weapon.enabled = true;
+            Tests.Hits.HitRig.Sweep(blade);
+
+            Assert.True(enemy.GetComponent<EnemyHitReceiver>().IsFrozen);
+            Assert.True(item.DurabilityStats.CurrentDurability < full);
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void JudgmentAndQuakeGoOffOnceAnAttackHowManyTargetsItHits()
+        {
+            BeginWith(Perk.Judgment, Perk.Quake);
+            Equipment judgment = PlayerLogic.Player.PlayerInventory.Equipment[0];
+            int full = judgment.DurabilityStats.CurrentDurability;
+            Hitbox blade = PlayerWeaponController.EquippedWeaponContainer.MainHandContent.weaponHitbox;
+
+            Tap("Swing");
+            Clip("BeginActiveFrames", "RightSwing");
+            Strike(blade, blade.transform.position);
+            int afterOne = judgment.DurabilityStats.CurrentDurability;
+            Strike(blade, blade.transform.position + Vector3.up * 0.01f);
+
+            Assert.True(Host.Get<Hitbox>(procs, "parryExplosionHitbox").gameObject.activeSelf);
+            Assert.True(Host.Get<Hitbox>(procs, "parryStunHitbox").gameObject.activeSelf);
+            Assert.True(afterOne < full);
+            Assert.Equal(afterOne, judgment.DurabilityStats.CurrentDurability);
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void VolatilityBlowsUpAStruckEnemyAndWearsTheItem()
+        {
+            BeginWith(Perk.Volatility);
+            Equipment item = PlayerLogic.Player.PlayerInventory.Equipment[0];
+            int full = item.DurabilityStats.CurrentDurability;
+            Hitbox blade = PlayerWeaponController.EquippedWeaponContainer.MainHandContent.weaponHitbox;
+            EnemyRig.Build(blade.transform.position - new Vector3(0f, 0.5f, 0f));
+            Engine.Step();
+
+            Tap("Swing");
+            Clip("BeginActiveFrames", "RightSwing");
+            Random.InitState(1);
+            Tests.Hits.HitRig.Sweep(blade);
+            Host.StepUntil(() => false, 10);
+
+            Projectile blast = Assert.Single(Object.FindObjectsOfType<Projectile>());
+            Assert.StartsWith("Explosion", blast.name);
+            Assert.True(item.DurabilityStats.CurrentDurability < full);
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void InnerFireKicksAFireballWhichFractureSplitsInThree()
+        {
+            BeginWith(Perk.InnerFire, Perk.Fracture);
+
+            Tap("Kick");
+            Host.StepUntil(() => false, 10);
+
+            Projectile[] fireballs = Object.FindObjectsOfType<Projectile>();
+            Assert.Equal(3, fireballs.Length);
+            Assert.All(fireballs, f => Assert.StartsWith("Fireball", f.name));
+            AssertNoExceptions();
+        }
+    }
+}
