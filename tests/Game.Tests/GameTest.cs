@@ -16,6 +16,8 @@ public abstract class GameTest : IDisposable
     protected GameTest()
     {
         Host.Begin(DataFolder);
+        // The same rolls in every run, whatever ran before.
+        UnityEngine.Random.InitState(1);
     }
 
     public virtual void Dispose()

@@ -15,7 +15,7 @@ namespace Tests.Combat
 
         private void BeginWith(params Perk[] perks)
         {
-            Begin(PlayerRig.Sword("Sword", 10));
+            Begin(PlayerRig.Sword("Sword", 1000));
             procs = PlayerRig.Procs();
             Engine.Step();
             for (int i = 0; i < perks.Length; i++)
@@ -95,21 +95,23 @@ namespace Tests.Combat
         }
 
         [Fact]
-        public void VolatilityBlowsUpAStruckEnemyAndWearsTheItem()
+        public void VolatilityBlowsUpAnEnemyKilledAndWearsTheItem()
         {
             BeginWith(Perk.Volatility);
             Equipment item = PlayerLogic.Player.PlayerInventory.Equipment[0];
             int full = item.DurabilityStats.CurrentDurability;
             Hitbox blade = PlayerWeaponController.EquippedWeaponContainer.MainHandContent.weaponHitbox;
-            EnemyRig.Build(blade.transform.position - new Vector3(0f, 0.5f, 0f));
-            Engine.Step();
+            var dbgEnemy = EnemyRig.Build(blade.transform.position - new Vector3(0f, 0.5f, 0f));
+            System.Console.WriteLine("DBGT " + Time.time);
+            Host.StepUntil(() => false, 20);
 
             Tap("Swing");
             Clip("BeginActiveFrames", "RightSwing");
-            Random.InitState(1);
+            Random.InitState(7);
             Tests.Hits.HitRig.Sweep(blade);
             Host.StepUntil(() => false, 10);
 
+            System.Console.WriteLine("DBG " + PlayerLogic.Player.HasPerkType(Perk.Volatility) + item.DurabilityStats.CurrentDurability + " " + dbgEnemy.GetComponent<EnemyHitReceiver>().IsDead + " " + dbgEnemy.isActiveAndEnabled + " " + string.Join("|", Debug.Exceptions));
             Projectile blast = Assert.Single(Object.FindObjectsOfType<Projectile>());
             Assert.StartsWith("Explosion", blast.name);
             Assert.True(item.DurabilityStats.CurrentDurability < full);

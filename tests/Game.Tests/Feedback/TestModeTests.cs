@@ -69,6 +69,20 @@ namespace Tests.Feedback
         }
 
         [Fact]
+        public void O_opens_every_door_and_shift_O_shuts_them()
+        {
+            EnterTestMode();
+            Door[] doors = { Host.Build("Door1", go => Host.Add<Door>(go)).GetComponent<Door>(), Host.Build("Door2", go => Host.Add<Door>(go)).GetComponent<Door>() };
+            Engine.Step();
+
+            Press(KeyCode.O);
+            Assert.All(doors, d => Assert.True(d.IsOpen));
+            Press(KeyCode.LeftShift, KeyCode.O);
+            Assert.All(doors, d => Assert.False(d.IsOpen));
+            AssertNoExceptions();
+        }
+
+        [Fact]
         public void F2_kills_the_player_and_ctrl_shift_delete_wipes_the_prefs()
         {
             EnterTestMode();

@@ -1,7 +1,12 @@
+using System;
+using ChallengeOrbs;
 using PlayerLogic;
+using Tests.Perks;
+using Tests.Rooms;
 using UI;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Tests.Player
 {
@@ -14,6 +19,7 @@ namespace Tests.Player
             GameRig.Session();
             ContextController context = PlayerRig.Context();
             PlayerRig.Build();
+            RoomsRig.Singletons();
             Engine.Run(3);
             return context;
         }
@@ -133,6 +139,112 @@ namespace Tests.Player
             Assert.Empty(PlayerLogic.Player.PlayerInventory.Equipment);
             Assert.Equal(defense, stats.Defense);
             Assert.True(helmet == null);
+        }
+
+        /// <summary>
+        /// An interactive of the given kind in front of the player, as its prefab holds it; returns
+        /// whether its use has taken effect.
+        /// </summary>
+        private static Func<bool> Interactive(string kind)
+        {
+            GameObject Target(string name, Interactive.InteractiveType type, Action<GameObject> setup, Transform parent = null) => Host.Build(name, go =>
+            {
+                go.layer = LayerUtility.InteractiveLayer;
+                go.transform.position = new Vector3(0f, 0.1f, 0.25f);
+                Host.Add<Interactive>(go, ("interactiveType", type));
+                setup(go);
+            }, parent);
+            switch (kind)
+            {
+                case "Lever":
+                    Door door = Host.Build("Door", go => go.AddComponent<Door>()).GetComponent<Door>();
+                    Target("Lever", global::Interactive.InteractiveType.Lever, go =>
+                    {
+                        go.AddComponent<BoxCollider>();
+                        Host.Add<Lever>(go, ("leverAnimator", go.AddComponent<Animator>()), ("door", door));
+                    }, Host.Build("LeverStand", null).transform);
+                    return () => door.IsOpen;
+                case "DeadGuard":
+                    DeadGuard guard = null;
+                    Target("DeadGuard", global::Interactive.InteractiveType.DeadGuard, go =>
+                    {
+                        Host.Child(go, "Model", typeof(Animator));
+                        guard = Host.Add<DeadGuard>(go);
+                        guard.FlipBodyTrigger = go.AddComponent<BoxCollider>();
+                        guard.ScareTrigger = Host.Child(go, "Scare", typeof(BoxCollider)).GetComponent<BoxCollider>();
+                        guard.WeaponSpawner = Host.Add<WeaponSpawner>(Host.Child(go, "Spawner"));
+                        guard.EmissionLerp = Host.Add<EmissionLerp>(go, ("emissiveMaterials", new MeshRenderer[0]), ("emissiveMaterialsSkinned", new SkinnedMeshRenderer[0]));
+                    });
+                    return () => guard.ScareTrigger.enabled && !guard.FlipBodyTrigger.enabled;
+                case "QuestGiver":
+                    PlayerRig.Single<Quests.QuestController>();
+                    DialogueUI dialogue = PerkRig.DialogueUI();
+                    Target("Talk", global::Interactive.InteractiveType.QuestGiver, go => go.AddComponent<BoxCollider>(), PerkRig.Helena().transform);
+                    return () => dialogue.CanvasRoot.activeSelf;
+                case "DropChest":
+                    PlayerInventory.Essence = 60;
+                    Target("DropChest", global::Interactive.InteractiveType.DropChest, go => Host.Add<DropChest>(go,
+                        ("ChestAnimator", go.AddComponent<Animator>()), ("TriggerCollider", go.AddComponent<BoxCollider>()),
+                        ("DropEffect", Host.Child(go, "Drop", typeof(ParticleSystem)).GetComponent<ParticleSystem>())));
+                    return () => PlayerInventory.Essence == 10;
+                default:
+                    PlayerLogic.Player.PlayerStats.ChallengeOrbPickUpDatum.Add(new ChallengeOrbPickUpData(
+                        PerkRig.Curse(ChallengeOrbData.ChallengeType.DeadlyTraps), PerkRig.Boon(ChallengeBuffData.ChallengeBuff.LuckBoost), 20));
+                    PlayerInventory.Essence = MathFormulas.GetPurgingStoneCost();
+                    PerkRig.PurgingStatue().transform.position = new Vector3(0f, 0.1f, 0.25f);
+                    return () => !PlayerLogic.Player.HasChallengeOrb(ChallengeOrbData.ChallengeType.DeadlyTraps);
+            }
+        }
+
+        [Theory]
+        [InlineData("Lever", "Open")]
+        [InlineData("DeadGuard", "Check")]
+        [InlineData("QuestGiver", "Talk")]
+        [InlineData("DropChest", "50")]
+        [InlineData("PurgingStatue", "Purge")]
+        public void InteractiveInViewPromptsItsUseAndUseActsOnIt(string kind, string action)
+        {
+            ContextController context = Start();
+            PlayerMovementController.Warp(new Vector3(5f, 0f, 0f));
+            Engine.Run(60);
+            Func<bool> used = Interactive(kind);
+            Engine.Run(20);
+            PlayerMovementController.Warp(Vector3.zero);
+            Engine.Run(2);
+
+            string shown = Host.Get<TMPro.TextMeshProUGUI>(context, "actionText").text;
+            bool button = Host.Get<ButtonPrompt>(context, "buttonPrompt").gameObject.activeSelf;
+            bool before = used();
+            Use();
+
+            AssertNoExceptions();
+            Assert.Equal(action, shown);
+            Assert.True(button);
+            Assert.False(before);
+            Assert.True(used());
+        }
+
+        [Fact]
+        public void TutorialInViewShowsItsTextWithoutInput()
+        {
+            ContextController context = Start();
+            Host.Build("DodgeTutorial", go =>
+            {
+                go.layer = LayerUtility.InteractiveLayer;
+                go.transform.position = new Vector3(0f, 0.1f, 0.25f);
+                go.AddComponent<BoxCollider>();
+                Host.Add<Interactive>(go, ("interactiveType", global::Interactive.InteractiveType.Tutorial), ("requiresInput", false));
+                Host.Add<TutorialPrompt>(go, ("tutorialDatum", new[] { new TutorialData { TutorialText = "Dodge", TutorialDescription = "Dash away." } }),
+                    ("inputActionReference", UnityEngine.InputSystem.InputActionReference.Create(PlayerRig.Action("Player/Kick"))));
+            });
+            Engine.Run(2);
+            Use();
+
+            AssertNoExceptions();
+            ContextDisplay display = Host.Get<ContextDisplay>(context, "primaryContextDisplay");
+            Assert.True(display.gameObject.activeSelf);
+            Assert.Contains("Dodge", Host.Get<TMPro.TextMeshProUGUI>(display, "nameAndLevelText").text);
+            Assert.Equal("Kick", Host.Get<TMPro.TextMeshProUGUI>(context, "actionText").text);
         }
     }
 }

@@ -40,16 +40,38 @@ namespace Tests.Player
             Assert.Equal(0f, player.transform.position.x, 3);
         }
 
-        [Fact]
-        public void SlowHalvesTheWalk()
+        /// <summary>Slow and the horror of a danger zone (under the jump scare slow curse) halve the walk; Escape Artist ignores both.</summary>
+        [Theory]
+        [InlineData(false, false, 0.5f)]
+        [InlineData(true, false, 0.5f)]
+        [InlineData(false, true, 1f)]
+        public void SlowdownsScaleTheWalk(bool horrified, bool escapeArtist, float ratio)
         {
-            PlayerLogic.Player normal = Start();
-            float full = Walk(normal);
-            normal.GetComponent<StatusReceiverSlow>().SlowFactor = 0.5f;
+            PlayerLogic.Player player = Start();
+            float full = Walk(player);
+            if (horrified)
+            {
+                PlayerLogic.Player.PlayerStats.ChallengeOrbPickUpDatum.Add(new ChallengeOrbs.ChallengeOrbPickUpData(
+                    Perks.PerkRig.Curse(ChallengeOrbs.ChallengeOrbData.ChallengeType.JumpScareSlow),
+                    Perks.PerkRig.Boon(ChallengeOrbs.ChallengeBuffData.ChallengeBuff.AttackBoost), 20));
+                var zone = Host.Build("HangingTrigger", go => go.AddComponent<HangingTrigger>()).GetComponent<JumpScare>();
+                Host.Build("ScareController", go => go.AddComponent<ScareController>());
+                ScareController.HorrifyPlayer(zone, true);
+            }
+            else
+            {
+                player.GetComponent<StatusReceiverSlow>().SlowFactor = 0.5f;
+            }
+            if (escapeArtist)
+            {
+                Global.SessionProgressData.SpecialPerks.Add(PerkDataEquip.EquipPerkType.EscapeArtist);
+                PlayerLogic.Player.RefreshPerks();
+            }
 
-            float slowed = Walk(normal);
+            float slowed = Walk(player);
 
-            Assert.InRange(slowed / full, 0.48f, 0.52f);
+            AssertNoExceptions();
+            Assert.InRange(slowed / full, ratio - 0.04f, ratio + 0.04f);
         }
 
         [Fact]

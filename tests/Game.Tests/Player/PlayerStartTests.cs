@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using PlayerLogic;
 using UnityEngine;
 using Xunit;
@@ -36,13 +37,7 @@ namespace Tests.Player
         {
             GameRig.Global();
             GameRig.Session();
-            WeaponPickUp axe = PlayerRig.WeaponPrefab("Axe");
-            var spawnable = new MazeSpawnableGameObject();
-            Host.Set(spawnable, "spawnableGameObject", axe.gameObject);
-            Host.Build("LootController", go => Host.Add<LootController>(go,
-                ("spawnableLoot", new MazeSpawnableGameObject[0]),
-                ("spawnableWeapons", new[] { spawnable }),
-                ("itemHighlight", Host.Prefab("Highlight", h => h.AddComponent<VLB.VolumetricLightBeamSD>()).GetComponent<VLB.VolumetricLightBeamSD>())));
+            Loot();
             SessionProgressData save = Global.SessionProgressData;
             save.IsValid = true;
             save.Essence = 40;
@@ -79,6 +74,83 @@ namespace Tests.Player
 
             AssertNoExceptions();
             Assert.False(PlayerWeaponController.EquippedWeaponContainer.Equipped);
+        }
+
+        /// <summary>The level's LootController with one spawnable weapon, the Axe.</summary>
+        private static void Loot()
+        {
+            var spawnable = new MazeSpawnableGameObject();
+            Host.Set(spawnable, "spawnableGameObject", PlayerRig.WeaponPrefab("Axe").gameObject);
+            Host.Set(spawnable, "probability", 1f);
+            Host.Build("LootController", go => Host.Add<LootController>(go,
+                ("spawnableLoot", new MazeSpawnableGameObject[0]),
+                ("spawnableWeapons", new[] { spawnable }),
+                ("itemHighlight", Host.Prefab("Highlight", h => h.AddComponent<VLB.VolumetricLightBeamSD>()).GetComponent<VLB.VolumetricLightBeamSD>())));
+        }
+
+        private static PlayerClassData Enigma()
+        {
+            GameRig.Global();
+            GameRig.Session();
+            var enigma = ScriptableObject.CreateInstance<PlayerClassData>();
+            enigma.MyType = PlayerClassData.PlayerClassType.Enigma;
+            enigma.SpecialAbility = Global.PlayerClass.SpecialAbility;
+            Global.PlayerClass = enigma;
+            Loot();
+            return enigma;
+        }
+
+        [Fact]
+        public void EnigmaRollsARandomClassOnAFreshRun()
+        {
+            PlayerClassData enigma = Enigma();
+            Random.InitState(1);
+
+            PlayerRig.Build();
+            Engine.Run(3);
+
+            AssertNoExceptions();
+            PlayerStats stats = PlayerLogic.Player.PlayerStats;
+            BaseStatsSaveData saved = Global.SessionProgressData.BaseStats;
+            Assert.StartsWith("Axe", PlayerWeaponController.EquippedWeaponContainer.WeaponPickUp.BaseName);
+            Assert.InRange(enigma.Attack, 0, 20);
+            Assert.InRange(enigma.Health, 50, 149);
+            Assert.Equal(new[] { enigma.Attack, enigma.Defense, enigma.Health, enigma.Luck, enigma.Speed }, new[] { saved.Attack, saved.Defense, saved.Health, saved.Luck, saved.Speed });
+            Assert.NotEmpty(enigma.InnateEquipPerks);
+            Assert.NotEmpty(enigma.StartingPassivePerks);
+            Assert.Equal(4, enigma.InnateEquipPerks.Count + enigma.StartingPassivePerks.Count);
+            Assert.Equal(enigma.InnateEquipPerks.Select(p => p.myEquipPerkType), saved.Perks);
+            Assert.All(saved.Perks, p => Assert.Equal(0, stats.PerkLevels[p]));
+            Assert.DoesNotContain(saved.Perks, PerkDataEquip.BannedInnatePerks.Contains);
+            Assert.Equal(saved.Perks.Count, saved.Perks.Distinct().Count());
+            Assert.All(enigma.StartingPassivePerks, p => Assert.Equal(p.StartingLevel, stats.PermanentPerkLevels[p.PassivePerk.MyPermanentPerkType]));
+        }
+
+        [Fact]
+        public void ResumedRunKeepsItsSavedClassAndRestoresItsPerks()
+        {
+            PlayerClassData enigma = Enigma();
+            enigma.Attack = 3;
+            SessionProgressData save = Global.SessionProgressData;
+            save.IsValid = true;
+            save.BaseStats.IsValid = true;
+            save.BaseStats.Attack = 15;
+            save.BaseStats.Perks.Add(PerkDataEquip.EquipPerkType.Quake);
+            save.SpecialPerks.Add(PerkDataEquip.EquipPerkType.Fracture);
+            save.PermanentSkillSaveDatum.Add(new PermanentSkillSaveData { MyType = PerkDataPermanent.PermanentPerkType.Vigor, MyLevel = 2, GuaranteedSelection = true });
+
+            PlayerRig.Build();
+            Engine.Run(3);
+
+            AssertNoExceptions();
+            PlayerStats stats = PlayerLogic.Player.PlayerStats;
+            Assert.Equal(3, enigma.Attack);
+            Assert.Equal(15, stats.Attack);
+            Assert.Equal(PerkDataEquip.EquipPerkType.Quake, Assert.Single(enigma.InnateEquipPerks).myEquipPerkType);
+            Assert.Equal(0, stats.PerkLevels[PerkDataEquip.EquipPerkType.Quake]);
+            Assert.Equal(0, stats.PerkLevels[PerkDataEquip.EquipPerkType.Fracture]);
+            Assert.Equal(2, stats.PermanentPerkLevels[PerkDataPermanent.PermanentPerkType.Vigor]);
+            Assert.Contains(PerkDataPermanent.PermanentPerkType.Vigor, stats.GuaranteedSelectedPerks);
         }
     }
 }

@@ -44,5 +44,20 @@ namespace Tests.Run
             Assert.True(exit.IsOpen);
             AssertNoExceptions();
         }
+
+        [Fact]
+        public void OnlyEnteringTheLastMainTileCompletesTheAreasLastLevel()
+        {
+            var player = RunRig.InDungeonA1(RunRig.Run(), RunRig.RoomLevel(false));
+            var tiles = Object.FindObjectOfType<DunGen.Dungeon>().MainPathTiles;
+
+            MoveTo(player, tiles[1].Bounds.center);
+            Assert.False(LevelProgressData.CompletedLevel(RunRig.Key("DungeonA2")));
+            MoveTo(player, tiles[2].Bounds.center);
+
+            Assert.Same(tiles[2], PlayerLogic.Player.GetPlayerTile());
+            Assert.True(LevelProgressData.CompletedLevel(RunRig.Key("DungeonA2")));
+            AssertNoExceptions();
+        }
     }
 }

@@ -6,32 +6,53 @@ namespace Tests.Run
 {
     public class PursuerTests : GameTest
     {
-        private static PlayerLogic.Player Hunted(bool purged = false)
+        /// <summary>
+        /// A run (its save holding the given HuntersMark orb) entered into level A1 of a level of rooms.
+        /// </summary>
+        private static void Hunted(bool orb = true, bool purged = false)
         {
-            var player = RunRig.Run(save => save.ChallengeOrbSaveDatum.Add(new ChallengeOrbSaveData
+            var player = RunRig.Run(save =>
             {
-                MyChallengeType = ChallengeOrbData.ChallengeType.HuntersMark, MyChallengeBuff = ChallengeBuffData.ChallengeBuff.AttackBoost, Amount = 10, Purged = purged,
-            }));
+                if (orb)
+                {
+                    save.ChallengeOrbSaveDatum.Add(new ChallengeOrbSaveData { MyChallengeType = ChallengeOrbData.ChallengeType.HuntersMark, MyChallengeBuff = ChallengeBuffData.ChallengeBuff.AttackBoost, Amount = 10, Purged = purged });
+                }
+            });
             RunRig.Pursuer(1f);
-            return RunRig.InDungeonA1(player, RunRig.RoomLevel(false));
+            RunRig.InDungeonA1(player, RunRig.RoomLevel(false));
         }
 
         [Fact]
         public void ThePursuerSpawnsInThePlayersRoomAfterTheParTime()
         {
-            var player = Hunted();
-            // The start room alone is level A1: its par time is 10, so the pursuer comes after 15 + 5.
-            Assert.Equal(10, LevelTransitionController.LevelParTime);
-            Engine.Run(19, 1f);
+            Hunted();
+            // The start room and its branch make level A1's par time of 20, so the pursuer comes
+            // after 15 + 10 seconds.
+            Engine.Run(24, 1f);
             Assert.False(PursuerController.PursuerIsActive);
 
             Engine.Run(2, 1f);
 
             Assert.True(PursuerController.PursuerIsActive);
             var pursuer = Object.FindObjectOfType<EnemyLogic.EnemyBehaviour>();
-            Assert.Equal(Object.FindObjectOfType<SpawnPoint>().transform.position, pursuer.transform.position);
+            Assert.Equal(PlayerLogic.Player.GetPlayerTile().GetComponentInChildren<SpawnPoint>().transform.position, pursuer.transform.position);
             Assert.Equal(0f, RenderSettings.skybox.GetFloat("_intensity"));
-            Assert.True(player.GetComponentInChildren<RampUpLight>().Light.intensity < 1f);
+            Assert.True(PlayerLogic.Player.NearRampUpLight.Light.intensity < 1f);
+            AssertNoExceptions();
+        }
+
+        [Theory]
+        [InlineData(false, false, false)]
+        [InlineData(true, true, false)]
+        [InlineData(true, false, true)]
+        public void NoPursuerComesWithoutAHeldHuntersMarkNorWhileAnArenaRuns(bool orb, bool purged, bool arena)
+        {
+            Hunted(orb, purged);
+            GameSession.ArenaInProgress = arena;
+
+            Engine.Run(40, 1f);
+
+            Assert.False(PursuerController.PursuerIsActive);
             AssertNoExceptions();
         }
 
