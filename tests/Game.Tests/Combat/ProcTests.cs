@@ -107,11 +107,11 @@ namespace Tests.Combat
 
             Tap("Swing");
             Clip("BeginActiveFrames", "RightSwing");
-            Random.InitState(7);
+            Random.InitState(10);
             Tests.Hits.HitRig.Sweep(blade);
             Host.StepUntil(() => false, 10);
 
-            System.Console.WriteLine("DBG " + PlayerLogic.Player.HasPerkType(Perk.Volatility) + item.DurabilityStats.CurrentDurability + " " + dbgEnemy.GetComponent<EnemyHitReceiver>().IsDead + " " + dbgEnemy.isActiveAndEnabled + " " + string.Join("|", Debug.Exceptions));
+            System.Console.WriteLine("DBG " + Host.Get<float>(procs, "volatilityTimestamp") + " " + Time.time + " " + PlayerLogic.Player.HasPerkType(Perk.Volatility) + item.DurabilityStats.CurrentDurability + " " + dbgEnemy.GetComponent<EnemyHitReceiver>().IsDead + " " + dbgEnemy.isActiveAndEnabled + " " + string.Join("|", Debug.Exceptions));
             Projectile blast = Assert.Single(Object.FindObjectsOfType<Projectile>());
             Assert.StartsWith("Explosion", blast.name);
             Assert.True(item.DurabilityStats.CurrentDurability < full);

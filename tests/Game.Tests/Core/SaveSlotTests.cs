@@ -58,5 +58,34 @@ namespace Tests.Core
             Assert.Equal(0, Global.ActiveStoredEssence);
             Assert.Contains(Debug.Lines, line => line.Contains("Creating new save file"));
         }
+
+        [Fact]
+        public void ASessionSavedInAnotherSlotComesBackAfterAFreshStartAndClearingEmptiesIt()
+        {
+            GameRig.Global();
+            Global.SetSession(1);
+            GameUIRig.Session();
+            GameUIRig.Build();
+            Host.Build("QuestController", go => go.AddComponent<Quests.QuestController>());
+            PlayerRig.Build();
+            Engine.Run(3);
+            GameSession.AreasCompleted = 2;
+
+            Global.SaveSessionProgress();
+            Restart();
+            Global.SetSession(1);
+
+            Assert.True(Global.SessionProgressData.IsValid);
+            Assert.Equal(2, Global.SessionProgressData.AreasCompleted);
+            Assert.Equal(PlayerClassData.PlayerClassType.Struggler, Global.SessionProgressData.ClassType);
+            Assert.False(Global.AllSessionProgressData[0].IsValid);
+
+            Global.ClearSessionProgress();
+            Restart();
+            Global.SetSession(1);
+
+            Assert.False(Global.SessionProgressData.IsValid);
+            AssertNoExceptions();
+        }
     }
 }

@@ -79,6 +79,30 @@ namespace Tests.Hits
         }
 
         [Fact]
+        public void StatsOpensTheStatsScreenOverTheHiddenScreenAndBackReturns()
+        {
+            GameOverUI screen = GameOver(false);
+            StatsUI stats = StatsUIRig.Build();
+            Engine.Step();
+            Canvas deathCanvas = Host.Get<GameObject>(screen, "canvasRoot").GetComponent<Canvas>();
+            GameOverSelectableGroup group = screen.GetComponentInChildren<GameOverSelectableGroup>();
+
+            Host.Get<MortalSelectable>(group, "statsSelectable").GetComponent<Button>().onClick.Invoke();
+            Assert.True(StatsUI.Active);
+            Assert.False(deathCanvas.enabled);
+            Assert.Equal($"{PlayerLogic.Player.PlayerStats.HealthTotal}", Host.Get<StatTab>(stats, "health").ValueText.text);
+
+            Global.GameInput.FindAction("UI/CloseMenu").Press();
+            Engine.Step();
+            Global.GameInput.FindAction("UI/CloseMenu").Release();
+            Engine.Step();
+            Assert.False(StatsUI.Active);
+            Assert.True(deathCanvas.enabled);
+            Assert.True(GameObject.Find("NewGame").GetComponent<Button>().interactable);
+            AssertNoExceptions();
+        }
+
+        [Fact]
         public void ProgressOpensTheMapOverTheHiddenScreenAndBackReturns()
         {
             GameOverUI screen = GameOver(false);

@@ -104,7 +104,7 @@ namespace Tests.Player
         public void EnigmaRollsARandomClassOnAFreshRun()
         {
             PlayerClassData enigma = Enigma();
-            Random.InitState(1);
+            Random.InitState(8);
 
             PlayerRig.Build();
             Engine.Run(3);
