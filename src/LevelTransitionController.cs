@@ -59,6 +59,8 @@ public class LevelTransitionController : MonoBehaviour
     private static void StaticInit()
     {
         levelReadyEvent.Reset();
+        levelEnemyTotals.Clear();
+        levelParTimes.Clear();
     }
 
     /// <summary>

@@ -18,9 +18,7 @@ namespace UnityEngine.InputSystem
 
         public int deviceId { get; internal set; }
         public bool added { get; internal set; }
-        public bool enabled => added;
         public double lastUpdateTime { get; private set; }
-        public bool wasUpdatedThisFrame => m_UpdatedFrame == Time.frameCount;
 
         public override Type valueType => typeof(byte[]);
 
@@ -78,37 +76,6 @@ namespace UnityEngine.InputSystem
         public static Keyboard current => InputSystem.GetCurrent<Keyboard>();
 
         public AnyKeyControl anyKey { get; }
-        public KeyControl spaceKey => Key("space");
-        public KeyControl enterKey => Key("enter");
-        public KeyControl tabKey => Key("tab");
-        public KeyControl escapeKey => Key("escape");
-        public KeyControl backspaceKey => Key("backspace");
-        public KeyControl deleteKey => Key("delete");
-        public KeyControl leftShiftKey => Key("leftShift");
-        public KeyControl rightShiftKey => Key("rightShift");
-        public KeyControl shiftKey => Key("shift");
-        public KeyControl leftCtrlKey => Key("leftCtrl");
-        public KeyControl rightCtrlKey => Key("rightCtrl");
-        public KeyControl ctrlKey => Key("ctrl");
-        public KeyControl leftAltKey => Key("leftAlt");
-        public KeyControl rightAltKey => Key("rightAlt");
-        public KeyControl altKey => Key("alt");
-        public KeyControl upArrowKey => Key("upArrow");
-        public KeyControl downArrowKey => Key("downArrow");
-        public KeyControl leftArrowKey => Key("leftArrow");
-        public KeyControl rightArrowKey => Key("rightArrow");
-        public KeyControl aKey => Key("a");
-        public KeyControl dKey => Key("d");
-        public KeyControl eKey => Key("e");
-        public KeyControl fKey => Key("f");
-        public KeyControl qKey => Key("q");
-        public KeyControl rKey => Key("r");
-        public KeyControl sKey => Key("s");
-        public KeyControl wKey => Key("w");
-        public KeyControl digit1Key => Key("1");
-        public KeyControl digit2Key => Key("2");
-        public KeyControl digit3Key => Key("3");
-        public KeyControl digit4Key => Key("4");
 
         private KeyControl Key(string keyName) => (KeyControl)TryGetChildControl(keyName);
 
@@ -138,8 +105,6 @@ namespace UnityEngine.InputSystem
             delta = AddChild("delta", new DeltaControl(), "Delta");
             press = AddChild("press", new ButtonControl(), "Press");
         }
-
-        public static Pointer current => InputSystem.GetCurrent<Pointer>();
 
         public Vector2Control position { get; }
         public DeltaControl delta { get; }
@@ -203,30 +168,10 @@ namespace UnityEngine.InputSystem
 
         public static Gamepad current => InputSystem.GetCurrent<Gamepad>();
 
-        public static ReadOnlyArray<Gamepad> all
-        {
-            get
-            {
-                s_All.Clear();
-                foreach (InputDevice device in InputSystem.devices)
-                {
-                    if (device is Gamepad gamepad)
-                    {
-                        s_All.Add(gamepad);
-                    }
-                }
-                return new ReadOnlyArray<Gamepad>(s_All);
-            }
-        }
-
         public ButtonControl buttonSouth { get; }
         public ButtonControl buttonEast { get; }
         public ButtonControl buttonWest { get; }
         public ButtonControl buttonNorth { get; }
-        public ButtonControl aButton => buttonSouth;
-        public ButtonControl bButton => buttonEast;
-        public ButtonControl xButton => buttonWest;
-        public ButtonControl yButton => buttonNorth;
         public ButtonControl leftShoulder { get; }
         public ButtonControl rightShoulder { get; }
         public ButtonControl leftTrigger { get; }
@@ -241,17 +186,5 @@ namespace UnityEngine.InputSystem
 
         /// <summary>Stand-in only: the last motor speeds set (low, high).</summary>
         public Vector2 MotorSpeeds { get; private set; }
-
-        public void SetMotorSpeeds(float lowFrequency, float highFrequency) => MotorSpeeds = new Vector2(lowFrequency, highFrequency);
-
-        public void PauseHaptics()
-        {
-        }
-
-        public void ResumeHaptics()
-        {
-        }
-
-        public void ResetHaptics() => MotorSpeeds = Vector2.zero;
     }
 }

@@ -73,34 +73,11 @@ namespace UnityEngine.InputSystem
         public string interactions { get; internal set; }
         public string processors { get; internal set; }
         public bool wantsInitialStateCheck { get; set; }
-        public InputBinding? bindingMask { get; set; }
 
         /// <summary>The map this action belongs to; null for an action made on its own.</summary>
         public InputActionMap actionMap => m_Singleton ? null : m_ActionMap;
 
         public ReadOnlyArray<InputBinding> bindings => new ReadOnlyArray<InputBinding>(m_ActionMap.BindingsOf(this));
-
-        /// <summary>The controls of the present devices that the effective paths of the bindings name.</summary>
-        public ReadOnlyArray<InputControl> controls
-        {
-            get
-            {
-                var result = new List<InputControl>();
-                foreach (InputBinding binding in bindings)
-                {
-                    if (binding.isComposite)
-                    {
-                        continue;
-                    }
-                    InputControl control = InputSystem.ResolveControl(binding.effectivePath, false);
-                    if (control != null && !result.Contains(control))
-                    {
-                        result.Add(control);
-                    }
-                }
-                return new ReadOnlyArray<InputControl>(result);
-            }
-        }
 
         public bool enabled { get; private set; }
 
@@ -112,8 +89,6 @@ namespace UnityEngine.InputSystem
         public bool triggered => WasPerformedThisFrame();
 
         public InputControl activeControl { get; private set; }
-
-        public Type activeValueType => m_Value?.GetType();
 
         public event Action<CallbackContext> started;
 
@@ -195,19 +170,13 @@ namespace UnityEngine.InputSystem
             return ConvertValue<TValue>(enabled ? m_Value : null, this);
         }
 
-        public object ReadValueAsObject() => enabled ? m_Value : null;
-
         public bool IsPressed() => enabled && m_Pressed;
-
-        public bool IsInProgress() => inProgress;
 
         public bool WasPressedThisFrame() => enabled && m_PressedFrame == Time.frameCount;
 
         public bool WasReleasedThisFrame() => enabled && m_ReleasedFrame == Time.frameCount;
 
         public bool WasPerformedThisFrame() => enabled && m_PerformedFrame == Time.frameCount;
-
-        public bool WasCompletedThisFrame() => enabled && m_CompletedFrame == Time.frameCount;
 
         public override string ToString()
         {
@@ -561,20 +530,9 @@ namespace UnityEngine.InputSystem
             public InputAction action { get; }
             public InputControl control { get; }
             public InputActionPhase phase { get; }
-            public bool started => phase == InputActionPhase.Started;
             public bool performed => phase == InputActionPhase.Performed;
-            public bool canceled => phase == InputActionPhase.Canceled;
             public double time { get; }
             public double startTime { get; }
-            public double duration => time - startTime;
-            public object interaction => null;
-            public Type valueType => m_Value?.GetType();
-
-            public TValue ReadValue<TValue>() where TValue : struct => ConvertValue<TValue>(m_Value, action);
-
-            public object ReadValueAsObject() => m_Value;
-
-            public bool ReadValueAsButton() => Magnitude(m_Value) >= DefaultPressPoint;
 
             public override string ToString() => $"{{ action={action} phase={phase} control={control} }}";
         }

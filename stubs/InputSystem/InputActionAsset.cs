@@ -13,7 +13,6 @@ namespace UnityEngine.InputSystem
     /// <summary>An asset of action maps, made from the .inputactions JSON with FromJson.</summary>
     public class InputActionAsset : ScriptableObject, IInputActionCollection2
     {
-        public const string Extension = "inputactions";
 
         internal readonly List<InputActionMap> m_ActionMaps = new List<InputActionMap>();
         internal readonly List<InputControlScheme> m_ControlSchemes = new List<InputControlScheme>();
@@ -40,35 +39,6 @@ namespace UnityEngine.InputSystem
 
         public ReadOnlyArray<InputDevice>? devices { get; set; }
 
-        /// <summary>True while any action of any map is enabled.</summary>
-        public bool enabled
-        {
-            get
-            {
-                foreach (InputActionMap map in m_ActionMaps)
-                {
-                    if (map.enabled)
-                    {
-                        return true;
-                    }
-                }
-                return false;
-            }
-        }
-
-        public InputAction this[string actionNameOrId]
-        {
-            get
-            {
-                InputAction action = FindAction(actionNameOrId);
-                if (action == null)
-                {
-                    throw new KeyNotFoundException($"Cannot find action '{actionNameOrId}' in '{this}'");
-                }
-                return action;
-            }
-        }
-
         public static InputActionAsset FromJson(string json)
         {
             if (json == null)
@@ -92,8 +62,6 @@ namespace UnityEngine.InputSystem
             m_ControlSchemes.Clear();
             InputActionJson.ReadAsset(this, json);
         }
-
-        public string ToJson() => InputActionJson.WriteAsset(this);
 
         public InputAction FindAction(string actionNameOrId, bool throwIfNotFound = false)
         {
@@ -163,18 +131,6 @@ namespace UnityEngine.InputSystem
             return null;
         }
 
-        public InputActionMap FindActionMap(Guid id)
-        {
-            foreach (InputActionMap map in m_ActionMaps)
-            {
-                if (map.id == id)
-                {
-                    return map;
-                }
-            }
-            return null;
-        }
-
         public int FindBinding(InputBinding mask, out InputAction action)
         {
             foreach (InputActionMap map in m_ActionMaps)
@@ -187,12 +143,6 @@ namespace UnityEngine.InputSystem
             }
             action = null;
             return -1;
-        }
-
-        public InputControlScheme? FindControlScheme(string name)
-        {
-            int index = FindControlSchemeIndex(name);
-            return index < 0 ? (InputControlScheme?)null : m_ControlSchemes[index];
         }
 
         public int FindControlSchemeIndex(string name)

@@ -8,17 +8,13 @@ namespace UnityEngine.InputSystem
 {
     public interface IInputActionCollection : IEnumerable<InputAction>
     {
-        InputBinding? bindingMask { get; set; }
-        ReadOnlyArray<InputDevice>? devices { get; set; }
         ReadOnlyArray<InputControlScheme> controlSchemes { get; }
-        bool Contains(InputAction action);
         void Enable();
         void Disable();
     }
 
     public interface IInputActionCollection2 : IInputActionCollection
     {
-        IEnumerable<InputBinding> bindings { get; }
         InputAction FindAction(string actionNameOrId, bool throwIfNotFound = false);
         int FindBinding(InputBinding mask, out InputAction action);
     }
@@ -50,7 +46,6 @@ namespace UnityEngine.InputSystem
             public string controlPath { get; set; }
             public bool isOptional { get; set; }
             public bool isOR { get; set; }
-            public bool isAND => !isOR;
         }
     }
 
@@ -72,7 +67,6 @@ namespace UnityEngine.InputSystem
         public InputActionAsset asset => m_Asset;
         public ReadOnlyArray<InputAction> actions => new ReadOnlyArray<InputAction>(m_Actions);
         public ReadOnlyArray<InputBinding> bindings => new ReadOnlyArray<InputBinding>(m_Bindings);
-        IEnumerable<InputBinding> IInputActionCollection2.bindings => bindings;
         public ReadOnlyArray<InputControlScheme> controlSchemes => m_Asset != null ? m_Asset.controlSchemes : new ReadOnlyArray<InputControlScheme>(new InputControlScheme[0]);
         public InputBinding? bindingMask { get; set; }
         public ReadOnlyArray<InputDevice>? devices { get; set; }
@@ -94,19 +88,6 @@ namespace UnityEngine.InputSystem
         }
 
         public event Action<InputAction.CallbackContext> actionTriggered;
-
-        public InputAction this[string actionNameOrId]
-        {
-            get
-            {
-                InputAction action = FindAction(actionNameOrId);
-                if (action == null)
-                {
-                    throw new KeyNotFoundException($"Cannot find action '{actionNameOrId}' in '{this}'");
-                }
-                return action;
-            }
-        }
 
         public InputAction FindAction(string actionNameOrId, bool throwIfNotFound = false)
         {

@@ -23,11 +23,6 @@ namespace UnityEngine.InputSystem
             return -1;
         }
 
-        public static int GetBindingIndex(this InputAction action, string group = default, string path = default)
-        {
-            return action.GetBindingIndex(new InputBinding { groups = group, path = path });
-        }
-
         public static int GetBindingIndexForControl(this InputAction action, InputControl control)
         {
             if (control == null)
@@ -43,21 +38,6 @@ namespace UnityEngine.InputSystem
                 }
             }
             return -1;
-        }
-
-        public static InputBinding? GetBindingForControl(this InputAction action, InputControl control)
-        {
-            int index = action.GetBindingIndexForControl(control);
-            return index < 0 ? (InputBinding?)null : action.bindings[index];
-        }
-
-        // ---- Display strings ----
-
-        /// <summary>The display strings of the bindings in the group (all when null), joined with " | ".</summary>
-        public static string GetBindingDisplayString(this InputAction action, InputBinding.DisplayStringOptions options = default, string group = default)
-        {
-            InputBinding mask = string.IsNullOrEmpty(group) ? default : InputBinding.MaskByGroup(group);
-            return action.GetBindingDisplayString(mask, options);
         }
 
         public static string GetBindingDisplayString(this InputAction action, InputBinding bindingMask, InputBinding.DisplayStringOptions options = default)
@@ -191,49 +171,9 @@ namespace UnityEngine.InputSystem
             }
         }
 
-        public static void ApplyBindingOverride(this InputAction action, string newPath, string group = default, string path = default)
-        {
-            action.ApplyBindingOverride(new InputBinding { groups = group, path = path, overridePath = newPath });
-        }
-
-        /// <summary>Overrides the map's bindings that the override matches; returns how many.</summary>
-        public static int ApplyBindingOverride(this InputActionMap actionMap, InputBinding bindingOverride)
-        {
-            int count = 0;
-            foreach (InputAction action in actionMap.actions)
-            {
-                var bindings = action.bindings;
-                var mask = bindingOverride;
-                mask.overridePath = null;
-                mask.overrideInteractions = null;
-                mask.overrideProcessors = null;
-                for (int i = 0; i < bindings.Count; i++)
-                {
-                    if (mask.Matches(bindings[i]))
-                    {
-                        action.ApplyBindingOverride(i, bindingOverride);
-                        count++;
-                    }
-                }
-            }
-            return count;
-        }
-
         public static void RemoveBindingOverride(this InputAction action, int bindingIndex)
         {
             action.ApplyBindingOverride(bindingIndex, default(InputBinding));
-        }
-
-        public static void RemoveBindingOverride(this InputAction action, InputBinding bindingMask)
-        {
-            var bindings = action.bindings;
-            for (int i = 0; i < bindings.Count; i++)
-            {
-                if (bindingMask.Matches(bindings[i]))
-                {
-                    action.RemoveBindingOverride(i);
-                }
-            }
         }
 
         public static void RemoveAllBindingOverrides(this InputAction action)
@@ -272,8 +212,6 @@ namespace UnityEngine.InputSystem
             return SaveOverrides(list);
         }
 
-        public static string SaveBindingOverridesAsJson(this InputAction action) => SaveOverrides(new[] { action });
-
         private static string SaveOverrides(IEnumerable<InputAction> actions)
         {
             return InputActionJson.Write(writer =>
@@ -311,11 +249,6 @@ namespace UnityEngine.InputSystem
                 list.Add(action);
             }
             LoadOverrides(list, json, removeExisting);
-        }
-
-        public static void LoadBindingOverridesFromJson(this InputAction action, string json, bool removeExisting = true)
-        {
-            LoadOverrides(new[] { action }, json, removeExisting);
         }
 
         private static void LoadOverrides(IReadOnlyList<InputAction> actions, string json, bool removeExisting)
@@ -443,9 +376,6 @@ namespace UnityEngine.InputSystem
             public InputBinding? bindingMask { get; private set; }
             public string expectedControlType { get; private set; }
             public InputControl selectedControl { get; private set; }
-            public ReadOnlyArray<InputControl> candidates => new ReadOnlyArray<InputControl>(m_Candidates);
-            public ReadOnlyArray<float> scores => new ReadOnlyArray<float>(m_Scores);
-            public ReadOnlyArray<float> magnitudes => new ReadOnlyArray<float>(m_Magnitudes);
             public bool started { get; private set; }
             public bool completed { get; private set; }
             public bool canceled { get; private set; }
@@ -495,11 +425,6 @@ namespace UnityEngine.InputSystem
                 return this;
             }
 
-            public RebindingOperation WithExpectedControlType<TControl>() where TControl : InputControl
-            {
-                return WithExpectedControlType(typeof(TControl).Name.Replace("Control", string.Empty));
-            }
-
             public RebindingOperation WithTargetBinding(int bindingIndex)
             {
                 if (bindingIndex < 0)
@@ -521,35 +446,6 @@ namespace UnityEngine.InputSystem
                 return this;
             }
 
-            public RebindingOperation WithBindingGroup(string group) => WithBindingMask(new InputBinding { groups = group });
-
-            public RebindingOperation WithoutGeneralizingPathOfSelectedControl()
-            {
-                generalizePath = false;
-                return this;
-            }
-
-            public RebindingOperation WithRebindAddingNewBinding(string group = null)
-            {
-                m_AddNewBinding = true;
-                m_AddNewBindingGroup = group;
-                return this;
-            }
-
-            public RebindingOperation WithMagnitudeHavingToBeGreaterThan(float magnitude)
-            {
-                magnitudeThreshold = magnitude;
-                return this;
-            }
-
-            public RebindingOperation WithoutIgnoringNoisyControls() => this;
-
-            public RebindingOperation WithControlsHavingToMatchPath(string path)
-            {
-                m_IncludePaths.Add(path);
-                return this;
-            }
-
             public RebindingOperation WithControlsExcluding(string path)
             {
                 m_ExcludePaths.Add(path);
@@ -562,17 +458,9 @@ namespace UnityEngine.InputSystem
                 return this;
             }
 
-            public RebindingOperation WithCancelingThrough(InputControl control) => WithCancelingThrough(control.bindingPath);
-
             public RebindingOperation WithMatchingEventsBeingSuppressed(bool value = true)
             {
                 suppressMatchingEvents = value;
-                return this;
-            }
-
-            public RebindingOperation WithTimeout(float timeInSeconds)
-            {
-                timeout = timeInSeconds;
                 return this;
             }
 
@@ -585,24 +473,6 @@ namespace UnityEngine.InputSystem
             public RebindingOperation OnCancel(Action<RebindingOperation> callback)
             {
                 m_OnCancel = callback;
-                return this;
-            }
-
-            public RebindingOperation OnPotentialMatch(Action<RebindingOperation> callback)
-            {
-                m_OnPotentialMatch = callback;
-                return this;
-            }
-
-            public RebindingOperation OnGeneratePath(Func<InputControl, string> callback)
-            {
-                m_OnGeneratePath = callback;
-                return this;
-            }
-
-            public RebindingOperation OnApplyBinding(Action<RebindingOperation, string> callback)
-            {
-                m_OnApplyBinding = callback;
                 return this;
             }
 
@@ -653,21 +523,6 @@ namespace UnityEngine.InputSystem
                 canceled = true;
                 s_Pending.Remove(this);
                 m_OnCancel?.Invoke(this);
-            }
-
-            /// <summary>Completes with the best candidate (the first one added).</summary>
-            public void Complete()
-            {
-                if (!started)
-                {
-                    return;
-                }
-                if (m_Candidates.Count == 0)
-                {
-                    throw new InvalidOperationException("Cannot complete a rebinding operation that has no candidates");
-                }
-                selectedControl = m_Candidates[0];
-                Finish(GeneratePath(selectedControl, null));
             }
 
             /// <summary>
@@ -729,18 +584,6 @@ namespace UnityEngine.InputSystem
                 m_Candidates.Add(control);
                 m_Scores.Add(score);
                 m_Magnitudes.Add(magnitude);
-            }
-
-            public void RemoveCandidate(InputControl control)
-            {
-                int index = m_Candidates.IndexOf(control);
-                if (index < 0)
-                {
-                    return;
-                }
-                m_Candidates.RemoveAt(index);
-                m_Scores.RemoveAt(index);
-                m_Magnitudes.RemoveAt(index);
             }
 
             /// <summary>Clears the configuration so the operation can be set up again.</summary>

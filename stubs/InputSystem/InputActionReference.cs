@@ -10,8 +10,6 @@ namespace UnityEngine.InputSystem
         [SerializeField] private string m_ActionId;
         private InputAction m_Action;
 
-        public InputActionAsset asset => m_Asset;
-
         public InputAction action
         {
             get
@@ -39,16 +37,6 @@ namespace UnityEngine.InputSystem
             name = action.ToString();
         }
 
-        public void Set(InputActionAsset asset, string mapName, string actionName)
-        {
-            if (asset == null)
-            {
-                throw new ArgumentNullException(nameof(asset));
-            }
-            InputActionMap map = asset.FindActionMap(mapName, true);
-            Set(map.FindAction(actionName, true));
-        }
-
         public static InputActionReference Create(InputAction action)
         {
             if (action == null)
@@ -59,8 +47,6 @@ namespace UnityEngine.InputSystem
             reference.Set(action);
             return reference;
         }
-
-        public InputAction ToInputAction() => action;
 
         public static implicit operator InputAction(InputActionReference reference) => reference?.action;
 

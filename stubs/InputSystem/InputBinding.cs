@@ -54,12 +54,7 @@ namespace UnityEngine.InputSystem
         public string effectiveProcessors => overrideProcessors ?? processors;
         public bool hasOverrides => overridePath != null || overrideInteractions != null || overrideProcessors != null;
 
-        /// <summary>The composite's type name for a composite binding (its path, e.g. "2DVector").</summary>
-        public string GetNameOfComposite() => isComposite ? path : null;
-
         public static InputBinding MaskByGroup(string group) => new InputBinding { groups = group };
-
-        public static InputBinding MaskByGroups(params string[] groups) => new InputBinding { groups = string.Join(Separator.ToString(), groups) };
 
         /// <summary>True when the binding belongs to the given group (a ';'-separated list).</summary>
         internal bool InGroup(string group)
@@ -178,7 +173,6 @@ namespace UnityEngine.InputSystem
     {
         public const string Wildcard = "*";
         public const string DoubleWildcard = "**";
-        public const char Separator = '/';
 
         [Flags]
         public enum HumanReadableStringOptions
@@ -313,17 +307,6 @@ namespace UnityEngine.InputSystem
             return true;
         }
 
-        /// <summary>The device layout named by a path ("Keyboard" for "&lt;Keyboard&gt;/space").</summary>
-        public static string TryGetDeviceLayout(string path)
-        {
-            return Split(path, out string layout, out _) ? layout : null;
-        }
-
-        public static string ToHumanReadableString(string path, HumanReadableStringOptions options = HumanReadableStringOptions.None, InputControl control = null)
-        {
-            return ToHumanReadableString(path, out _, out _, options, control);
-        }
-
         public static string ToHumanReadableString(string path, out string deviceLayoutName, out string controlPath, HumanReadableStringOptions options = HumanReadableStringOptions.None, InputControl control = null)
         {
             deviceLayoutName = null;
@@ -391,11 +374,6 @@ namespace UnityEngine.InputSystem
             }
             return Glob(expectedControl, control);
         }
-
-        public static bool Matches(string expected, InputControl control) => control != null && Matches(expected, control.bindingPath);
-
-        /// <summary>True when the path names the control or one of its parents ("&lt;Mouse&gt;" or "Mouse" matches every mouse control).</summary>
-        public static bool MatchesPrefix(string expected, InputControl control) => control != null && MatchesPrefix(expected, control.bindingPath);
 
         internal static bool MatchesPrefix(string expected, string path)
         {

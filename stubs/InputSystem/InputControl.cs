@@ -34,19 +34,6 @@ namespace UnityEngine.InputSystem
 
         public abstract object ReadValueAsObject();
 
-        public InputControl this[string path]
-        {
-            get
-            {
-                InputControl control = TryGetChildControl(path);
-                if (control == null)
-                {
-                    throw new KeyNotFoundException($"Cannot find control '{path}' as child of '{this}'");
-                }
-                return control;
-            }
-        }
-
         public InputControl TryGetChildControl(string path)
         {
             if (string.IsNullOrEmpty(path))
@@ -65,8 +52,6 @@ namespace UnityEngine.InputSystem
             }
             return current;
         }
-
-        public TControl TryGetChildControl<TControl>(string path) where TControl : InputControl => TryGetChildControl(path) as TControl;
 
         public override string ToString() => $"{layout}:{path}";
 
@@ -118,10 +103,6 @@ namespace UnityEngine.InputSystem
 
         public TValue ReadValue() => m_Value;
 
-        public TValue ReadDefaultValue() => default;
-
-        public TValue ReadValueFromPreviousFrame() => m_Value;
-
         public override object ReadValueAsObject() => ReadValue();
 
         /// <summary>Stand-in only: sets the control's state (no action is triggered).</summary>
@@ -150,18 +131,12 @@ namespace UnityEngine.InputSystem.Controls
         private int m_PressedFrame = int.MinValue;
         private int m_ReleasedFrame = int.MinValue;
 
-        public float pressPoint = -1;
-
         public ButtonControl()
         {
             layout = "Button";
         }
 
         public bool isPressed => ReadValue() >= 0.5f;
-
-        public bool wasPressedThisFrame => m_PressedFrame == Time.frameCount;
-
-        public bool wasReleasedThisFrame => m_ReleasedFrame == Time.frameCount;
 
         public override void SetValue(float newValue)
         {
@@ -179,35 +154,6 @@ namespace UnityEngine.InputSystem.Controls
             {
                 keyboard.UpdateAnyKey();
             }
-        }
-
-        /// <summary>Stand-in only: presses the button as a device would, triggering every enabled action bound to it.</summary>
-        public void Press()
-        {
-            if (isPressed)
-            {
-                return;
-            }
-            SetValue(1f);
-            InputSystem.NotifyButtonPress(this);
-            InputSystem.RouteControlChange(this);
-        }
-
-        /// <summary>Stand-in only: releases the button, cancelling the actions it triggered.</summary>
-        public void Release()
-        {
-            if (!isPressed)
-            {
-                return;
-            }
-            SetValue(0f);
-            InputSystem.RouteControlChange(this);
-        }
-
-        internal void ResetFrames()
-        {
-            m_PressedFrame = int.MinValue;
-            m_ReleasedFrame = int.MinValue;
         }
     }
 

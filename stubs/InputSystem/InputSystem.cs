@@ -51,13 +51,9 @@ namespace UnityEngine.InputSystem
             Engine.ResetHooks += ResetStatics;
         }
 
-        public static string version => "1.7.0";
-
         public static event Action<object, InputActionChange> onActionChange;
 
         public static event Action<InputDevice, InputDeviceChange> onDeviceChange;
-
-        public static IObservable<InputControl> onAnyButtonPress => s_AnyButtonPress;
 
         public static ReadOnlyArray<InputDevice> devices => new ReadOnlyArray<InputDevice>(s_Devices);
 
@@ -96,79 +92,6 @@ namespace UnityEngine.InputSystem
             s_Devices.Add(device);
             device.MakeCurrent();
             onDeviceChange?.Invoke(device, InputDeviceChange.Added);
-        }
-
-        public static void RemoveDevice(InputDevice device)
-        {
-            if (device == null || !s_Devices.Remove(device))
-            {
-                return;
-            }
-            device.added = false;
-            foreach (Type type in new List<Type>(s_Current.Keys))
-            {
-                if (s_Current[type] == device)
-                {
-                    // As in Unity, the most recently added remaining device of that type becomes current.
-                    InputDevice next = null;
-                    foreach (InputDevice other in s_Devices)
-                    {
-                        if (type.IsInstanceOfType(other))
-                        {
-                            next = other;
-                        }
-                    }
-                    if (next == null)
-                    {
-                        s_Current.Remove(type);
-                    }
-                    else
-                    {
-                        s_Current[type] = next;
-                    }
-                }
-            }
-            onDeviceChange?.Invoke(device, InputDeviceChange.Removed);
-        }
-
-        public static TDevice GetDevice<TDevice>() where TDevice : InputDevice
-        {
-            TDevice found = GetCurrent<TDevice>();
-            if (found != null)
-            {
-                return found;
-            }
-            foreach (InputDevice device in s_Devices)
-            {
-                if (device is TDevice typed)
-                {
-                    return typed;
-                }
-            }
-            return null;
-        }
-
-        public static InputDevice GetDeviceById(int deviceId)
-        {
-            foreach (InputDevice device in s_Devices)
-            {
-                if (device.deviceId == deviceId)
-                {
-                    return device;
-                }
-            }
-            return null;
-        }
-
-        /// <summary>The first control of an added device that matches the path, or null.</summary>
-        public static InputControl FindControl(string path) => ResolveControl(path, false);
-
-        public static List<InputAction> ListEnabledActions() => new List<InputAction>(s_EnabledActions);
-
-        public static int ListEnabledActions(List<InputAction> actions)
-        {
-            actions.AddRange(s_EnabledActions);
-            return s_EnabledActions.Count;
         }
 
         /// <summary>Input is applied at once by the stand-in, so a manual update does nothing.</summary>

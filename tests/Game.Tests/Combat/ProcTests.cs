@@ -85,7 +85,7 @@ namespace Tests.Combat
             Clip("BeginActiveFrames", "RightSwing");
             Strike(blade, blade.transform.position);
             int afterOne = judgment.DurabilityStats.CurrentDurability;
-            Strike(blade, blade.transform.position + Vector3.up * 0.01f);
+            Assert.True(Strike(blade, blade.transform.position + Vector3.up * 0.01f) > 0);
 
             Assert.True(Host.Get<Hitbox>(procs, "parryExplosionHitbox").gameObject.activeSelf);
             Assert.True(Host.Get<Hitbox>(procs, "parryStunHitbox").gameObject.activeSelf);
@@ -101,20 +101,41 @@ namespace Tests.Combat
             Equipment item = PlayerLogic.Player.PlayerInventory.Equipment[0];
             int full = item.DurabilityStats.CurrentDurability;
             Hitbox blade = PlayerWeaponController.EquippedWeaponContainer.MainHandContent.weaponHitbox;
-            var dbgEnemy = EnemyRig.Build(blade.transform.position - new Vector3(0f, 0.5f, 0f));
-            System.Console.WriteLine("DBGT " + Time.time);
+            EnemyRig.Build(blade.transform.position - new Vector3(0f, 0.5f, 0f));
             Host.StepUntil(() => false, 20);
 
             Tap("Swing");
             Clip("BeginActiveFrames", "RightSwing");
-            Random.InitState(10);
+            Random.InitState(2); // the kill's Volatility roll comes under one half
             Tests.Hits.HitRig.Sweep(blade);
-            Host.StepUntil(() => false, 10);
+            Host.StepUntil(() => Object.FindObjectsOfType<Projectile>().Length > 0, 60);
 
-            System.Console.WriteLine("DBG " + Host.Get<float>(procs, "volatilityTimestamp") + " " + Time.time + " " + PlayerLogic.Player.HasPerkType(Perk.Volatility) + item.DurabilityStats.CurrentDurability + " " + dbgEnemy.GetComponent<EnemyHitReceiver>().IsDead + " " + dbgEnemy.isActiveAndEnabled + " " + string.Join("|", Debug.Exceptions));
             Projectile blast = Assert.Single(Object.FindObjectsOfType<Projectile>());
             Assert.StartsWith("Explosion", blast.name);
             Assert.True(item.DurabilityStats.CurrentDurability < full);
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void BloodyPalmsHeavyPunchPaysHealthForItsOrbsAndGetsMostOfItBackAsTheyEnd()
+        {
+            BeginWith(Perk.BloodyPalm);
+            Tap("EquipUnarmed");
+            Host.StepUntil(() => false, 30);
+            PlayerRig.EndClip(Player);
+            PlayerHealth health = PlayerLogic.Player.PlayerHealth;
+
+            Input("Swing").Press();
+            Host.StepUntil(() => false, 50);
+            Input("Swing").Release();
+            Engine.Step();
+            Clip("BeginActiveFrames", "HeavyPunch");
+            float paid = health.GetHealthRatio();
+            Assert.NotEmpty(Object.FindObjectsOfType<Projectile>());
+            Assert.True(Host.StepUntil(() => Object.FindObjectsOfType<Projectile>().Length == 0, 400));
+
+            Assert.True(paid < 1f);
+            Assert.InRange(health.GetHealthRatio(), paid + (1f - paid) * 0.7f, 1f - (1f - paid) * 0.1f);
             AssertNoExceptions();
         }
 

@@ -138,5 +138,66 @@ namespace Tests.Feedback
             Assert.Same(man.transform, Assert.Single(FeedbackRig.Playing(SoundBridge.Hooks.HangingManSfx)).transform.parent);
             AssertNoExceptions();
         }
+
+        /// <summary>
+        /// A despawn scare beside a hanging-man scare: on a despawn roll the clip hides the enemy
+        /// and drops a reward (its events), and stops its animator.
+        /// </summary>
+        private static DespawnScare Despawner(out JumpScare scare, out GameObject enemy, out Animator animator)
+        {
+            JumpScare jumpScare = scare = Trigger("HangingTrigger", new Vector3(0f, 0f, 10f), go => Host.Add<HangingTrigger>(go)).GetComponent<JumpScare>();
+            GameObject body = enemy = Host.Build("Enemy", null);
+            Animator clip = animator = Host.Child(body, "Model", typeof(Animator)).GetComponent<Animator>();
+            return Host.Build("DespawnScare", go => Host.Add<DespawnScare>(go,
+                ("scareToDespawn", jumpScare), ("objectToDisable", body), ("animatorToDisable", clip))).GetComponent<DespawnScare>();
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void A_despawn_scare_rolls_three_in_four_to_despawn_its_scare_but_never_while_scares_are_tested(bool testScares)
+        {
+            Host.Set(Object.FindObjectOfType<ScareController>(), "testScares", testScares);
+            Random.InitState(5);
+            var scares = new JumpScare[200];
+            for (int i = 0; i < scares.Length; i++)
+            {
+                Despawner(out scares[i], out _, out _);
+            }
+            Engine.Step();
+
+            int despawned = System.Linq.Enumerable.Count(scares, s => s.DespawnScare);
+            if (testScares)
+            {
+                Assert.Equal(0, despawned);
+            }
+            else
+            {
+                Assert.InRange(despawned, 140, 160);
+            }
+            AssertNoExceptions();
+        }
+
+        [Theory]
+        [InlineData(2, true)]
+        [InlineData(1, false)]
+        public void The_despawn_clips_events_hide_the_enemy_drop_equipment_and_stop_the_animator_only_after_a_despawn_roll(int seed, bool despawn)
+        {
+            Tests.Rooms.RoomsRig.Singletons();
+            Tests.Rooms.RoomsRig.Loot(new[] { Tests.Rooms.RoomsRig.EquipmentPrefab("Helm", Equipment.EquipmentType.Helmet) }, new GameObject[0]);
+            Random.InitState(seed);
+            DespawnScare despawner = Despawner(out JumpScare scare, out GameObject enemy, out Animator animator);
+            Engine.Step();
+            Assert.Equal(despawn, scare.DespawnScare);
+
+            despawner.DespawnEnemyAndSpawnReward();
+            despawner.DisableAnimator();
+            Engine.Run(2);
+
+            Assert.Equal(!despawn, enemy.activeSelf);
+            Assert.Equal(!despawn, animator.enabled);
+            Assert.Equal(despawn ? 1 : 0, Object.FindObjectsOfType<Equipment>().Length);
+            AssertNoExceptions();
+        }
     }
 }

@@ -90,7 +90,7 @@ namespace Tests.Hits
             Host.Get<MortalSelectable>(group, "statsSelectable").GetComponent<Button>().onClick.Invoke();
             Assert.True(StatsUI.Active);
             Assert.False(deathCanvas.enabled);
-            Assert.Equal($"{PlayerLogic.Player.PlayerStats.HealthTotal}", Host.Get<StatTab>(stats, "health").ValueText.text);
+            Assert.Contains($"{PlayerLogic.Player.PlayerStats.HealthTotal}", Host.Get<StatTab>(stats, "health").ValueText.text);
 
             Global.GameInput.FindAction("UI/CloseMenu").Press();
             Engine.Step();

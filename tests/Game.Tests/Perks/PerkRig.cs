@@ -51,6 +51,19 @@ namespace Tests.Perks
         }
 
         /// <summary>
+        /// The context prompt (PlayerRig's), its displays' perk preview tooltips with their icon and texts.
+        /// </summary>
+        public static ContextController Context()
+        {
+            ContextController context = PlayerRig.Context();
+            foreach (ContextDisplay display in context.GetComponentsInChildren<ContextDisplay>(true))
+            {
+                PlayerRig.Blank<PerkPreviewTooltip>(Host.Get<PerkPreviewTooltip>(display, "perkPreviewTooltip").gameObject);
+            }
+            return context;
+        }
+
+        /// <summary>
         /// A perk orb as the shrine prefab holds it: collider on the interactive layer, animator,
         /// light, particles, its effect and its icon cube.
         /// </summary>
@@ -185,6 +198,11 @@ namespace Tests.Perks
         public static QuestObjectiveHUD Quests()
         {
             Host.Build("QuestController", go => go.AddComponent<global::Quests.QuestController>());
+            return Hud();
+        }
+
+        public static QuestObjectiveHUD Hud()
+        {
             return Host.Build("QuestObjectiveHUD", go =>
             {
                 GameObject root = Host.Child(go, "Root");

@@ -157,9 +157,9 @@ namespace Tests.Perks
         /// A run whose saved quest is completed, Helena and her dialogue window; the dialogue
         /// opened (as the use button on Helena does) and the quest's topic chosen.
         /// </summary>
-        private static QuestRewardTab[] HandIn(Reward reward, System.Action<PlayerLogic.PlayerStats> held)
+        private static QuestRewardTab[] HandIn(Reward reward, System.Action<PlayerLogic.PlayerStats> held, System.Action<QuestData> level = null)
         {
-            Level(new QuestData("DungeonA2", Objective.Parries, reward) { MyState = QuestData.QuestState.Completed });
+            (level ?? (q => Level(q)))(new QuestData("DungeonA2", Objective.Parries, reward) { MyState = QuestData.QuestState.Completed });
             held(PlayerLogic.Player.PlayerStats);
             DialogueUI dialogue = PerkRig.DialogueUI();
             helena = PerkRig.Helena();
@@ -203,6 +203,36 @@ namespace Tests.Perks
             reward.ClaimReward();
 
             Assert.False(PlayerLogic.Player.HasChallengeOrb(ChallengeOrbs.ChallengeOrbData.ChallengeType.EnemyCrit));
+            Assert.Equal(QuestData.QuestState.Returned, QuestController.Quests[0].MyState);
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void AWeaponUpgradeIsCraftedAtTheGraveyardAnvilAndTheOldWeaponBreaks()
+        {
+            CraftingAnvil anvil = null;
+            QuestRewardTab[] rewards = HandIn(Reward.UpgradeWeapon, stats => { }, quest =>
+            {
+                PlayerLogic.Player player = Tests.Run.RunRig.Run(save => save.QuestDatum.Add(quest));
+                RoomsRig.Singletons();
+                RoomsRig.Loot(new GameObject[0], new[] { Global.PlayerClass.StartingWeapon.gameObject });
+                anvil = PerkRig.Anvil();
+                Host.Set(Tests.Run.RunRig.Graveyard(player), "craftingAnvil", anvil);
+                Engine.Step();
+            });
+            WeaponPickUp held = PlayerLogic.PlayerWeaponController.EquippedWeaponContainer.WeaponPickUp;
+            QuestRewardTab reward = Assert.Single(rewards);
+            Assert.Equal(held.BaseName, reward.RewardTitle.text);
+
+            reward.ClaimReward();
+            Engine.Step();
+
+            // One platform gets the same weapon, carrying the old one's stats.
+            WeaponPickUp crafted = Assert.Single(Object.FindObjectsOfType<WeaponPickUp>(), w => w != held);
+            Assert.Equal(held.BaseName, crafted.BaseName);
+            Assert.Same(held.ItemStats, crafted.ItemStats);
+            Assert.Contains(crafted.transform.position, Host.Get<Transform[]>(anvil, "itemPlatformTransforms").Select(t => t.position + Vector3.up * 0.05f));
+            Assert.Equal(0, held.DurabilityStats.CurrentDurability);
             Assert.Equal(QuestData.QuestState.Returned, QuestController.Quests[0].MyState);
             AssertNoExceptions();
         }

@@ -94,5 +94,79 @@ namespace Tests.Player
             Assert.InRange(walking, -0.075f, -0.01f);
             Assert.Equal(0f, bob.localPosition.y, 3);
         }
+
+        private static T Ik<T>(string field) => Host.Get<T>(Object.FindObjectOfType<PlayerIKController>(), field);
+
+        /// <summary>
+        /// A held weapon sits at the equipment root with its mesh in the right hand socket at the
+        /// hand reference's pose; one weapon carries the left hand target with the right, a dual
+        /// weapon puts its off-hand mesh in the left socket and leaves the left target free.
+        /// </summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void HeldWeaponIsPosedInTheHands(bool dual)
+        {
+            GameRig.Global();
+            GameRig.Session();
+            WeaponPickUp prefab = PlayerRig.WeaponPrefab("Twinblades");
+            prefab.WeaponContentMainHand.HandReference.localPosition = new Vector3(0.1f, 0.2f, 0.3f);
+            if (dual)
+            {
+                prefab.WeaponContentOffHand.HandReference = Host.Child(prefab.gameObject, "OffHandReference").transform;
+                prefab.WeaponContentOffHand.WeaponTransform = Host.Child(prefab.gameObject, "OffMesh").transform;
+            }
+            Global.PlayerClass.StartingWeapon = prefab;
+            PlayerRig.Build();
+            Engine.Run(3);
+
+            WeaponPickUp held = PlayerWeaponController.EquippedWeaponContainer.WeaponPickUp;
+            Transform mesh = held.WeaponContentMainHand.WeaponTransform;
+            Transform leftTarget = Ik<Transform>("leftHandAnimTarget");
+
+            AssertNoExceptions();
+            Assert.Same(Ik<Transform>("equipmentRoot"), held.transform.parent);
+            Assert.Same(Ik<Transform>("rightHandSocket"), mesh.parent);
+            Assert.Equal(new Vector3(0.1f, 0.2f, 0.3f), mesh.localPosition);
+            Assert.Same(dual ? Ik<Transform>("rightHandSocket").parent : Ik<Transform>("rightHandAnimTarget"), leftTarget.parent);
+            Assert.Equal(dual, held.WeaponContentOffHand.WeaponTransform?.parent == Ik<Transform>("leftHandSocket"));
+            Assert.True(Ik<Animator>("rigAnimator").GetCurrentAnimatorStateInfo(0).IsName("Weapon Idle"));
+        }
+
+        [Fact]
+        public void UnarmedReturnsTheLeftHandAndTheRestPose()
+        {
+            Start();
+            Transform leftTarget = Ik<Transform>("leftHandAnimTarget");
+            Transform rightTarget = Ik<Transform>("rightHandAnimTarget");
+            rightTarget.localPosition = new Vector3(1f, 1f, 1f);
+
+            PlayerRig.Action("Player/EquipUnarmed").Press();
+            Engine.Step();
+            PlayerRig.Action("Player/EquipUnarmed").Release();
+            Engine.Step();
+
+            AssertNoExceptions();
+            Assert.False(PlayerWeaponController.EquippedWeaponContainer.Equipped);
+            Assert.Same(rightTarget.parent, leftTarget.parent);
+            Assert.Equal(Ik<int>("leftHandSiblingIndex"), leftTarget.GetSiblingIndex());
+            Assert.Equal(Vector3.zero, rightTarget.localPosition);
+            Assert.True(Ik<Animator>("rigAnimator").GetCurrentAnimatorStateInfo(0).IsName("Unarmed Idle"));
+        }
+
+        [Fact]
+        public void RoundhouseKickPerkSwapsInItsKickClip()
+        {
+            Start();
+            var kick = new AnimationClip { name = "RoundhouseKick" };
+            Host.Set(Object.FindObjectOfType<PlayerIKController>(), "roundhouseKickAnimation", kick);
+
+            Global.SessionProgressData.SpecialPerks.Add(PerkDataEquip.EquipPerkType.RoundhouseKick);
+            PlayerLogic.Player.RefreshPerks();
+            Engine.Step();
+
+            AssertNoExceptions();
+            Assert.Same(kick, ((AnimatorOverrideController)Ik<Animator>("ikAnimator").runtimeAnimatorController)["IK_Kick"]);
+        }
     }
 }

@@ -12,11 +12,11 @@ namespace Tests.Player
 {
     public class InteractionTests : GameTest
     {
-
-        private static ContextController Start()
+        private static ContextController Start(bool slots = false)
         {
             GameRig.Global();
             GameRig.Session();
+            if (slots) PlayerRig.Slots();
             ContextController context = PlayerRig.Context();
             PlayerRig.Build();
             RoomsRig.Singletons();
@@ -122,43 +122,23 @@ namespace Tests.Player
             Assert.Equal(defense + second.ImplicitDefense + second.ItemStats.DefenseBonus, stats.Defense);
         }
 
-        [Fact]
-        public void BrokenArmorLeavesTheInventoryAndItsStats()
+        /// <summary>An interactive object in front of the player, as its prefab holds it.</summary>
+        private static GameObject Target(string name, Interactive.InteractiveType type, Action<GameObject> setup, Transform parent = null) => Host.Build(name, go =>
         {
-            Start();
-            PlayerStats stats = PlayerLogic.Player.PlayerStats;
-            int defense = stats.Defense;
-            Equipment helmet = Place(PlayerRig.EquipmentPrefab("Helmet", Equipment.EquipmentType.Helmet));
-            Engine.Run(2);
-            PlayerLogic.Player.PlayerInventory.Equip(helmet);
+            go.layer = LayerUtility.InteractiveLayer;
+            go.transform.position = new Vector3(0f, 0.1f, 0.25f);
+            Host.Add<Interactive>(go, ("interactiveType", type), ("requiresInput", type != Interactive.InteractiveType.Tutorial));
+            setup(go);
+        }, parent);
 
-            helmet.DurabilityStats.Break();
-            Engine.Run(2);
-
-            AssertNoExceptions();
-            Assert.Empty(PlayerLogic.Player.PlayerInventory.Equipment);
-            Assert.Equal(defense, stats.Defense);
-            Assert.True(helmet == null);
-        }
-
-        /// <summary>
-        /// An interactive of the given kind in front of the player, as its prefab holds it; returns
-        /// whether its use has taken effect.
-        /// </summary>
-        private static Func<bool> Interactive(string kind)
+        /// <summary>An interactive of the given kind; returns whether its use has taken effect.</summary>
+        private static Func<bool> Usable(string kind)
         {
-            GameObject Target(string name, Interactive.InteractiveType type, Action<GameObject> setup, Transform parent = null) => Host.Build(name, go =>
-            {
-                go.layer = LayerUtility.InteractiveLayer;
-                go.transform.position = new Vector3(0f, 0.1f, 0.25f);
-                Host.Add<Interactive>(go, ("interactiveType", type));
-                setup(go);
-            }, parent);
             switch (kind)
             {
                 case "Lever":
                     Door door = Host.Build("Door", go => go.AddComponent<Door>()).GetComponent<Door>();
-                    Target("Lever", global::Interactive.InteractiveType.Lever, go =>
+                    Target("Lever", Interactive.InteractiveType.Lever, go =>
                     {
                         go.AddComponent<BoxCollider>();
                         Host.Add<Lever>(go, ("leverAnimator", go.AddComponent<Animator>()), ("door", door));
@@ -166,7 +146,7 @@ namespace Tests.Player
                     return () => door.IsOpen;
                 case "DeadGuard":
                     DeadGuard guard = null;
-                    Target("DeadGuard", global::Interactive.InteractiveType.DeadGuard, go =>
+                    Target("DeadGuard", Interactive.InteractiveType.DeadGuard, go =>
                     {
                         Host.Child(go, "Model", typeof(Animator));
                         guard = Host.Add<DeadGuard>(go);
@@ -179,11 +159,11 @@ namespace Tests.Player
                 case "QuestGiver":
                     PlayerRig.Single<Quests.QuestController>();
                     DialogueUI dialogue = PerkRig.DialogueUI();
-                    Target("Talk", global::Interactive.InteractiveType.QuestGiver, go => go.AddComponent<BoxCollider>(), PerkRig.Helena().transform);
+                    Target("Talk", Interactive.InteractiveType.QuestGiver, go => go.AddComponent<BoxCollider>(), PerkRig.Helena().transform);
                     return () => dialogue.CanvasRoot.activeSelf;
                 case "DropChest":
                     PlayerInventory.Essence = 60;
-                    Target("DropChest", global::Interactive.InteractiveType.DropChest, go => Host.Add<DropChest>(go,
+                    Target("DropChest", Interactive.InteractiveType.DropChest, go => Host.Add<DropChest>(go,
                         ("ChestAnimator", go.AddComponent<Animator>()), ("TriggerCollider", go.AddComponent<BoxCollider>()),
                         ("DropEffect", Host.Child(go, "Drop", typeof(ParticleSystem)).GetComponent<ParticleSystem>())));
                     return () => PlayerInventory.Essence == 10;
@@ -207,7 +187,7 @@ namespace Tests.Player
             ContextController context = Start();
             PlayerMovementController.Warp(new Vector3(5f, 0f, 0f));
             Engine.Run(60);
-            Func<bool> used = Interactive(kind);
+            Func<bool> used = Usable(kind);
             Engine.Run(20);
             PlayerMovementController.Warp(Vector3.zero);
             Engine.Run(2);
@@ -228,12 +208,9 @@ namespace Tests.Player
         public void TutorialInViewShowsItsTextWithoutInput()
         {
             ContextController context = Start();
-            Host.Build("DodgeTutorial", go =>
+            Target("DodgeTutorial", Interactive.InteractiveType.Tutorial, go =>
             {
-                go.layer = LayerUtility.InteractiveLayer;
-                go.transform.position = new Vector3(0f, 0.1f, 0.25f);
                 go.AddComponent<BoxCollider>();
-                Host.Add<Interactive>(go, ("interactiveType", global::Interactive.InteractiveType.Tutorial), ("requiresInput", false));
                 Host.Add<TutorialPrompt>(go, ("tutorialDatum", new[] { new TutorialData { TutorialText = "Dodge", TutorialDescription = "Dash away." } }),
                     ("inputActionReference", UnityEngine.InputSystem.InputActionReference.Create(PlayerRig.Action("Player/Kick"))));
             });
@@ -245,6 +222,60 @@ namespace Tests.Player
             Assert.True(display.gameObject.activeSelf);
             Assert.Contains("Dodge", Host.Get<TMPro.TextMeshProUGUI>(display, "nameAndLevelText").text);
             Assert.Equal("Kick", Host.Get<TMPro.TextMeshProUGUI>(context, "actionText").text);
+        }
+
+        private static SlotUI Slot(string name) => Host.Get<SlotUI>(Object.FindObjectOfType<EquipmentSlotUI>(), name);
+
+        /// <summary>A broken item leaves the inventory and the stats; its HUD slot stays, without its bar.</summary>
+        [Fact]
+        public void BrokenArmorLeavesTheInventoryAndItsStats()
+        {
+            Start(true);
+            PlayerStats stats = PlayerLogic.Player.PlayerStats;
+            int defense = stats.Defense;
+            SlotUI slot = Slot("helmetSlot");
+            bool shownBefore = slot.gameObject.activeSelf;
+            Equipment helmet = Place(PlayerRig.EquipmentPrefab("Helmet", Equipment.EquipmentType.Helmet));
+            Engine.Run(2);
+            Use();
+            bool shownWorn = slot.gameObject.activeSelf && slot.DurabilityBar.gameObject.activeSelf;
+
+            helmet.DurabilityStats.Break();
+            Engine.Run(2);
+
+            AssertNoExceptions();
+            Assert.Empty(PlayerLogic.Player.PlayerInventory.Equipment);
+            Assert.Equal(defense, stats.Defense);
+            Assert.True(helmet == null);
+            Assert.False(shownBefore);
+            Assert.True(shownWorn);
+            Assert.True(slot.gameObject.activeSelf);
+            Assert.False(slot.DurabilityBar.gameObject.activeSelf);
+            Assert.True(slot.DestroyedIcon.gameObject.activeSelf);
+        }
+
+        /// <summary>The held weapon's slot is marked and prompts to go unarmed; unarmed, it is only faintly marked.</summary>
+        [Theory]
+        [InlineData(false, 0.75f, 1.1f)]
+        [InlineData(true, 0.33f, 1f)]
+        public void WeaponSlotsMarkTheHeldWeapon(bool unarmed, float alpha, float scale)
+        {
+            Start(true);
+            if (unarmed)
+            {
+                PlayerWeaponController.UnequipWeapon();
+            }
+
+            SlotUI held = Slot("weapon1Slot"), other = Slot("weapon2Slot");
+            AssertNoExceptions();
+            Assert.True(held.IconBorderSelect.gameObject.activeSelf);
+            Assert.Equal(alpha, held.IconBorderSelect.color.a, 3);
+            Assert.Equal(scale, held.transform.localScale.x, 3);
+            Assert.Same(InputManager.EquipUnarmed, held.ButtonPrompt.InputActionReference);
+            Assert.True(held.DurabilityBar.gameObject.activeSelf);
+            Assert.False(other.IconBorderSelect.gameObject.activeSelf);
+            Assert.False(other.ButtonPrompt.gameObject.activeSelf);
+            Assert.False(other.DurabilityBar.gameObject.activeSelf);
         }
     }
 }

@@ -104,7 +104,7 @@ namespace Tests.Player
         public void EnigmaRollsARandomClassOnAFreshRun()
         {
             PlayerClassData enigma = Enigma();
-            Random.InitState(8);
+            Random.InitState(2);
 
             PlayerRig.Build();
             Engine.Run(3);

@@ -238,7 +238,7 @@ public static partial class PlayerRig
     }
 
     /// <summary>
-    /// The level's ProcController with its parry hitboxes, the fireball and explosion projectiles, the ice that
+    /// The level's ProcController with its parry hitboxes, the fireball, explosion and blood orb projectiles, the ice that
     /// freezes and Sin Ward's blood cross.
     /// </summary>
     public static ProcController Procs()
@@ -251,7 +251,7 @@ public static partial class PlayerRig
                 return Host.Add<Hitbox>(box, ("myColliders", new List<Collider> { box.GetComponent<BoxCollider>() }));
             }
             Host.Add<ProcController>(go, ("parryStunHitbox", Box("ParryStun")), ("parryExplosionHitbox", Box("ParryExplosion")),
-                ("fireballProjectile", ProjectilePrefab("Fireball", 20)), ("explosionProjectile", ProjectilePrefab("Explosion", 20)),
+                ("fireballProjectile", ProjectilePrefab("Fireball", 20)), ("explosionProjectile", ProjectilePrefab("Explosion", 20)), ("bloodOrbProjectile", ProjectilePrefab("BloodOrb", 20)),
                 ("freezeEffectsPlayer", Host.Add<EffectsPlayer>(go, ("particleEffect",
                     Host.Prefab("Ice", ice =>
                     {

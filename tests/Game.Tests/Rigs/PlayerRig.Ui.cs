@@ -72,4 +72,25 @@ public static partial class PlayerRig
         });
         return UnityEngine.Object.FindObjectOfType<ContextController>();
     }
+
+    /// <summary>
+    /// The HUD's equipment slots: each slot with its durability bar and a button prompt (swap
+    /// weapon, as the scene sets it), the rest blank.
+    /// </summary>
+    public static EquipmentSlotUI Slots()
+    {
+        return Host.Build("EquipmentSlotUI", go =>
+        {
+            EquipmentSlotUI slots = go.AddComponent<EquipmentSlotUI>();
+            foreach (string name in new[] { "weapon1Slot", "weapon2Slot", "helmetSlot", "armorSlot", "bootsSlot", "glovesSlot" })
+            {
+                GameObject child = Host.Child(go, name);
+                GameObject prompt = Host.Child(child, "ButtonPrompt");
+                Host.Add<ButtonPrompt>(prompt, ("inputActionReference", InputManager.SwapWeapon));
+                Blank<ButtonPrompt>(prompt);
+                Host.Set(slots, name, Host.Add<SlotUI>(child, ("DurabilityBar", Bar(child, "Durability")), ("ButtonPrompt", prompt.GetComponent<ButtonPrompt>())));
+                Blank<SlotUI>(child);
+            }
+        }).GetComponent<EquipmentSlotUI>();
+    }
 }
