@@ -20,10 +20,6 @@ namespace UnityEngine.InputSystem
         public bool added { get; internal set; }
         public double lastUpdateTime { get; private set; }
 
-        public override Type valueType => typeof(byte[]);
-
-        public override object ReadValueAsObject() => null;
-
         public virtual void MakeCurrent()
         {
             InputSystem.SetCurrent(this);
@@ -76,8 +72,6 @@ namespace UnityEngine.InputSystem
         public static Keyboard current => InputSystem.GetCurrent<Keyboard>();
 
         public AnyKeyControl anyKey { get; }
-
-        private KeyControl Key(string keyName) => (KeyControl)TryGetChildControl(keyName);
 
         internal void UpdateAnyKey()
         {
@@ -145,8 +139,6 @@ namespace UnityEngine.InputSystem
 
     public class Gamepad : InputDevice
     {
-        private static readonly List<Gamepad> s_All = new List<Gamepad>();
-
         public Gamepad()
         {
             buttonSouth = AddChild("buttonSouth", new ButtonControl(), "Button South", "A", "a", "cross");
@@ -183,8 +175,5 @@ namespace UnityEngine.InputSystem
         public ButtonControl startButton { get; }
         public ButtonControl selectButton { get; }
         public DpadControl dpad { get; }
-
-        /// <summary>Stand-in only: the last motor speeds set (low, high).</summary>
-        public Vector2 MotorSpeeds { get; private set; }
     }
 }

@@ -198,7 +198,6 @@ namespace UnityEngine.InputSystem
             if (control is ButtonControl button && !button.isPressed)
             {
                 button.SetValue(1f);
-                InputSystem.NotifyButtonPress(button);
             }
             ApplyValue(1f, control);
         }
@@ -234,66 +233,6 @@ namespace UnityEngine.InputSystem
                 typed.SetValue(value);
             }
             ApplyValue(value, control);
-        }
-
-        // ---- State machine ----
-
-        /// <summary>A control changed state: if a binding of this action names it, the action follows.</summary>
-        internal void OnControlChanged(InputControl control)
-        {
-            string controlPath = control.bindingPath;
-            var all = bindings;
-            for (int i = 0; i < all.Count; i++)
-            {
-                InputBinding binding = all[i];
-                if (binding.isComposite || string.IsNullOrEmpty(binding.effectivePath))
-                {
-                    continue;
-                }
-                if (!InputControlPath.Matches(binding.effectivePath, controlPath))
-                {
-                    continue;
-                }
-                if (binding.isPartOfComposite)
-                {
-                    int composite = i;
-                    while (composite > 0 && !all[composite].isComposite)
-                    {
-                        composite--;
-                    }
-                    ApplyValue(ReadComposite(all, composite), control);
-                }
-                else
-                {
-                    ApplyValue(control.ReadValueAsObject(), control);
-                }
-                return;
-            }
-        }
-
-        /// <summary>A composite's value from its parts: a Vector2 for "2DVector", otherwise the strongest part.</summary>
-        private static object ReadComposite(ReadOnlyArray<InputBinding> all, int compositeIndex)
-        {
-            string compositeType = all[compositeIndex].path ?? string.Empty;
-            float up = 0, down = 0, left = 0, right = 0, strongest = 0;
-            for (int i = compositeIndex + 1; i < all.Count && all[i].isPartOfComposite; i++)
-            {
-                float part = InputSystem.ResolveControl(all[i].effectivePath, false) is AxisControl axis ? axis.ReadValue() : 0f;
-                switch ((all[i].name ?? string.Empty).ToLowerInvariant())
-                {
-                    case "up": up = Mathf.Max(up, part); break;
-                    case "down": down = Mathf.Max(down, part); break;
-                    case "left": left = Mathf.Max(left, part); break;
-                    case "right": right = Mathf.Max(right, part); break;
-                }
-                strongest = Mathf.Max(strongest, part);
-            }
-            if (compositeType.StartsWith("2DVector", StringComparison.OrdinalIgnoreCase) || compositeType.Equals("Dpad", StringComparison.OrdinalIgnoreCase))
-            {
-                var vector = new Vector2(right - left, up - down);
-                return vector.magnitude > 1f ? vector.normalized : vector;
-            }
-            return strongest;
         }
 
         private InputControl PickControl(string controlPath)

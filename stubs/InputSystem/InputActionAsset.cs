@@ -1,4 +1,4 @@
-// Stand-in for Unity's Input System: InputActionAsset (the .inputactions asset: maps and control schemes, read and written in Unity's JSON layout).
+// Stand-in for Unity's Input System: InputActionAsset (the .inputactions asset: maps and control schemes, read from Unity's JSON layout).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,31 +13,12 @@ namespace UnityEngine.InputSystem
     /// <summary>An asset of action maps, made from the .inputactions JSON with FromJson.</summary>
     public class InputActionAsset : ScriptableObject, IInputActionCollection2
     {
-
         internal readonly List<InputActionMap> m_ActionMaps = new List<InputActionMap>();
         internal readonly List<InputControlScheme> m_ControlSchemes = new List<InputControlScheme>();
 
         public ReadOnlyArray<InputActionMap> actionMaps => new ReadOnlyArray<InputActionMap>(m_ActionMaps);
 
         public ReadOnlyArray<InputControlScheme> controlSchemes => new ReadOnlyArray<InputControlScheme>(m_ControlSchemes);
-
-        public IEnumerable<InputBinding> bindings
-        {
-            get
-            {
-                foreach (InputActionMap map in m_ActionMaps)
-                {
-                    foreach (InputBinding binding in map.bindings)
-                    {
-                        yield return binding;
-                    }
-                }
-            }
-        }
-
-        public InputBinding? bindingMask { get; set; }
-
-        public ReadOnlyArray<InputDevice>? devices { get; set; }
 
         public static InputActionAsset FromJson(string json)
         {
@@ -144,20 +125,6 @@ namespace UnityEngine.InputSystem
             action = null;
             return -1;
         }
-
-        public int FindControlSchemeIndex(string name)
-        {
-            for (int i = 0; i < m_ControlSchemes.Count; i++)
-            {
-                if (string.Equals(m_ControlSchemes[i].name, name, StringComparison.OrdinalIgnoreCase))
-                {
-                    return i;
-                }
-            }
-            return -1;
-        }
-
-        public bool Contains(InputAction action) => action?.actionMap != null && action.actionMap.asset == this;
 
         public void Enable()
         {
@@ -331,36 +298,6 @@ namespace UnityEngine.InputSystem
                 maps.Add(map);
             }
             return maps;
-        }
-
-        internal static string WriteAsset(InputActionAsset asset)
-        {
-            return Write(writer =>
-            {
-                writer.WriteStartObject();
-                writer.WriteString("name", asset.name ?? string.Empty);
-                WriteMapArray(writer, asset.m_ActionMaps);
-                writer.WriteStartArray("controlSchemes");
-                foreach (InputControlScheme scheme in asset.m_ControlSchemes)
-                {
-                    writer.WriteStartObject();
-                    writer.WriteString("name", scheme.name ?? string.Empty);
-                    writer.WriteString("bindingGroup", scheme.bindingGroup ?? string.Empty);
-                    writer.WriteStartArray("devices");
-                    foreach (InputControlScheme.DeviceRequirement device in scheme.deviceRequirements)
-                    {
-                        writer.WriteStartObject();
-                        writer.WriteString("devicePath", device.controlPath ?? string.Empty);
-                        writer.WriteBoolean("isOptional", device.isOptional);
-                        writer.WriteBoolean("isOR", device.isOR);
-                        writer.WriteEndObject();
-                    }
-                    writer.WriteEndArray();
-                    writer.WriteEndObject();
-                }
-                writer.WriteEndArray();
-                writer.WriteEndObject();
-            });
         }
 
         internal static string WriteMaps(IEnumerable<InputActionMap> maps)

@@ -66,10 +66,7 @@ namespace UnityEngine.InputSystem
         public Guid id { get; internal set; }
         public InputActionAsset asset => m_Asset;
         public ReadOnlyArray<InputAction> actions => new ReadOnlyArray<InputAction>(m_Actions);
-        public ReadOnlyArray<InputBinding> bindings => new ReadOnlyArray<InputBinding>(m_Bindings);
         public ReadOnlyArray<InputControlScheme> controlSchemes => m_Asset != null ? m_Asset.controlSchemes : new ReadOnlyArray<InputControlScheme>(new InputControlScheme[0]);
-        public InputBinding? bindingMask { get; set; }
-        public ReadOnlyArray<InputDevice>? devices { get; set; }
 
         /// <summary>True while any of its actions is enabled.</summary>
         public bool enabled
@@ -140,8 +137,6 @@ namespace UnityEngine.InputSystem
             action = null;
             return -1;
         }
-
-        public bool Contains(InputAction action) => action != null && m_Actions.Contains(action);
 
         public void Enable()
         {

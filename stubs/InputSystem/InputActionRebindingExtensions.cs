@@ -23,110 +23,6 @@ namespace UnityEngine.InputSystem
             return -1;
         }
 
-        public static int GetBindingIndexForControl(this InputAction action, InputControl control)
-        {
-            if (control == null)
-            {
-                return -1;
-            }
-            var bindings = action.bindings;
-            for (int i = 0; i < bindings.Count; i++)
-            {
-                if (!bindings[i].isComposite && !string.IsNullOrEmpty(bindings[i].effectivePath) && InputControlPath.Matches(bindings[i].effectivePath, control.bindingPath))
-                {
-                    return i;
-                }
-            }
-            return -1;
-        }
-
-        public static string GetBindingDisplayString(this InputAction action, InputBinding bindingMask, InputBinding.DisplayStringOptions options = default)
-        {
-            string result = string.Empty;
-            var bindings = action.bindings;
-            for (int i = 0; i < bindings.Count; i++)
-            {
-                if (bindings[i].isPartOfComposite || !bindingMask.Matches(bindings[i]))
-                {
-                    continue;
-                }
-                string text = action.GetBindingDisplayString(i, options);
-                if (string.IsNullOrEmpty(text))
-                {
-                    continue;
-                }
-                result = string.IsNullOrEmpty(result) ? text : result + " | " + text;
-            }
-            return result;
-        }
-
-        public static string GetBindingDisplayString(this InputAction action, int bindingIndex, InputBinding.DisplayStringOptions options = default)
-        {
-            return action.GetBindingDisplayString(bindingIndex, out _, out _, options);
-        }
-
-        /// <summary>A binding's display string; for a composite, its parts in the composite's format ("W/A/S/D").</summary>
-        public static string GetBindingDisplayString(this InputAction action, int bindingIndex, out string deviceLayoutName, out string controlPath, InputBinding.DisplayStringOptions options = default)
-        {
-            deviceLayoutName = null;
-            controlPath = null;
-            var bindings = action.bindings;
-            InputBinding binding = bindings[bindingIndex];
-            if (!binding.isComposite)
-            {
-                return binding.ToDisplayString(out deviceLayoutName, out controlPath, options);
-            }
-            var parts = new List<(string Name, string Text)>();
-            for (int i = bindingIndex + 1; i < bindings.Count && bindings[i].isPartOfComposite; i++)
-            {
-                parts.Add((bindings[i].name ?? string.Empty, bindings[i].ToDisplayString(options)));
-            }
-            string format = CompositeFormat(binding.path);
-            if (format == null)
-            {
-                var texts = new List<string>();
-                foreach (var part in parts)
-                {
-                    texts.Add(part.Text);
-                }
-                return string.Join("/", texts);
-            }
-            foreach (var part in parts)
-            {
-                string token = "{" + part.Name + "}";
-                int at = format.IndexOf(token, StringComparison.OrdinalIgnoreCase);
-                if (at >= 0)
-                {
-                    format = format.Substring(0, at) + part.Text + format.Substring(at + token.Length);
-                }
-            }
-            return format;
-        }
-
-        private static string CompositeFormat(string composite)
-        {
-            string type = (composite ?? string.Empty).Split('(')[0].Trim().ToLowerInvariant();
-            switch (type)
-            {
-                case "2dvector":
-                case "dpad":
-                    return "{up}/{left}/{down}/{right}";
-                case "1daxis":
-                case "axis":
-                    return "{negative}/{positive}";
-                case "onemodifier":
-                    return "{modifier}+{binding}";
-                case "buttonwithonemodifier":
-                    return "{modifier}+{button}";
-                case "twomodifiers":
-                    return "{modifier1}+{modifier2}+{binding}";
-                case "buttonwithtwomodifiers":
-                    return "{modifier1}+{modifier2}+{button}";
-                default:
-                    return null;
-            }
-        }
-
         // ---- Overrides ----
 
         public static void ApplyBindingOverride(this InputAction action, int bindingIndex, string path)
@@ -151,29 +47,6 @@ namespace UnityEngine.InputSystem
                 return binding;
             });
             NotifyBindingsChanged(action);
-        }
-
-        /// <summary>Overrides every binding of the action that the override (as a mask: path, groups, id) matches.</summary>
-        public static void ApplyBindingOverride(this InputAction action, InputBinding bindingOverride)
-        {
-            var bindings = action.bindings;
-            var mask = bindingOverride;
-            mask.overridePath = null;
-            mask.overrideInteractions = null;
-            mask.overrideProcessors = null;
-            mask.action = null;
-            for (int i = 0; i < bindings.Count; i++)
-            {
-                if (mask.Matches(bindings[i]))
-                {
-                    action.ApplyBindingOverride(i, bindingOverride);
-                }
-            }
-        }
-
-        public static void RemoveBindingOverride(this InputAction action, int bindingIndex)
-        {
-            action.ApplyBindingOverride(bindingIndex, default(InputBinding));
         }
 
         public static void RemoveAllBindingOverrides(this InputAction action)
@@ -351,8 +224,6 @@ namespace UnityEngine.InputSystem
         /// </summary>
         public sealed class RebindingOperation : IDisposable
         {
-            public const float kDefaultMagnitudeThreshold = 0.2f;
-
             private static readonly List<RebindingOperation> s_Pending = new List<RebindingOperation>();
 
             private readonly List<string> m_IncludePaths = new List<string>();
@@ -380,11 +251,8 @@ namespace UnityEngine.InputSystem
             public bool completed { get; private set; }
             public bool canceled { get; private set; }
             public double startTime { get; private set; }
-            public float timeout { get; private set; }
             public float matchWaitTime { get; private set; }
             public bool suppressMatchingEvents { get; private set; }
-            public bool generalizePath { get; private set; } = true;
-            public float magnitudeThreshold { get; private set; } = kDefaultMagnitudeThreshold;
 
             /// <summary>Stand-in only: the binding index the rebind targets (-1: found through the binding mask).</summary>
             public int targetBindingIndex { get; private set; } = -1;
@@ -418,13 +286,6 @@ namespace UnityEngine.InputSystem
                 return this;
             }
 
-            public RebindingOperation WithExpectedControlType(string controlType)
-            {
-                ThrowIfRebindInProgress();
-                expectedControlType = controlType;
-                return this;
-            }
-
             public RebindingOperation WithTargetBinding(int bindingIndex)
             {
                 if (bindingIndex < 0)
@@ -437,12 +298,6 @@ namespace UnityEngine.InputSystem
                     // Parts of composites are buttons except for axis composites' sticks, which the game doesn't rebind.
                     expectedControlType = "Button";
                 }
-                return this;
-            }
-
-            public RebindingOperation WithBindingMask(InputBinding? bindingMask)
-            {
-                this.bindingMask = bindingMask;
                 return this;
             }
 

@@ -54,8 +54,6 @@ namespace UnityEngine.InputSystem
         public string effectiveProcessors => overrideProcessors ?? processors;
         public bool hasOverrides => overridePath != null || overrideInteractions != null || overrideProcessors != null;
 
-        public static InputBinding MaskByGroup(string group) => new InputBinding { groups = group };
-
         /// <summary>True when the binding belongs to the given group (a ';'-separated list).</summary>
         internal bool InGroup(string group)
         {
@@ -359,20 +357,6 @@ namespace UnityEngine.InputSystem
             }
             // Single keys ("w", "1") and other names are shown with a capital first letter.
             return char.ToUpperInvariant(last[0]) + last.Substring(1);
-        }
-
-        /// <summary>True when a path pattern (with "*" wildcards and base layouts) matches a concrete path.</summary>
-        public static bool Matches(string expected, string path)
-        {
-            if (!Split(expected, out string expectedLayout, out string expectedControl) || !Split(path, out string layout, out string control))
-            {
-                return false;
-            }
-            if (expectedLayout != Wildcard && !InputSystem.IsLayoutBasedOn(layout, expectedLayout))
-            {
-                return false;
-            }
-            return Glob(expectedControl, control);
         }
 
         internal static bool MatchesPrefix(string expected, string path)

@@ -30,10 +30,6 @@ namespace UnityEngine.InputSystem
         /// <summary>The binding form of the path, e.g. "&lt;Keyboard&gt;/space".</summary>
         internal string bindingPath => "<" + (device?.layout ?? layout) + ">/" + relativePath;
 
-        public abstract Type valueType { get; }
-
-        public abstract object ReadValueAsObject();
-
         public InputControl TryGetChildControl(string path)
         {
             if (string.IsNullOrEmpty(path))
@@ -99,11 +95,7 @@ namespace UnityEngine.InputSystem
 
         public TValue value => ReadValue();
 
-        public override Type valueType => typeof(TValue);
-
         public TValue ReadValue() => m_Value;
-
-        public override object ReadValueAsObject() => ReadValue();
 
         /// <summary>Stand-in only: sets the control's state (no action is triggered).</summary>
         public virtual void SetValue(TValue newValue)

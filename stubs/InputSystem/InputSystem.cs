@@ -37,7 +37,6 @@ namespace UnityEngine.InputSystem
     {
         private static readonly List<InputDevice> s_Devices = new List<InputDevice>();
         private static readonly Dictionary<Type, InputDevice> s_Current = new Dictionary<Type, InputDevice>();
-        private static readonly ButtonPressObservable s_AnyButtonPress = new ButtonPressObservable();
         private static int s_NextDeviceId = 1;
 
         /// <summary>The enabled actions, which controls pressed by the host route to.</summary>
@@ -54,8 +53,6 @@ namespace UnityEngine.InputSystem
         public static event Action<object, InputActionChange> onActionChange;
 
         public static event Action<InputDevice, InputDeviceChange> onDeviceChange;
-
-        public static ReadOnlyArray<InputDevice> devices => new ReadOnlyArray<InputDevice>(s_Devices);
 
         public static TDevice AddDevice<TDevice>(string name = null) where TDevice : InputDevice, new()
         {
@@ -109,7 +106,6 @@ namespace UnityEngine.InputSystem
             s_EnabledActions.Clear();
             onActionChange = null;
             onDeviceChange = null;
-            s_AnyButtonPress.Clear();
             foreach (InputDevice device in s_Devices)
             {
                 device.added = false;
@@ -166,20 +162,6 @@ namespace UnityEngine.InputSystem
         internal static void NotifyActionChange(object actionOrMap, InputActionChange change)
         {
             onActionChange?.Invoke(actionOrMap, change);
-        }
-
-        internal static void NotifyButtonPress(InputControl control)
-        {
-            s_AnyButtonPress.Notify(control);
-        }
-
-        /// <summary>Passes a change of a control's state to every enabled action with a binding to it.</summary>
-        internal static void RouteControlChange(InputControl control)
-        {
-            foreach (InputAction action in new List<InputAction>(s_EnabledActions))
-            {
-                action.OnControlChanged(control);
-            }
         }
 
         /// <summary>True when a device layout is the base layout or derives from it ("Mouse" is a "Pointer").</summary>
@@ -261,38 +243,6 @@ namespace UnityEngine.InputSystem
             }
             InputDevice device = DeviceForLayout(layout, addMissingDevice);
             return device?.GetOrAddControl(controlPath);
-        }
-
-        private sealed class ButtonPressObservable : IObservable<InputControl>
-        {
-            private readonly List<IObserver<InputControl>> m_Observers = new List<IObserver<InputControl>>();
-
-            public IDisposable Subscribe(IObserver<InputControl> observer)
-            {
-                m_Observers.Add(observer);
-                return new Unsubscriber(() => m_Observers.Remove(observer));
-            }
-
-            public void Notify(InputControl control)
-            {
-                foreach (IObserver<InputControl> observer in m_Observers.ToArray())
-                {
-                    observer.OnNext(control);
-                }
-            }
-
-            public void Clear() => m_Observers.Clear();
-
-            private sealed class Unsubscriber : IDisposable
-            {
-                private Action m_Dispose;
-                public Unsubscriber(Action dispose) => m_Dispose = dispose;
-                public void Dispose()
-                {
-                    m_Dispose?.Invoke();
-                    m_Dispose = null;
-                }
-            }
         }
     }
 }

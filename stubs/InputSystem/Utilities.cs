@@ -1,4 +1,4 @@
-// Stand-in for Unity's Input System: ReadOnlyArray (the list type of bindings, actions, maps and devices) and the small observable helpers of InputSystem.onAnyButtonPress.
+// Stand-in for Unity's Input System: ReadOnlyArray (the list type of bindings, actions, maps and devices).
 using System;
 using System.Collections;
 using System.Collections.Generic;

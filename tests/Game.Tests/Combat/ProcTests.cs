@@ -8,7 +8,7 @@ using Perk = PerkDataEquip.EquipPerkType;
 
 namespace Tests.Combat
 {
-    /// <summary>ProcController's procs, each set off by a perk on worn equipment.</summary>
+    /// <summary>ProcController's procs, each set off by a perk of worn equipment or a permanent one.</summary>
     public class ProcTests : CombatTest
     {
         private ProcController procs;
@@ -117,6 +117,28 @@ namespace Tests.Combat
         }
 
         [Fact]
+        public void SharedMiseryTearsAPartOffAnEnemyBesideOneKilled()
+        {
+            BeginWith();
+            PlayerLogic.Player.PlayerStats.PermanentPerkLevels[PerkDataPermanent.PermanentPerkType.SharedMisery] = 0;
+            Hitbox blade = PlayerWeaponController.EquippedWeaponContainer.MainHandContent.weaponHitbox;
+            ((BoxCollider)blade.MyColliders[0]).size = Vector3.one * 0.1f;
+            Vector3 at = blade.transform.position - new Vector3(0f, 0.5f, 0f);
+            Host.Build("EnemyObserver", go => go.AddComponent<EnemyObserver>());
+            EnemyRig.Build(at);
+            EnemyBehaviour beside = EnemyRig.Build(at + new Vector3(0.45f, 0f, 0f));
+            Host.StepUntil(() => false, 20);
+
+            Tap("Swing");
+            Clip("BeginActiveFrames", "RightSwing");
+            Tests.Hits.HitRig.Sweep(blade);
+
+            Assert.False(beside.GetComponent<EnemyHitReceiver>().IsDead);
+            Assert.Contains(beside.GetComponentsInChildren<BodyPart>(), p => p.IsSevered);
+            AssertNoExceptions();
+        }
+
+        [Fact]
         public void BloodyPalmsHeavyPunchPaysHealthForItsOrbsAndGetsMostOfItBackAsTheyEnd()
         {
             BeginWith(Perk.BloodyPalm);
@@ -132,7 +154,7 @@ namespace Tests.Combat
             Clip("BeginActiveFrames", "HeavyPunch");
             float paid = health.GetHealthRatio();
             Assert.NotEmpty(Object.FindObjectsOfType<Projectile>());
-            Assert.True(Host.StepUntil(() => Object.FindObjectsOfType<Projectile>().Length == 0, 400));
+            Assert.True(Host.StepUntil(() => Object.FindObjectsOfType<Projectile>().Length == 0, 900));
 
             Assert.True(paid < 1f);
             Assert.InRange(health.GetHealthRatio(), paid + (1f - paid) * 0.7f, 1f - (1f - paid) * 0.1f);

@@ -42,13 +42,15 @@ namespace Tests.Perks
         {
             foreach (PerkDataPermanent perk in Global.PerkDataPermanent)
             {
-                perk.Icon = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+                perk.Icon = Icon();
             }
             foreach (PerkDataEquip perk in Global.PerkDataEquip)
             {
-                perk.Icon = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+                perk.Icon = Icon();
             }
         }
+
+        public static Sprite Icon() => Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
 
         /// <summary>
         /// The context prompt (PlayerRig's), its displays' perk preview tooltips with their icon and texts.

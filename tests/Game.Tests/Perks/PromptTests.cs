@@ -3,6 +3,7 @@ using TMPro;
 using Tests.Rooms;
 using UI;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests.Perks
@@ -52,7 +53,7 @@ namespace Tests.Perks
             // Held at level 1: shown as level 3 (the next), one up.
             Assert.Equal("3", Text(display, "levelText"));
             Assert.Equal(perk.GetDescription(1), Text(display, "description"));
-            Assert.Same(perk.Icon, Host.Get<UnityEngine.UI.Image>(display, "nameImage").sprite);
+            Assert.Same(perk.Icon, Host.Get<Image>(display, "nameImage").sprite);
             Assert.Equal(vendor, Host.Get<GameObject>(display, "costParent").activeSelf);
             Assert.Equal("Learn", Text(context, "actionText"));
             AssertNoExceptions();
@@ -64,7 +65,7 @@ namespace Tests.Perks
             ContextController context = Start();
             ChallengeOrbData curse = PerkRig.Curse(ChallengeOrbData.ChallengeType.DurableEnemies);
             ChallengeBuffData boon = PerkRig.Boon(ChallengeBuffData.ChallengeBuff.AttackBoost);
-            Sprite curseIcon = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero), boonIcon = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+            Sprite curseIcon = PerkRig.Icon(), boonIcon = PerkRig.Icon();
             Host.Set(curse, "challengeBuffCurse", curseIcon);
             Host.Set(boon, "challengeBuffSprite", boonIcon);
             ChallengeOrb orb = PerkRig.ChallengeOrb(InFront, curse, boon);
@@ -74,8 +75,8 @@ namespace Tests.Perks
             Assert.True(display.gameObject.activeSelf);
             Assert.Equal("<color=#F1463E>DurableEnemies</color>", Text(display, "nameAndLevelText").Replace("<color=#00FFFF>", ""));
             Assert.Equal(orb.ChallengeOrbPickUpData.GetCombinedString(), Text(display, "description"));
-            Assert.Same(curseIcon, Host.Get<UnityEngine.UI.Image>(display, "debuffImage").sprite);
-            Assert.Same(boonIcon, Host.Get<UnityEngine.UI.Image>(display, "buffImage").sprite);
+            Assert.Same(curseIcon, Host.Get<Image>(display, "debuffImage").sprite);
+            Assert.Same(boonIcon, Host.Get<Image>(display, "buffImage").sprite);
             Assert.Equal("Activate", Text(context, "actionText"));
             AssertNoExceptions();
         }

@@ -133,6 +133,34 @@ namespace Tests.Perks
         }
 
         [Fact]
+        public void AKillQuestInAGeneratedLevelAsksHalfItsEnemiesAndCountsKillsOfTheAttackAsked()
+        {
+            PlayerLogic.Player player = Tests.Run.RunRig.Run(save => save.QuestDatum.Add(new QuestData("DungeonA1", Objective.KillEnemies, Reward.GoldEssence)));
+            hud = PerkRig.Hud();
+            Tests.Run.RunRig.InDungeonA1(player, Tests.Run.RunRig.RoomLevel(true));
+            QuestData quest = QuestController.Quests[0];
+
+            // Six enemies in the level: three to kill, and one room's plate marks the objective.
+            Assert.Equal(QuestData.QuestState.Started, quest.MyState);
+            Assert.Equal(3, QuestObjectiveHUD.ObjectiveCounter);
+            Assert.StartsWith("3 enemies to kill", hud.HUDText.text);
+            Assert.Single(Object.FindObjectsOfType<FloorPlate>(), p => p.QuestObjective);
+
+            // The first room's three enemies, awake, stand on its one spawn point: the player's
+            // attack of the kind asked records itself, then one blow kills all three.
+            var enemies = Object.FindObjectOfType<DunGen.Dungeon>().MainPathTiles[0].GetComponent<RoomEventHandler>().EnemySpawner.AliveEnemies.ToArray();
+            Engine.Run(70);
+            PlayerLogic.PlayerCombos.AddComboAction(new PlayerLogic.ComboAction { BaseAction = QuestObjectiveHUD.KillObjectiveType });
+            Tests.Enemies.EnemyHitTests.Strike(EnemyRig.Part(enemies[0], "Torso"), 100000);
+            Engine.Step();
+
+            Assert.All(enemies, e => Assert.True(e.IsDead));
+            Assert.Equal(QuestData.QuestState.Completed, quest.MyState);
+            Assert.False(hud.Root.activeSelf);
+            AssertNoExceptions();
+        }
+
+        [Fact]
         public void AGoldRewardPaysTheAmountSetOnActivation()
         {
             Level(new QuestData("DungeonA2", Objective.NoDamage, Reward.GoldEssence));
@@ -211,7 +239,8 @@ namespace Tests.Perks
         public void AWeaponUpgradeIsCraftedAtTheGraveyardAnvilAndTheOldWeaponBreaks()
         {
             CraftingAnvil anvil = null;
-            QuestRewardTab[] rewards = HandIn(Reward.UpgradeWeapon, stats => { }, quest =>
+            // The run's saved weapon: the class's own.
+            QuestRewardTab[] rewards = HandIn(Reward.UpgradeWeapon, stats => PlayerLogic.PlayerWeaponController.PickUpStartingWeapon(), quest =>
             {
                 PlayerLogic.Player player = Tests.Run.RunRig.Run(save => save.QuestDatum.Add(quest));
                 RoomsRig.Singletons();
@@ -227,10 +256,11 @@ namespace Tests.Perks
             reward.ClaimReward();
             Engine.Step();
 
-            // One platform gets the same weapon, carrying the old one's stats.
+            // One platform gets the same weapon, a godlike upgrade of the old one's stats.
             WeaponPickUp crafted = Assert.Single(Object.FindObjectsOfType<WeaponPickUp>(), w => w != held);
             Assert.Equal(held.BaseName, crafted.BaseName);
-            Assert.Same(held.ItemStats, crafted.ItemStats);
+            Assert.Equal(ItemStats.ItemRarity.Godlike, crafted.ItemStats.MyItemRarity);
+            Assert.True(crafted.ItemLevel > held.ItemLevel);
             Assert.Contains(crafted.transform.position, Host.Get<Transform[]>(anvil, "itemPlatformTransforms").Select(t => t.position + Vector3.up * 0.05f));
             Assert.Equal(0, held.DurabilityStats.CurrentDurability);
             Assert.Equal(QuestData.QuestState.Returned, QuestController.Quests[0].MyState);
