@@ -80,6 +80,7 @@ public class GraveyardController : ProtectedSingletonBehavior<GraveyardControlle
         LevelGeneratorLoadWrapper.Load();
         TrialLoadWrapper.Load();
         MawLoadWrapper.Load();
+        StoryBookManager.ShowStoryBook();
         LODController.ProcessLODS(transform);
         MixerVolumeFader.FadeToVolume(VolumeParamType.MusicVolume, 1f, 1f);
         MixerVolumeFader.FadeToVolume(VolumeParamType.AmbienceVolume, 1f, 1f);

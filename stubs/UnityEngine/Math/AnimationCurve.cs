@@ -58,10 +58,6 @@ namespace UnityEngine
 
         private Keyframe[] Curve => m_Curve ?? (m_Curve = new Keyframe[0]);
 
-        public int length => Curve.Length;
-
-        public Keyframe this[int index] => Curve[index];
-
         public float Evaluate(float time)
         {
             Keyframe[] k = Curve;
@@ -89,24 +85,6 @@ namespace UnityEngine
             return h00 * a.value + h10 * dt * a.outTangent + h01 * b.value + h11 * dt * b.inTangent;
         }
 
-        // Adds a key with smooth tangents; returns its index, or -1 when a key already sits at that time.
-        public int AddKey(float time, float value)
-        {
-            int index = AddKey(new Keyframe(time, value));
-            if (index < 0) return index;
-            Keyframe[] k = Curve;
-            float tangent = 0f;
-            if (index > 0 && index < k.Length - 1)
-                tangent = (k[index + 1].value - k[index - 1].value) / (k[index + 1].time - k[index - 1].time);
-            else if (index > 0)
-                tangent = (k[index].value - k[index - 1].value) / (k[index].time - k[index - 1].time);
-            else if (index < k.Length - 1)
-                tangent = (k[index + 1].value - k[index].value) / (k[index + 1].time - k[index].time);
-            k[index].inTangent = tangent;
-            k[index].outTangent = tangent;
-            return index;
-        }
-
         public int AddKey(Keyframe key)
         {
             var list = new List<Keyframe>(Curve);
@@ -119,21 +97,12 @@ namespace UnityEngine
             return index;
         }
 
-        public int MoveKey(int index, Keyframe key)
-        {
-            RemoveKey(index);
-            int newIndex = AddKey(key);
-            return newIndex < 0 ? index : newIndex;
-        }
-
         public void RemoveKey(int index)
         {
             var list = new List<Keyframe>(Curve);
             list.RemoveAt(index);
             m_Curve = list.ToArray();
         }
-
-        public void ClearKeys() => m_Curve = new Keyframe[0];
 
         public static AnimationCurve Constant(float timeStart, float timeEnd, float value) => Linear(timeStart, value, timeEnd, value);
 
@@ -142,12 +111,6 @@ namespace UnityEngine
             if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
             float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-        }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
         }
 
         public bool Equals(AnimationCurve other)

@@ -73,18 +73,6 @@ namespace UnityEngine
             }
         }
 
-        public GradientMode mode
-        {
-            get => m_Mode;
-            set => m_Mode = value;
-        }
-
-        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
-        {
-            this.colorKeys = colorKeys;
-            this.alphaKeys = alphaKeys;
-        }
-
         public Color Evaluate(float time)
         {
             Color c = EvaluateColor(time);

@@ -31,12 +31,6 @@ namespace UnityEngine
 
         [SerializeField] private int m_Mask;
 
-        public int value
-        {
-            get => m_Mask;
-            set => m_Mask = value;
-        }
-
         public static implicit operator int(LayerMask mask) => mask.m_Mask;
 
         public static implicit operator LayerMask(int intVal)
@@ -54,9 +48,6 @@ namespace UnityEngine
                 if (LayerNames[i] == layerName) return i;
             return -1;
         }
-
-        // The layer's name, or "" for an unnamed or out-of-range layer.
-        public static string LayerToName(int layer) => layer >= 0 && layer < LayerNames.Length ? LayerNames[layer] : "";
 
         // The mask of the named layers; unknown names are skipped.
         public static int GetMask(params string[] layerNames)
