@@ -19,26 +19,12 @@ namespace UnityEngine
                 if (value != null) eventList.AddRange(value);
             }
         }
-
-        public void AddEvent(AnimationEvent evt)
-        {
-            if (evt != null) eventList.Add(evt);
-        }
     }
 
     public class AnimationEvent
     {
-        public float time { get; set; }
-        public string functionName { get; set; } = "";
-        public string stringParameter { get; set; } = "";
-        public float floatParameter { get; set; }
-        public int intParameter { get; set; }
-        public Object objectReferenceParameter { get; set; }
-        public SendMessageOptions messageOptions { get; set; } = SendMessageOptions.RequireReceiver;
-
         /// <summary>Events fire only from a playing Animator; the stand-in plays none.</summary>
         public bool isFiredByAnimator => false;
-        public AnimatorStateInfo animatorStateInfo => default;
         public AnimatorClipInfo animatorClipInfo => default;
     }
 

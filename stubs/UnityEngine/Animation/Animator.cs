@@ -34,7 +34,6 @@ namespace UnityEngine
         public float speed { get; set; } = 1f;
         public bool applyRootMotion { get; set; }
         public AnimatorCullingMode cullingMode { get; set; }
-        public bool keepAnimatorStateOnDisable { get; set; }
 
         public RuntimeAnimatorController runtimeAnimatorController
         {
@@ -46,8 +45,6 @@ namespace UnityEngine
                 if (changed && layers.Count == 0) ResetLayers();
             }
         }
-
-        public int layerCount => System.Math.Max(1, layers.Count);
 
         // ---- hashes -------------------------------------------------------------------------
 
@@ -70,39 +67,15 @@ namespace UnityEngine
         {
             lock (names) return names.TryGetValue(hash, out string n) ? n : null;
         }
-
-        // ---- parameters ---------------------------------------------------------------------
-
-        public void SetFloat(string name, float value) => SetFloat(StringToHash(name), value);
         public void SetFloat(int id, float value) => floats[id] = value;
-
-        public void SetFloat(string name, float value, float dampTime, float deltaTime) => SetFloat(StringToHash(name), value, dampTime, deltaTime);
-
-        public void SetFloat(int id, float value, float dampTime, float deltaTime)
-        {
-            if (dampTime <= 0f) { floats[id] = value; return; }
-            float current = GetFloat(id);
-            floats[id] = current + (value - current) * Mathf.Clamp01(deltaTime / dampTime);
-        }
-
-        public float GetFloat(string name) => GetFloat(StringToHash(name));
         public float GetFloat(int id) => floats.TryGetValue(id, out float v) ? v : 0f;
-
-        public void SetInteger(string name, int value) => SetInteger(StringToHash(name), value);
         public void SetInteger(int id, int value) => ints[id] = value;
         public int GetInteger(string name) => GetInteger(StringToHash(name));
         public int GetInteger(int id) => ints.TryGetValue(id, out int v) ? v : 0;
-
-        public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);
         public void SetBool(int id, bool value) => bools[id] = value;
         public bool GetBool(string name) => GetBool(StringToHash(name));
         public bool GetBool(int id) => bools.TryGetValue(id, out bool v) && v;
-
-        /// <summary>A trigger stays set until ResetTrigger: no transition consumes it here.</summary>
-        public void SetTrigger(string name) => SetTrigger(StringToHash(name));
         public void SetTrigger(int id) => bools[id] = true;
-        public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
-        public void ResetTrigger(int id) => bools[id] = false;
 
         // ---- layers and states --------------------------------------------------------------
 
@@ -208,18 +181,12 @@ namespace UnityEngine
             Enter(GetLayer(index), stateNameHash, index, normalizedTime);
         }
 
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity, float normalizedTransitionTime = 0f) =>
-            CrossFade(StringToHash(stateName), normalizedTransitionDuration, layer, normalizedTimeOffset, normalizedTransitionTime);
-
         public void CrossFade(int stateHashName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity, float normalizedTransitionTime = 0f)
         {
             Layer l = GetLayer(layer < 0 ? 0 : layer);
             float offset = float.IsInfinity(normalizedTimeOffset) ? 0f : normalizedTimeOffset;
             BeginTransition(l, stateHashName, layer < 0 ? 0 : layer, normalizedTransitionDuration * l.Length, offset, true);
         }
-
-        public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer = -1, float fixedTimeOffset = 0f, float normalizedTransitionTime = 0f) =>
-            CrossFadeInFixedTime(StringToHash(stateName), fixedTransitionDuration, layer, fixedTimeOffset, normalizedTransitionTime);
 
         public void CrossFadeInFixedTime(int stateHashName, float fixedTransitionDuration, int layer = -1, float fixedTimeOffset = 0f, float normalizedTransitionTime = 0f)
         {
@@ -295,24 +262,6 @@ namespace UnityEngine
             };
         }
 
-        private AnimationClip ClipOf(int shortHash)
-        {
-            string n = NameOf(shortHash);
-            if (n == null || controller == null) return null;
-            foreach (AnimationClip c in controller.animationClips)
-            {
-                if (c != null && c.name == n) return c;
-            }
-            return null;
-        }
-
-        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
-        {
-            Layer l = GetLayer(layerIndex);
-            AnimationClip c = ClipOf(l.Short);
-            return c == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo(c, 1f) };
-        }
-
         public string GetLayerName(int layerIndex) => layerIndex <= 0 ? "Base Layer" : "Layer " + layerIndex;
 
         public void SetLayerWeight(int layerIndex, float weight) => GetLayer(layerIndex).Weight = weight;
@@ -326,10 +275,5 @@ namespace UnityEngine
         public void SetIKRotationWeight(AvatarIKGoal goal, float value) => ikWeights[100 + (int)goal] = value;
         public void SetIKHintPosition(AvatarIKHint hint, Vector3 hintPosition) => ikPositions[200 + (int)hint] = hintPosition;
         public void SetIKHintPositionWeight(AvatarIKHint hint, float value) => ikWeights[200 + (int)hint] = value;
-        public void SetLookAtPosition(Vector3 lookAtPosition) => ikPositions[300] = lookAtPosition;
-        public void SetLookAtWeight(float weight, float bodyWeight = 0f, float headWeight = 1f, float eyesWeight = 0f, float clampWeight = 0.5f) => ikWeights[300] = weight;
-
-        /// <summary>No avatar is bound, so no bone is found.</summary>
-        public Transform GetBoneTransform(HumanBodyBones humanBoneId) => null;
     }
 }

@@ -5,7 +5,6 @@ namespace UnityEngine
     {
         internal int shortHash;
         internal int fullHash;
-        internal int tag;
         internal float time;
         internal float len;
         internal float spd;
@@ -16,22 +15,14 @@ namespace UnityEngine
             return h != 0 && (h == shortHash || h == fullHash);
         }
 
-        public bool IsTag(string tag) => Animator.StringToHash(tag) == this.tag;
-
         public int shortNameHash => shortHash;
-        public int fullPathHash => fullHash;
-        public int nameHash => fullHash;
-        public int tagHash => tag;
         public float normalizedTime => time;
-        public float length => len;
-        public float speed => spd;
     }
 
     public struct AnimatorTransitionInfo
     {
         internal int name;
         internal int full;
-        internal int user;
         internal float time;
         internal float dur;
 
@@ -40,29 +31,11 @@ namespace UnityEngine
             int h = Animator.StringToHash(name);
             return h != 0 && (h == this.name || h == full);
         }
-
-        public bool IsUserName(string name) => Animator.StringToHash(name) == user;
-
-        public int fullPathHash => full;
-        public int nameHash => name;
-        public int userNameHash => user;
-        public float normalizedTime => time;
-        public float duration => dur;
     }
 
     public struct AnimatorClipInfo
     {
-        internal AnimationClip clipValue;
         internal float weightValue;
-
-        /// <summary>Stand-in only: a clip playing at a weight.</summary>
-        public AnimatorClipInfo(AnimationClip clip, float weight)
-        {
-            clipValue = clip;
-            weightValue = weight;
-        }
-
-        public AnimationClip clip => clipValue;
         public float weight => weightValue;
     }
 
@@ -87,12 +60,5 @@ namespace UnityEngine
         RightKnee = 1,
         LeftElbow = 2,
         RightElbow = 3
-    }
-
-    public enum HumanBodyBones
-    {
-        Hips = 0, LeftUpperLeg, RightUpperLeg, LeftLowerLeg, RightLowerLeg, LeftFoot, RightFoot, Spine, Chest, Neck, Head,
-        LeftShoulder, RightShoulder, LeftUpperArm, RightUpperArm, LeftLowerArm, RightLowerArm, LeftHand, RightHand,
-        LeftToes, RightToes, LeftEye, RightEye, Jaw, UpperChest = 54, LastBone = 55
     }
 }

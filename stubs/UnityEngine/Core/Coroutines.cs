@@ -104,13 +104,10 @@ namespace UnityEngine
         private Action<AsyncOperation> completedHandlers;
         internal bool done;
         internal float progressValue;
-        internal Action onActivate;
 
         public bool isDone => done;
 
         public float progress => done ? 1f : progressValue;
-
-        public int priority { get; set; }
 
         public bool allowSceneActivation { get; set; } = true;
 
@@ -287,28 +284,6 @@ namespace UnityEngine
             }
         }
 
-        public static void Stop(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (Coroutine co in running.ToArray())
-            {
-                if (!co.done && co.owner == owner && ReferenceEquals(co.routine, routine))
-                {
-                    Stop(co);
-                }
-            }
-        }
-
-        public static void Stop(MonoBehaviour owner, string methodName)
-        {
-            foreach (Coroutine co in running.ToArray())
-            {
-                if (!co.done && ReferenceEquals(co.owner, owner) && co.methodName == methodName)
-                {
-                    Stop(co);
-                }
-            }
-        }
-
         public static void StopAll(MonoBehaviour owner)
         {
             for (int i = 0; i < running.Count; i++)
@@ -410,11 +385,6 @@ namespace UnityEngine
                     e.cancelled = true;
                 }
             }
-        }
-
-        public static bool IsInvoking(MonoBehaviour target, string methodName)
-        {
-            return entries.Exists(e => !e.cancelled && ReferenceEquals(e.target, target) && (methodName == null || e.method == methodName));
         }
 
         public static void Run()

@@ -17,8 +17,6 @@ namespace UnityEngine
         /// <summary>Stand-in only: whether lines are also printed to the console.</summary>
         public static bool Echo { get; set; } = true;
 
-        public static bool isDebugBuild => true;
-
         internal static void Reset()
         {
             Lines.Clear();
@@ -45,15 +43,9 @@ namespace UnityEngine
 
         public static void Log(object message) => Write(null, message);
 
-        public static void Log(object message, Object context) => Write(null, message);
-
         public static void LogWarning(object message) => Write("Warning", message);
 
-        public static void LogWarning(object message, Object context) => Write("Warning", message);
-
         public static void LogError(object message) => Write("Error", message);
-
-        public static void LogError(object message, Object context) => Write("Error", message);
 
         public static void LogException(Exception exception) => LogException(exception, null);
 
@@ -73,53 +65,7 @@ namespace UnityEngine
             return (end < 0 ? trace : trace.Substring(0, end)).Trim();
         }
 
-        public static void LogFormat(string format, params object[] args) => Write(null, string.Format(format, args));
-
-        public static void LogFormat(Object context, string format, params object[] args) => Write(null, string.Format(format, args));
-
-        public static void LogWarningFormat(string format, params object[] args) => Write("Warning", string.Format(format, args));
-
-        public static void LogWarningFormat(Object context, string format, params object[] args) => Write("Warning", string.Format(format, args));
-
-        public static void LogErrorFormat(string format, params object[] args) => Write("Error", string.Format(format, args));
-
-        public static void LogErrorFormat(Object context, string format, params object[] args) => Write("Error", string.Format(format, args));
-
-        public static void Assert(bool condition)
-        {
-            if (!condition)
-            {
-                Write("Assertion failed", "");
-            }
-        }
-
-        public static void Assert(bool condition, object message)
-        {
-            if (!condition)
-            {
-                Write("Assertion failed", message);
-            }
-        }
-
-        public static void Assert(bool condition, object message, Object context) => Assert(condition, message);
-
-        public static void DrawLine(Vector3 start, Vector3 end)
-        {
-        }
-
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f, bool depthTest = true)
-        {
-        }
-
-        public static void DrawRay(Vector3 start, Vector3 dir)
-        {
-        }
-
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f, bool depthTest = true)
-        {
-        }
-
-        public static void Break()
         {
         }
     }

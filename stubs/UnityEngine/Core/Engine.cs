@@ -367,16 +367,6 @@ namespace UnityEngine
             go.sceneData = null;
         }
 
-        internal static void MoveToDontDestroyOnLoad(GameObject root)
-        {
-            if (root.transformComponent.parentTransform != null)
-            {
-                return;
-            }
-            RemoveRoot(root);
-            PlaceRoot(root, SceneManager.DontDestroyOnLoadScene());
-        }
-
         // ---------------- Messages ----------------
 
         private static Component[] Snapshot()

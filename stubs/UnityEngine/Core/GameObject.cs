@@ -22,31 +22,6 @@ namespace UnityEngine
         {
         }
 
-        public GameObject(string name, params Type[] components) : this(name, true, typeof(Transform))
-        {
-            Engine.SuspendAwake++;
-            try
-            {
-                foreach (Type type in components)
-                {
-                    if (type == typeof(RectTransform) || type == typeof(Transform))
-                    {
-                        if (type == typeof(RectTransform))
-                        {
-                            ReplaceTransform(typeof(RectTransform));
-                        }
-                        continue;
-                    }
-                    AddComponent(type);
-                }
-            }
-            finally
-            {
-                Engine.SuspendAwake--;
-            }
-            Engine.SyncTree(this);
-        }
-
         internal GameObject(string name, bool placeInScene, Type transformType)
         {
             goName = name ?? "";
@@ -215,38 +190,15 @@ namespace UnityEngine
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 
-        public Component GetComponent(string type)
-        {
-            return components.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type);
-        }
-
         public bool TryGetComponent<T>(out T component)
         {
             component = GetComponent<T>();
             return component != null;
         }
 
-        public bool TryGetComponent(Type type, out Component component)
-        {
-            component = GetComponent(type);
-            return component != null;
-        }
-
         public Component[] GetComponents(Type type) => components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
 
         public T[] GetComponents<T>() => components.Where(c => !c.destroyed && c is T).Cast<T>().ToArray();
-
-        public void GetComponents(Type type, List<Component> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponents(type));
-        }
-
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponents<T>());
-        }
 
         internal IEnumerable<Component> EnumerateInChildren(Type type, bool includeInactive)
         {
@@ -289,15 +241,11 @@ namespace UnityEngine
             }
         }
 
-        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
-
         public Component GetComponentInChildren(Type type, bool includeInactive) => EnumerateInChildren(type, includeInactive).FirstOrDefault();
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 
         public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-
-        public Component[] GetComponentsInChildren(Type type) => GetComponentsInChildren(type, false);
 
         public Component[] GetComponentsInChildren(Type type, bool includeInactive) => EnumerateInChildren(type, includeInactive).ToArray();
 
@@ -305,15 +253,11 @@ namespace UnityEngine
 
         public T[] GetComponentsInChildren<T>(bool includeInactive) => EnumerateInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
 
-        public void GetComponentsInChildren<T>(List<T> results) => GetComponentsInChildren(false, results);
-
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
         {
             results.Clear();
             results.AddRange(GetComponentsInChildren<T>(includeInactive));
         }
-
-        public Component GetComponentInParent(Type type) => GetComponentInParent(type, false);
 
         public Component GetComponentInParent(Type type, bool includeInactive) => EnumerateInParent(type, includeInactive).FirstOrDefault();
 
@@ -321,27 +265,9 @@ namespace UnityEngine
 
         public T GetComponentInParent<T>(bool includeInactive) => (T)(object)GetComponentInParent(typeof(T), includeInactive);
 
-        public Component[] GetComponentsInParent(Type type) => GetComponentsInParent(type, false);
-
         public Component[] GetComponentsInParent(Type type, bool includeInactive) => EnumerateInParent(type, includeInactive).ToArray();
 
-        public T[] GetComponentsInParent<T>() => GetComponentsInParent<T>(false);
-
-        public T[] GetComponentsInParent<T>(bool includeInactive) => EnumerateInParent(typeof(T), includeInactive).Cast<T>().ToArray();
-
-        public void GetComponentsInParent<T>(bool includeInactive, List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponentsInParent<T>(includeInactive));
-        }
-
-        // ---- Messages ----
-
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-
         public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
 
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
@@ -349,38 +275,6 @@ namespace UnityEngine
             if (!received && options == SendMessageOptions.RequireReceiver)
             {
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-            }
-        }
-
-        public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-
-        public void BroadcastMessage(string methodName, object parameter) => BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-
-        public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
-
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            bool received = false;
-            foreach (GameObject go in Engine.Preorder(this).ToArray())
-            {
-                received |= Messages.Send(go, methodName, parameter);
-            }
-            if (!received && options == SendMessageOptions.RequireReceiver)
-            {
-                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-            }
-        }
-
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool received = false;
-            for (Transform t = transformComponent; t != null; t = t.parentTransform)
-            {
-                received |= Messages.Send(t.gameObject, methodName, value);
-            }
-            if (!received && options == SendMessageOptions.RequireReceiver)
-            {
-                Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!");
             }
         }
 
@@ -421,14 +315,6 @@ namespace UnityEngine
             }
             return !rooted || t == null;
         }
-
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-
-        public static GameObject FindGameObjectWithTag(string tag) =>
-            Engine.LiveGameObjects().FirstOrDefault(go => go.activeInHierarchy && go.tag == tag);
-
-        public static GameObject[] FindGameObjectsWithTag(string tag) =>
-            Engine.LiveGameObjects().Where(go => go.activeInHierarchy && go.tag == tag).ToArray();
 
         public static GameObject CreatePrimitive(PrimitiveType type)
         {

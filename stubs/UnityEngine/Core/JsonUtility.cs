@@ -55,20 +55,6 @@ namespace UnityEngine
             return instance;
         }
 
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (objectToOverwrite == null)
-            {
-                throw new ArgumentNullException(nameof(objectToOverwrite));
-            }
-            if (string.IsNullOrWhiteSpace(json))
-            {
-                return;
-            }
-            using JsonDocument doc = Parse(json);
-            ReadInto(doc.RootElement, objectToOverwrite, objectToOverwrite.GetType());
-        }
-
         internal static void Overwrite(JsonElement element, object target) => ReadInto(element, target, target.GetType());
 
         private static JsonDocument Parse(string json)

@@ -125,15 +125,6 @@ namespace UnityEngine
             Engine.DestroyNow(obj);
         }
 
-        public static void DontDestroyOnLoad(Object target)
-        {
-            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-            if (go)
-            {
-                Engine.MoveToDontDestroyOnLoad(go.transform.root.gameObject);
-            }
-        }
-
         // ---- Instantiate ----
 
         public static Object Instantiate(Object original) => Cloner.Clone(original, null, true, false, default, default);
@@ -166,25 +157,14 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T), false);
 
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object => (T)FindObjectOfType(typeof(T), includeInactive);
-
         public static T FindFirstObjectByType<T>() where T : Object => FindObjectOfType<T>();
-
-        public static T FindAnyObjectByType<T>() where T : Object => FindObjectOfType<T>();
 
         public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType<T>(false);
 
         public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object =>
             Engine.FindObjects(typeof(T), includeInactive).Cast<T>().ToArray();
 
-        public static Object FindObjectOfType(Type type) => FindObjectOfType(type, false);
-
         public static Object FindObjectOfType(Type type, bool includeInactive) =>
             Engine.FindObjects(type, includeInactive).FirstOrDefault();
-
-        public static Object[] FindObjectsOfType(Type type) => FindObjectsOfType(type, false);
-
-        public static Object[] FindObjectsOfType(Type type, bool includeInactive) =>
-            Engine.FindObjects(type, includeInactive).ToArray();
     }
 }

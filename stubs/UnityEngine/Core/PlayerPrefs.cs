@@ -94,11 +94,7 @@ namespace UnityEngine
 
         public static int GetInt(string key) => Get(key, 0);
 
-        public static int GetInt(string key, int defaultValue) => Get(key, defaultValue);
-
         public static float GetFloat(string key) => Get(key, 0f);
-
-        public static float GetFloat(string key, float defaultValue) => Get(key, defaultValue);
 
         public static string GetString(string key) => Get(key, "");
 

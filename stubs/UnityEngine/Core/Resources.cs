@@ -47,8 +47,6 @@ namespace UnityEngine
 
         private static string Normalize(string path) => (path ?? "").Replace('\\', '/').Trim('/');
 
-        public static Object Load(string path) => Load(path, typeof(Object));
-
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 
         public static Object Load(string path, Type systemTypeInstance)
@@ -130,8 +128,6 @@ namespace UnityEngine
             return asset;
         }
 
-        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
-
         public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
 
         public static Object[] LoadAll(string path, Type systemTypeInstance)
@@ -169,17 +165,6 @@ namespace UnityEngine
                 }
             }
             return results.ToArray();
-        }
-
-        public static void UnloadAsset(Object assetToUnload)
-        {
-        }
-
-        public static AsyncOperation UnloadUnusedAssets()
-        {
-            var op = new AsyncOperation();
-            op.Complete();
-            return op;
         }
     }
 }

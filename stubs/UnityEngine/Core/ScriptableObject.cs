@@ -20,12 +20,6 @@ namespace UnityEngine
             return instance;
         }
 
-        public static ScriptableObject CreateInstance(string className)
-        {
-            Type type = Engine.FindType(className);
-            return type == null ? null : CreateInstance(type);
-        }
-
         /// <summary>Creates the instance (field initializers and constructor run) without Awake/OnEnable.</summary>
         internal static ScriptableObject CreateRaw(Type type)
         {
@@ -38,10 +32,6 @@ namespace UnityEngine
             SerializedFields.FillDefaults(instance);
             Engine.RegisterScriptable(instance);
             return instance;
-        }
-
-        public void SetDirty()
-        {
         }
     }
 
@@ -65,12 +55,6 @@ namespace UnityEngine
             bytesValue = bytes;
             textValue = System.Text.Encoding.UTF8.GetString(bytes);
         }
-
-        public string text => textValue;
-
-        public byte[] bytes => bytesValue;
-
-        public long dataSize => bytesValue.LongLength;
 
         public override string ToString() => textValue;
     }

@@ -33,35 +33,19 @@ namespace UnityEngine
 
         public static float time => inFixedStep ? fixedTimeValue : timeValue;
 
-        public static double timeAsDouble => time;
-
         public static float deltaTime => inFixedStep ? fixedDeltaTime : deltaTimeValue;
-
-        public static float smoothDeltaTime => deltaTime;
 
         public static float unscaledTime => unscaledTimeValue;
 
         public static float unscaledDeltaTime => unscaledDeltaTimeValue;
 
-        public static float fixedTime => fixedTimeValue;
-
-        public static float fixedUnscaledTime => fixedTimeValue;
-
         public static float fixedDeltaTime { get; set; } = 0.02f;
-
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
 
         public static float maximumDeltaTime { get; set; } = 1f / 3f;
 
         public static float realtimeSinceStartup => realtimeValue;
 
-        public static double realtimeSinceStartupAsDouble => realtimeValue;
-
-        public static float timeSinceLevelLoad => timeValue - levelLoadTime;
-
         public static int frameCount => frameCountValue;
-
-        public static bool inFixedTimeStep => inFixedStep;
 
         public static int captureFramerate { get; set; }
 

@@ -85,25 +85,6 @@ namespace UnityEngine
             return h00 * a.value + h10 * dt * a.outTangent + h01 * b.value + h11 * dt * b.inTangent;
         }
 
-        public int AddKey(Keyframe key)
-        {
-            var list = new List<Keyframe>(Curve);
-            foreach (Keyframe existing in list)
-                if (existing.time == key.time) return -1;
-            int index = 0;
-            while (index < list.Count && list[index].time < key.time) index++;
-            list.Insert(index, key);
-            m_Curve = list.ToArray();
-            return index;
-        }
-
-        public void RemoveKey(int index)
-        {
-            var list = new List<Keyframe>(Curve);
-            list.RemoveAt(index);
-            m_Curve = list.ToArray();
-        }
-
         public static AnimationCurve Constant(float timeStart, float timeEnd, float value) => Linear(timeStart, value, timeEnd, value);
 
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)

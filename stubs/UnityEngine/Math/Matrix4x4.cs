@@ -88,18 +88,6 @@ namespace UnityEngine
             return m;
         }
 
-        public Matrix4x4 transpose
-        {
-            get
-            {
-                var t = new Matrix4x4();
-                for (int r = 0; r < 4; r++)
-                    for (int c = 0; c < 4; c++)
-                        t[r, c] = this[c, r];
-                return t;
-            }
-        }
-
         public Matrix4x4 inverse => Inverse(this);
 
         public static Matrix4x4 Inverse(Matrix4x4 m)
@@ -160,25 +148,6 @@ namespace UnityEngine
         }
 
         public static bool operator !=(Matrix4x4 lhs, Matrix4x4 rhs) => !(lhs == rhs);
-
-        private float[] ToArray()
-        {
-            var a = new float[16];
-            for (int i = 0; i < 16; i++) a[i] = this[i % 4, i / 4];
-            return a;
-        }
-
-        private static float Det3(float a, float b, float c, float d, float e, float f, float g, float h, float i)
-            => a * (e * i - f * h) - b * (d * i - f * g) + c * (d * h - e * g);
-
-        private static float Det4(float[] m)
-        {
-            // The determinant of a matrix equals that of its transpose, so the element order does not matter.
-            return m[0] * Det3(m[5], m[6], m[7], m[9], m[10], m[11], m[13], m[14], m[15])
-                - m[1] * Det3(m[4], m[6], m[7], m[8], m[10], m[11], m[12], m[14], m[15])
-                + m[2] * Det3(m[4], m[5], m[7], m[8], m[9], m[11], m[12], m[13], m[15])
-                - m[3] * Det3(m[4], m[5], m[6], m[8], m[9], m[10], m[12], m[13], m[14]);
-        }
 
         public bool Equals(Matrix4x4 other) => this == other;
         public override bool Equals(object other) => other is Matrix4x4 m && this == m;

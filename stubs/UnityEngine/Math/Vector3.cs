@@ -73,46 +73,6 @@ namespace UnityEngine
             return current + toVector / dist * maxDistanceDelta;
         }
 
-        public static Vector3 SlerpUnclamped(Vector3 a, Vector3 b, float t)
-        {
-            float aMag = a.magnitude;
-            float bMag = b.magnitude;
-            if (aMag < kEpsilon || bMag < kEpsilon) return LerpUnclamped(a, b, t);
-            Vector3 aN = a / aMag;
-            Vector3 bN = b / bMag;
-            float dot = Mathf.Clamp(Dot(aN, bN), -1f, 1f);
-            float theta = (float)Math.Acos(dot);
-            float mag = aMag + (bMag - aMag) * t;
-            if (theta < 1e-5f) return LerpUnclamped(aN, bN, t).normalized * mag;
-            Vector3 axis = Cross(aN, bN);
-            if (axis.sqrMagnitude < 1e-12f) axis = Cross(aN, Math.Abs(aN.x) < 0.9f ? right : up);
-            axis.Normalize();
-            Vector3 dir = Quaternion.AngleAxis(theta * t * Mathf.Rad2Deg, axis) * aN;
-            return dir * mag;
-        }
-
-        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-        {
-            smoothTime = Math.Max(0.0001f, smoothTime);
-            float omega = 2f / smoothTime;
-            float x = omega * deltaTime;
-            float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-            Vector3 change = current - target;
-            Vector3 originalTo = target;
-            float maxChange = maxSpeed * smoothTime;
-            change = ClampMagnitude(change, maxChange);
-            target = current - change;
-            Vector3 temp = (currentVelocity + omega * change) * deltaTime;
-            currentVelocity = (currentVelocity - omega * temp) * exp;
-            Vector3 output = target + (change + temp) * exp;
-            if (Dot(originalTo - current, output - originalTo) > 0f)
-            {
-                output = originalTo;
-                currentVelocity = (output - originalTo) / deltaTime;
-            }
-            return output;
-        }
-
         public static Vector3 Project(Vector3 vector, Vector3 onNormal)
         {
             float sqrMag = Dot(onNormal, onNormal);

@@ -15,8 +15,6 @@ namespace UnityEngine
             this.y = y;
         }
 
-        public float magnitude => (float)Math.Sqrt(x * x + y * y);
-
         public static implicit operator Vector2(Vector2Int v) => new Vector2(v.x, v.y);
         public static explicit operator Vector3Int(Vector2Int v) => new Vector3Int(v.x, v.y, 0);
 
@@ -49,8 +47,6 @@ namespace UnityEngine
             this.y = y;
             this.z = z;
         }
-
-        public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
 
         public static implicit operator Vector3(Vector3Int v) => new Vector3(v.x, v.y, v.z);
         public static explicit operator Vector2Int(Vector3Int v) => new Vector2Int(v.x, v.y);

@@ -41,17 +41,6 @@ namespace UnityEngine
             return PhysicsMath.Clamp(position, min, max);
         }
 
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-        {
-            hitInfo = default;
-            if (!IsLive) return false;
-            GetWorldBox(out Vector3 min, out Vector3 max);
-            Vector3 dir = ray.direction;
-            if (!PhysicsMath.RayBox(ray.origin, dir, min, max, maxDistance, out float t, out Vector3 normal)) return false;
-            hitInfo = new RaycastHit(this, ray.origin + dir * t, normal, t);
-            return true;
-        }
-
         /// <summary>World AABB of a local box (center, size) under this collider's transform.</summary>
         internal void LocalBoxToWorld(Vector3 center, Vector3 halfSize, out Vector3 min, out Vector3 max)
         {

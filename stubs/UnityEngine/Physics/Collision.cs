@@ -41,12 +41,10 @@ namespace UnityEngine
 
         public Collider collider { get; }
         public Vector3 relativeVelocity { get; }
-        public Vector3 impulse { get; set; }
         public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
         public Transform transform => rigidbody != null ? rigidbody.transform : collider != null ? collider.transform : null;
         public GameObject gameObject => transform != null ? transform.gameObject : null;
         public int contactCount => contactPoints.Length;
-        public ContactPoint[] contacts => (ContactPoint[])contactPoints.Clone();
 
         public ContactPoint GetContact(int index)
         {

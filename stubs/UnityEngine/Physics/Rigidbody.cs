@@ -36,32 +36,15 @@ namespace UnityEngine
         public float drag { get; set; }
         public float angularDrag { get; set; } = 0.05f;
         public RigidbodyConstraints constraints { get; set; }
-        public bool detectCollisions { get; set; } = true;
 
         public bool freezeRotation
         {
             get => (constraints & RigidbodyConstraints.FreezeRotation) == RigidbodyConstraints.FreezeRotation;
             set => constraints = value ? constraints | RigidbodyConstraints.FreezeRotation : constraints & ~RigidbodyConstraints.FreezeRotation;
         }
-
-        public Vector3 position
-        {
-            get => transform.position;
-            set => transform.position = value;
-        }
-
-        public Quaternion rotation
-        {
-            get => transform.rotation;
-            set => transform.rotation = value;
-        }
-
-        public void MovePosition(Vector3 position) => transform.position = position;
         public void MoveRotation(Quaternion rot) => transform.rotation = rot;
 
         public void Sleep() => sleeping = true;
-        public void WakeUp() => sleeping = false;
-        public bool IsSleeping() => sleeping;
 
         private static Vector3 Change(Vector3 force, ForceMode mode, float m)
         {
@@ -88,18 +71,6 @@ namespace UnityEngine
             if (isKinematic) return;
             angularVelocity += Change(torque, mode, mass);
             sleeping = false;
-        }
-
-        /// <summary>Pushes away from the explosion with a force that falls off linearly to zero at the radius.</summary>
-        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier = 0f, ForceMode mode = ForceMode.Force)
-        {
-            Vector3 from = explosionPosition - Vector3.up * upwardsModifier;
-            Vector3 d = position - from;
-            float dist = d.magnitude;
-            if (explosionRadius > 0f && dist > explosionRadius) return;
-            float falloff = explosionRadius > 0f ? 1f - dist / explosionRadius : 1f;
-            Vector3 dir = dist > 1e-6f ? d / dist : Vector3.up;
-            AddForce(dir * (explosionForce * falloff), mode);
         }
     }
 }

@@ -31,12 +31,6 @@ namespace UnityEngine
             Textures.Clear();
         }
 
-        public bool Any(int id) =>
-            Colors.ContainsKey(id) || Floats.ContainsKey(id) || Ints.ContainsKey(id) || Vectors.ContainsKey(id) || Textures.ContainsKey(id);
-
-        public bool IsEmpty =>
-            Colors.Count + Floats.Count + Ints.Count + Vectors.Count + Textures.Count == 0;
-
         public Color GetColor(int id)
         {
             if (Colors.TryGetValue(id, out Color c)) return c;
@@ -49,13 +43,6 @@ namespace UnityEngine
             if (Floats.TryGetValue(id, out float f)) return f;
             if (Ints.TryGetValue(id, out int i)) return i;
             return 0f;
-        }
-
-        public int GetInt(int id)
-        {
-            if (Ints.TryGetValue(id, out int i)) return i;
-            if (Floats.TryGetValue(id, out float f)) return (int)f;
-            return 0;
         }
 
         public Vector4 GetVector(int id)
@@ -96,7 +83,6 @@ namespace UnityEngine
                 return s;
             }
         }
-
     }
 
     public class Material : Object
@@ -162,87 +148,34 @@ namespace UnityEngine
             set => SetTexture(MainTexId, value);
         }
 
-        public Vector2 mainTextureOffset
-        {
-            get => GetTextureOffset(MainTexId);
-            set => SetTextureOffset(MainTexId, value);
-        }
-
         public Vector2 mainTextureScale
         {
             get => GetTextureScale(MainTexId);
             set => SetTextureScale(MainTexId, value);
         }
-
-        public void EnableKeyword(string keyword) => keywords.Add(keyword);
-        public void DisableKeyword(string keyword) => keywords.Remove(keyword);
-        public bool IsKeywordEnabled(string keyword) => keywords.Contains(keyword);
-
-        /// <summary>True for the properties that were given a value (no shader source exists to list them).</summary>
-        public bool HasProperty(string name) => HasProperty(Shader.PropertyToID(name));
-        public bool HasProperty(int nameID) => values.Any(nameID) || offsets.ContainsKey(nameID) || scales.ContainsKey(nameID);
-        public bool HasColor(string name) => HasColor(Shader.PropertyToID(name));
         public bool HasColor(int nameID) => values.Colors.ContainsKey(nameID) || values.Vectors.ContainsKey(nameID);
-
-        public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
         public void SetColor(int nameID, Color value) { values.Vectors.Remove(nameID); values.Colors[nameID] = value; }
-        public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
         public Color GetColor(int nameID) => values.GetColor(nameID);
 
         public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
         public void SetFloat(int nameID, float value) { values.Ints.Remove(nameID); values.Floats[nameID] = value; }
         public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
         public float GetFloat(int nameID) => values.GetFloat(nameID);
-
-        public void SetInt(string name, int value) => SetInt(Shader.PropertyToID(name), value);
-        public void SetInt(int nameID, int value) { values.Floats.Remove(nameID); values.Ints[nameID] = value; }
-        public int GetInt(string name) => GetInt(Shader.PropertyToID(name));
-        public int GetInt(int nameID) => values.GetInt(nameID);
-
-        public void SetVector(string name, Vector4 value) => SetVector(Shader.PropertyToID(name), value);
         public void SetVector(int nameID, Vector4 value) { values.Colors.Remove(nameID); values.Vectors[nameID] = value; }
-        public Vector4 GetVector(string name) => GetVector(Shader.PropertyToID(name));
         public Vector4 GetVector(int nameID) => values.GetVector(nameID);
-
-        public void SetTexture(string name, Texture value) => SetTexture(Shader.PropertyToID(name), value);
         public void SetTexture(int nameID, Texture value) => values.Textures[nameID] = value;
-        public Texture GetTexture(string name) => GetTexture(Shader.PropertyToID(name));
         public Texture GetTexture(int nameID) => values.Textures.TryGetValue(nameID, out Texture t) ? t : null;
-
-        public void SetTextureOffset(string name, Vector2 value) => SetTextureOffset(Shader.PropertyToID(name), value);
         public void SetTextureOffset(int nameID, Vector2 value) => offsets[nameID] = value;
-        public Vector2 GetTextureOffset(string name) => GetTextureOffset(Shader.PropertyToID(name));
-        public Vector2 GetTextureOffset(int nameID) => offsets.TryGetValue(nameID, out Vector2 v) ? v : Vector2.zero;
-        public void SetTextureScale(string name, Vector2 value) => SetTextureScale(Shader.PropertyToID(name), value);
         public void SetTextureScale(int nameID, Vector2 value) => scales[nameID] = value;
-        public Vector2 GetTextureScale(string name) => GetTextureScale(Shader.PropertyToID(name));
         public Vector2 GetTextureScale(int nameID) => scales.TryGetValue(nameID, out Vector2 v) ? v : Vector2.one;
-
     }
 
     public sealed class MaterialPropertyBlock
     {
         internal readonly ShaderValues values = new ShaderValues();
-
-        public bool isEmpty => values.IsEmpty;
         public void Clear() => values.Clear();
-
-        public bool HasProperty(string name) => values.Any(Shader.PropertyToID(name));
-        public bool HasProperty(int nameID) => values.Any(nameID);
-        public bool HasColor(string name) => HasColor(Shader.PropertyToID(name));
         public bool HasColor(int nameID) => values.Colors.ContainsKey(nameID) || values.Vectors.ContainsKey(nameID);
-
-        public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
         public void SetColor(int nameID, Color value) { values.Vectors.Remove(nameID); values.Colors[nameID] = value; }
-        public Color GetColor(string name) => values.GetColor(Shader.PropertyToID(name));
         public Color GetColor(int nameID) => values.GetColor(nameID);
-        public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
-        public void SetFloat(int nameID, float value) { values.Ints.Remove(nameID); values.Floats[nameID] = value; }
-        public float GetFloat(string name) => values.GetFloat(Shader.PropertyToID(name));
-        public float GetFloat(int nameID) => values.GetFloat(nameID);
-        public void SetVector(string name, Vector4 value) => SetVector(Shader.PropertyToID(name), value);
-        public void SetVector(int nameID, Vector4 value) { values.Colors.Remove(nameID); values.Vectors[nameID] = value; }
-        public Vector4 GetVector(string name) => values.GetVector(Shader.PropertyToID(name));
-        public Vector4 GetVector(int nameID) => values.GetVector(nameID);
     }
 }

@@ -11,11 +11,6 @@ namespace UnityEngine
 
         public bool enabled { get; set; } = true;
         public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
-        public bool receiveShadows { get; set; } = true;
-        public int sortingOrder { get; set; }
-
-        /// <summary>No camera draws here: a renderer counts as visible while enabled on an active object.</summary>
-        public bool isVisible => enabled && gameObject != null && gameObject.activeInHierarchy;
 
         /// <summary>A unit box at the transform, scaled by it, unless localBounds was set.</summary>
         public Bounds localBounds
@@ -109,8 +104,6 @@ namespace UnityEngine
 
     public class SkinnedMeshRenderer : Renderer
     {
-        public Transform rootBone { get; set; }
-        public Transform[] bones { get; set; } = new Transform[0];
     }
 
     public class LineRenderer : Renderer
@@ -128,30 +121,13 @@ namespace UnityEngine
                 points = resized;
             }
         }
-
-        public bool useWorldSpace { get; set; } = true;
-        public bool loop { get; set; }
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
-        public float widthMultiplier { get; set; } = 1f;
         public Color startColor { get; set; } = Color.white;
         public Color endColor { get; set; } = Color.white;
-        public Gradient colorGradient { get; set; }
-
-        public void SetPosition(int index, Vector3 position) => points[index] = position;
-        public Vector3 GetPosition(int index) => points[index];
 
         public void SetPositions(Vector3[] positions)
         {
             int n = System.Math.Min(positions.Length, points.Length);
             System.Array.Copy(positions, points, n);
-        }
-
-        public int GetPositions(Vector3[] positions)
-        {
-            int n = System.Math.Min(positions.Length, points.Length);
-            System.Array.Copy(points, positions, n);
-            return n;
         }
     }
 }

@@ -28,8 +28,6 @@ namespace UnityEngine.UI
             set => m_RaycastTarget = value;
         }
 
-        public Vector4 raycastPadding { get; set; }
-
         public virtual Material defaultMaterial => defaultGraphicMaterial;
 
         public virtual Material material
@@ -42,11 +40,7 @@ namespace UnityEngine.UI
 
         public virtual Texture mainTexture => null;
 
-        public int depth => -1;
-
         public RectTransform rectTransform => transform as RectTransform;
-
-        public Canvas canvas => GetComponentInParent<Canvas>();
 
         public CanvasRenderer canvasRenderer
         {
@@ -112,69 +106,21 @@ namespace UnityEngine.UI
     {
         [SerializeField] private bool m_Maskable = true;
 
-        public bool maskable
-        {
-            get => m_Maskable;
-            set => m_Maskable = value;
-        }
-
-        public bool isMaskingGraphic { get; set; }
-
         public virtual void RecalculateMasking() { }
         public virtual void RecalculateClipping() { }
     }
 
     public class Image : MaskableGraphic
     {
-        public enum Type
-        {
-            Simple = 0,
-            Sliced = 1,
-            Tiled = 2,
-            Filled = 3
-        }
-
-        public enum FillMethod
-        {
-            Horizontal = 0,
-            Vertical = 1,
-            Radial90 = 2,
-            Radial180 = 3,
-            Radial360 = 4
-        }
-
-        public enum OriginHorizontal { Left = 0, Right = 1 }
-        public enum OriginVertical { Bottom = 0, Top = 1 }
-        public enum Origin90 { BottomLeft = 0, TopLeft = 1, TopRight = 2, BottomRight = 3 }
-        public enum Origin180 { Bottom = 0, Left = 1, Top = 2, Right = 3 }
-        public enum Origin360 { Bottom = 0, Right = 1, Top = 2, Left = 3 }
-
         [SerializeField] private Sprite m_Sprite;
         [SerializeField] private float m_FillAmount = 1f;
-
-        private Sprite m_OverrideSprite;
 
         public Sprite sprite
         {
             get => m_Sprite;
             set => m_Sprite = value;
         }
-
-        public Sprite overrideSprite
-        {
-            get => m_OverrideSprite != null ? m_OverrideSprite : sprite;
-            set => m_OverrideSprite = value;
-        }
-
-        public Type type { get; set; } = Type.Simple;
         public bool preserveAspect { get; set; }
-        public bool fillCenter { get; set; } = true;
-        public FillMethod fillMethod { get; set; } = FillMethod.Radial360;
-        public bool fillClockwise { get; set; } = true;
-        public int fillOrigin { get; set; }
-        public bool useSpriteMesh { get; set; }
-        public float pixelsPerUnitMultiplier { get; set; } = 1f;
-        public float alphaHitTestMinimumThreshold { get; set; }
 
         /// <summary>Clamped to [0, 1] as Unity does.</summary>
         public float fillAmount
@@ -182,22 +128,5 @@ namespace UnityEngine.UI
             get => m_FillAmount;
             set => m_FillAmount = Mathf.Clamp01(value);
         }
-
-        public bool hasBorder => false;
-    }
-
-    public class RawImage : MaskableGraphic
-    {
-        [SerializeField] private Texture m_Texture;
-
-        public Texture texture
-        {
-            get => m_Texture;
-            set => m_Texture = value;
-        }
-
-        public override Texture mainTexture => m_Texture;
-
-        public Rect uvRect { get; set; } = new Rect(0f, 0f, 1f, 1f);
     }
 }

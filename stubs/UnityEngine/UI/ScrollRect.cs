@@ -8,20 +8,6 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IEndDragHandler, IDragHandler, IScrollHandler
     {
-        public enum MovementType
-        {
-            Unrestricted,
-            Elastic,
-            Clamped
-        }
-
-        public enum ScrollbarVisibility
-        {
-            Permanent,
-            AutoHide,
-            AutoHideAndExpandViewport
-        }
-
         [Serializable]
         public class ScrollRectEvent : UnityEvent<Vector2> { }
 
@@ -36,19 +22,6 @@ namespace UnityEngine.UI
         private Vector2 m_NormalizedPosition = new Vector2(0f, 1f);
 
         public RectTransform content { get => m_Content; set => m_Content = value; }
-        public RectTransform viewport { get => m_Viewport; set => m_Viewport = value; }
-        public bool horizontal { get => m_Horizontal; set => m_Horizontal = value; }
-        public bool vertical { get => m_Vertical; set => m_Vertical = value; }
-        public MovementType movementType { get; set; } = MovementType.Elastic;
-        public float elasticity { get; set; } = 0.1f;
-        public bool inertia { get; set; } = true;
-        public float decelerationRate { get; set; } = 0.135f;
-        public float scrollSensitivity { get; set; } = 1f;
-        public Scrollbar horizontalScrollbar { get => m_HorizontalScrollbar; set => m_HorizontalScrollbar = value; }
-        public Scrollbar verticalScrollbar { get => m_VerticalScrollbar; set => m_VerticalScrollbar = value; }
-        public ScrollbarVisibility horizontalScrollbarVisibility { get; set; }
-        public ScrollbarVisibility verticalScrollbarVisibility { get; set; }
-        public ScrollRectEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
         public Vector2 velocity { get; set; }
 
         /// <summary>0..1 on each axis: (0, 0) is bottom left, (0, 1) the top.</summary>
@@ -73,20 +46,6 @@ namespace UnityEngine.UI
                 m_OnValueChanged.Invoke(value);
             }
         }
-
-        public float horizontalNormalizedPosition
-        {
-            get => m_NormalizedPosition.x;
-            set => normalizedPosition = new Vector2(value, m_NormalizedPosition.y);
-        }
-
-        public float verticalNormalizedPosition
-        {
-            get => m_NormalizedPosition.y;
-            set => normalizedPosition = new Vector2(m_NormalizedPosition.x, value);
-        }
-
-        public void StopMovement() => velocity = Vector2.zero;
 
         public virtual void Rebuild(CanvasUpdate executing) { }
 

@@ -15,15 +15,6 @@ namespace UnityEngine.UI
             Animation
         }
 
-        protected enum SelectionState
-        {
-            Normal,
-            Highlighted,
-            Pressed,
-            Selected,
-            Disabled
-        }
-
         private static readonly List<Selectable> s_Selectables = new List<Selectable>();
 
         [SerializeField] private Navigation m_Navigation = Navigation.defaultNavigation;
@@ -43,65 +34,10 @@ namespace UnityEngine.UI
             Engine.ResetHooks += ResetStatics;
         }
 
-        public static Selectable[] allSelectablesArray
-        {
-            get
-            {
-                s_Selectables.RemoveAll(s => s == null);
-                return s_Selectables.ToArray();
-            }
-        }
-
-        public static int allSelectableCount => allSelectablesArray.Length;
-
-        public static int AllSelectablesNoAlloc(Selectable[] selectables)
-        {
-            Selectable[] all = allSelectablesArray;
-            int count = Mathf.Min(all.Length, selectables.Length);
-            System.Array.Copy(all, selectables, count);
-            return count;
-        }
-
         public Navigation navigation
         {
             get => m_Navigation;
             set => m_Navigation = value;
-        }
-
-        public Transition transition
-        {
-            get => m_Transition;
-            set => m_Transition = value;
-        }
-
-        public ColorBlock colors
-        {
-            get => m_Colors;
-            set => m_Colors = value;
-        }
-
-        public SpriteState spriteState
-        {
-            get => m_SpriteState;
-            set => m_SpriteState = value;
-        }
-
-        public AnimationTriggers animationTriggers
-        {
-            get => m_AnimationTriggers;
-            set => m_AnimationTriggers = value;
-        }
-
-        public Graphic targetGraphic
-        {
-            get => m_TargetGraphic;
-            set => m_TargetGraphic = value;
-        }
-
-        public Image image
-        {
-            get => m_TargetGraphic as Image;
-            set => m_TargetGraphic = value;
         }
 
         /// <summary>Turning it off while selected deselects the object, as Unity does.</summary>
@@ -145,30 +81,6 @@ namespace UnityEngine.UI
             }
             return true;
         }
-
-        protected SelectionState currentSelectionState
-        {
-            get
-            {
-                if (!IsInteractable())
-                {
-                    return SelectionState.Disabled;
-                }
-                if (isPointerDown)
-                {
-                    return SelectionState.Pressed;
-                }
-                if (hasSelection)
-                {
-                    return SelectionState.Selected;
-                }
-                return isPointerInside ? SelectionState.Highlighted : SelectionState.Normal;
-            }
-        }
-
-        protected bool IsHighlighted() => IsActive() && IsInteractable() && isPointerInside && !isPointerDown && !hasSelection;
-
-        protected bool IsPressed() => IsActive() && IsInteractable() && isPointerDown;
 
         protected override void OnEnable()
         {
@@ -336,10 +248,5 @@ namespace UnityEngine.UI
     [System.Serializable]
     public class AnimationTriggers
     {
-        public string normalTrigger { get; set; } = "Normal";
-        public string highlightedTrigger { get; set; } = "Highlighted";
-        public string pressedTrigger { get; set; } = "Pressed";
-        public string selectedTrigger { get; set; } = "Selected";
-        public string disabledTrigger { get; set; } = "Disabled";
     }
 }

@@ -22,21 +22,10 @@ namespace UnityEngine.Rendering.PostProcessing
         {
         }
 
-        public ParameterOverride(T value)
-            : this(value, false)
-        {
-        }
-
         public ParameterOverride(T value, bool overrideState)
         {
             this.value = value;
             this.overrideState = overrideState;
-        }
-
-        public void Override(T x)
-        {
-            overrideState = true;
-            value = x;
         }
 
         internal override ParameterOverride Copy() => (ParameterOverride)MemberwiseClone();
@@ -130,12 +119,6 @@ namespace UnityEngine.Rendering.PostProcessing
             return null;
         }
 
-        public bool TryGetSettings<T>(out T outSetting) where T : PostProcessEffectSettings
-        {
-            outSetting = GetSetting<T>();
-            return outSetting != null;
-        }
-
         /// <summary>A profile with copies of this one's settings (what a volume's profile instance holds).</summary>
         internal PostProcessProfile Copy()
         {
@@ -152,9 +135,6 @@ namespace UnityEngine.Rendering.PostProcessing
     public sealed class PostProcessVolume : MonoBehaviour
     {
         public PostProcessProfile sharedProfile;
-        public bool isGlobal;
-        public float weight = 1f;
-        public float priority;
 
         private PostProcessProfile internalProfile;
 
@@ -171,7 +151,5 @@ namespace UnityEngine.Rendering.PostProcessing
             }
             set => internalProfile = value;
         }
-
-        public bool HasInstantiatedProfile() => internalProfile != null;
     }
 }
