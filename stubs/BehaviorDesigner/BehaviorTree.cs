@@ -19,24 +19,6 @@ namespace BehaviorDesigner.Runtime
         private int taskIndex;
         private Task runningTask;
 
-        public SharedVariable GetVariable(string name)
-        {
-            return variables.TryGetValue(name, out SharedVariable variable) ? variable : null;
-        }
-
-        public void SetVariable(string name, SharedVariable item)
-        {
-            variables[name] = item;
-        }
-
-        public void SetVariableValue(string name, object value)
-        {
-            if (variables.TryGetValue(name, out SharedVariable variable))
-            {
-                variable.SetValue(value);
-            }
-        }
-
         private void Update()
         {
             if (Tasks.Count == 0)

@@ -6,7 +6,6 @@ namespace BehaviorDesigner.Runtime
 {
     public abstract class SharedVariable
     {
-        public string Name { get; set; }
         public abstract object GetValue();
         public abstract void SetValue(object value);
     }

@@ -27,8 +27,6 @@ namespace BehaviorDesigner.Runtime.Tasks
     {
         public Behavior Owner { get; internal set; }
         internal bool Awoken;
-
-        public GameObject gameObject => Owner != null ? Owner.gameObject : null;
         public Transform transform => Owner != null ? Owner.transform : null;
 
         public virtual void OnAwake() { }

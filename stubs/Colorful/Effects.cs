@@ -5,8 +5,6 @@ namespace Colorful
 {
     public class FastVignette : BaseEffect
     {
-        public Vector2 Center = new Vector2(0.5f, 0.5f);
-        public float Sharpness = 10f;
         public float Darkness = 30f;
         public Color Color = Color.black;
 
@@ -20,7 +18,6 @@ namespace Colorful
 
     public class DirectionalBlur : BaseEffect
     {
-        public int Samples = 5;
         public float Strength = 1f;
         public float Angle;
 
@@ -34,10 +31,6 @@ namespace Colorful
 
     public class LensDistortionBlur : BaseEffect
     {
-        public int Samples = 6;
-        public float Distortion = 0.2f;
-        public float CubicDistortion = 0.6f;
-        public float Scale = 0.8f;
 
         protected override void OnRenderImage(RenderTexture source, RenderTexture destination)
         {
@@ -50,7 +43,6 @@ namespace Colorful
     public class GrainyBlur : BaseEffect
     {
         public float Radius = 32f;
-        public int Samples = 16;
 
         protected override void OnRenderImage(RenderTexture source, RenderTexture destination)
         {

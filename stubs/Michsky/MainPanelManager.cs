@@ -46,15 +46,6 @@ namespace Michsky.UI.Dark
             }
         }
 
-        public void OpenPanel(string newPanel)
-        {
-            int index = panels.FindIndex(p => p.panelName == newPanel);
-            if (index >= 0)
-            {
-                OpenPanel(index);
-            }
-        }
-
         public void OpenPanel(int index)
         {
             if (NavigationDisabled || index < 0 || index >= panels.Count || index == currentPanelIndex)

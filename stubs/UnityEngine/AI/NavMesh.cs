@@ -17,12 +17,6 @@ namespace UnityEngine.AI
         HighQualityObstacleAvoidance = 4
     }
 
-    public enum NavMeshObstacleShape
-    {
-        Capsule = 0,
-        Box = 1
-    }
-
     public struct NavMeshHit
     {
         public Vector3 position { get; set; }
@@ -30,12 +24,6 @@ namespace UnityEngine.AI
         public float distance { get; set; }
         public int mask { get; set; }
         public bool hit { get; set; }
-    }
-
-    public struct NavMeshQueryFilter
-    {
-        public int areaMask { get; set; }
-        public int agentTypeID { get; set; }
     }
 
     public sealed class NavMeshPath
@@ -71,9 +59,6 @@ namespace UnityEngine.AI
     {
         public const int AllAreas = -1;
 
-        public static float avoidancePredictionTime { get; set; } = 2f;
-        public static int pathfindingIterationsPerFrame { get; set; } = 100;
-
         /// <summary>Every point lies on the mesh: the answer is the point itself.</summary>
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
@@ -81,41 +66,11 @@ namespace UnityEngine.AI
             return true;
         }
 
-        public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, NavMeshQueryFilter filter) =>
-            SamplePosition(sourcePosition, out hit, maxDistance, filter.areaMask);
-
         /// <summary>A straight path of two corners, complete.</summary>
         public static bool CalculatePath(Vector3 sourcePosition, Vector3 targetPosition, int areaMask, NavMeshPath path)
         {
             path.SetStraight(sourcePosition, targetPosition);
             return true;
         }
-
-        public static bool CalculatePath(Vector3 sourcePosition, Vector3 targetPosition, NavMeshQueryFilter filter, NavMeshPath path) =>
-            CalculatePath(sourcePosition, targetPosition, filter.areaMask, path);
-
-        /// <summary>Nothing blocks a straight line; the hit reports the target.</summary>
-        public static bool Raycast(Vector3 sourcePosition, Vector3 targetPosition, out NavMeshHit hit, int areaMask)
-        {
-            hit = new NavMeshHit { position = targetPosition, normal = Vector3.zero, distance = Vector3.Distance(sourcePosition, targetPosition), mask = areaMask, hit = false };
-            return false;
-        }
-
-        /// <summary>The mesh has no edges: no edge is found.</summary>
-        public static bool FindClosestEdge(Vector3 sourcePosition, out NavMeshHit hit, int areaMask)
-        {
-            hit = new NavMeshHit { position = sourcePosition, normal = Vector3.zero, distance = float.PositiveInfinity, mask = areaMask, hit = false };
-            return false;
-        }
-
-        public static int GetAreaFromName(string areaName) => areaName switch
-        {
-            "Walkable" => 0,
-            "Not Walkable" => 1,
-            "Jump" => 2,
-            _ => -1
-        };
-
-        public static void RemoveAllNavMeshData() { }
     }
 }

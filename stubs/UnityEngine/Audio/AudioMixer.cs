@@ -8,8 +8,6 @@ namespace UnityEngine.Audio
         private readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         private readonly List<AudioMixerGroup> groups = new List<AudioMixerGroup>();
 
-        public AudioMixerGroup outputAudioMixerGroup { get; set; }
-
         public bool SetFloat(string name, float value)
         {
             floats[name] = value;
@@ -21,29 +19,6 @@ namespace UnityEngine.Audio
         {
             floats.TryGetValue(name, out value);
             return true;
-        }
-
-        public bool ClearFloat(string name)
-        {
-            floats.Remove(name);
-            return true;
-        }
-
-        /// <summary>The groups whose path contains subPath; a group of that path is made on first request.</summary>
-        public AudioMixerGroup[] FindMatchingGroups(string subPath)
-        {
-            var found = new List<AudioMixerGroup>();
-            foreach (AudioMixerGroup g in groups)
-            {
-                if (string.IsNullOrEmpty(subPath) || (g.name != null && g.name.Contains(subPath))) found.Add(g);
-            }
-            if (found.Count == 0 && !string.IsNullOrEmpty(subPath))
-            {
-                var made = new AudioMixerGroup { name = subPath, audioMixer = this };
-                groups.Add(made);
-                found.Add(made);
-            }
-            return found.ToArray();
         }
     }
 

@@ -34,10 +34,8 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
         public float spatialBlend { get; set; }
-        public AudioMixerGroup outputAudioMixerGroup { get; set; }
 
         /// <summary>Stand-in only: how many PlayOneShot calls were made, and the last clip given.</summary>
         public int oneShotCount { get; private set; }
@@ -101,10 +99,6 @@ namespace UnityEngine
 
         public void Play() => PlayAt(Now, playing && !paused ? 0f : pausedTime);
 
-        public void PlayDelayed(float delay) => PlayAt(Now + Mathf.Max(0f, delay), playing && !paused ? 0f : pausedTime);
-
-        public void PlayScheduled(double time) => PlayAt((float)time, 0f);
-
         private void PlayAt(float at, float pausedOffset)
         {
             if (clipValue == null) return;
@@ -121,30 +115,11 @@ namespace UnityEngine
             pausedTime = 0f;
         }
 
-        public void Pause()
-        {
-            if (!playing || paused) return;
-            pausedTime = ClipTime();
-            paused = true;
-        }
-
-        public void UnPause()
-        {
-            if (!paused) return;
-            paused = false;
-            startAt = Now - pausedTime / Rate;
-        }
-
-        public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
-
         public void PlayOneShot(AudioClip clip, float volumeScale)
         {
             oneShotCount++;
             lastOneShotClip = clip;
         }
-
-        /// <summary>Makes a temporary object at the point that holds a source for the clip, destroyed after the clip's length.</summary>
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) => PlayClipAtPoint(clip, position, 1f);
 
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)
         {

@@ -5,22 +5,10 @@ namespace UnityEngine
     {
         private Color color = Color.white;
 
-        public bool cull { get; set; }
-        public bool cullTransparentMesh { get; set; }
-        public int materialCount { get; set; }
-        public int absoluteDepth => 0;
-        public bool hasMoved => false;
-
-        public float GetAlpha() => color.a;
-
         public void SetAlpha(float alpha) => color.a = alpha;
 
         public Color GetColor() => color;
 
         public void SetColor(Color value) => color = value;
-
-        public float GetInheritedAlpha() => color.a;
-
-        public void Clear() { }
     }
 }

@@ -45,69 +45,32 @@ namespace UnityEngine.EventSystems
 
     public class AxisEventData : BaseEventData
     {
-        public AxisEventData(EventSystem eventSystem) : base(eventSystem) { }
+        public AxisEventData(EventSystem eventSystem) : base(eventSystem)
+        {
+        }
 
-        public Vector2 moveVector { get; set; }
         public MoveDirection moveDir { get; set; } = MoveDirection.None;
     }
 
     public struct RaycastResult
     {
         public GameObject gameObject;
-        public float distance;
-        public int index;
-        public int depth;
-        public int sortingOrder;
-        public Vector3 worldPosition;
-        public Vector3 worldNormal;
-        public Vector2 screenPosition;
-
-        public bool isValid => gameObject != null;
-
-        public void Clear() => this = default;
     }
 
     public class PointerEventData : BaseEventData
     {
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem)
+        {
+        }
+
         public enum InputButton
         {
             Left = 0,
             Right = 1,
             Middle = 2
         }
-
-        public enum FramePressState
-        {
-            Pressed,
-            Released,
-            PressedAndReleased,
-            NotChanged
-        }
-
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-
-        public GameObject pointerEnter { get; set; }
-        public GameObject lastPress { get; private set; }
-        public GameObject rawPointerPress { get; set; }
-        public GameObject pointerPress { get; set; }
-        public GameObject pointerDrag { get; set; }
-        public GameObject pointerClick { get; set; }
-        public RaycastResult pointerCurrentRaycast { get; set; }
-        public RaycastResult pointerPressRaycast { get; set; }
-        public List<GameObject> hovered = new List<GameObject>();
-        public bool eligibleForClick { get; set; }
-        public int pointerId { get; set; } = -1;
-        public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
-        public float clickTime { get; set; }
-        public int clickCount { get; set; }
         public Vector2 scrollDelta { get; set; }
-        public bool useDragThreshold { get; set; } = true;
-        public bool dragging { get; set; }
         public InputButton button { get; set; } = InputButton.Left;
-
-        public bool IsPointerMoving() => delta.sqrMagnitude > 0f;
-        public bool IsScrolling() => scrollDelta.sqrMagnitude > 0f;
     }
 }

@@ -41,29 +41,9 @@ namespace UnityEngine.EventSystems
         /// <summary>Stand-in only: forgets every EventSystem (called when the engine resets).</summary>
         internal static void ResetStatics() => systems.Clear();
 
-        public bool sendNavigationEvents
-        {
-            get => m_sendNavigationEvents;
-            set => m_sendNavigationEvents = value;
-        }
-
-        public int pixelDragThreshold
-        {
-            get => m_DragThreshold;
-            set => m_DragThreshold = value;
-        }
-
-        public GameObject firstSelectedGameObject
-        {
-            get => m_FirstSelected;
-            set => m_FirstSelected = value;
-        }
-
         public GameObject currentSelectedGameObject => m_CurrentSelected;
 
         public bool alreadySelecting => m_SelectionGuard;
-
-        public bool isFocused => true;
 
         public void SetSelectedGameObject(GameObject selected) => SetSelectedGameObject(selected, new BaseEventData(this));
 
@@ -85,13 +65,6 @@ namespace UnityEngine.EventSystems
             ExecuteEvents.Execute(m_CurrentSelected, pointer, ExecuteEvents.selectHandler);
             m_SelectionGuard = false;
         }
-
-        /// <summary>No pointer raycasts run here, so the pointer is over no UI.</summary>
-        public bool IsPointerOverGameObject() => false;
-
-        public bool IsPointerOverGameObject(int pointerId) => false;
-
-        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) => raycastResults.Clear();
 
         protected override void OnEnable()
         {

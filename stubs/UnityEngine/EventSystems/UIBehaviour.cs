@@ -11,8 +11,6 @@ namespace UnityEngine.EventSystems
 
         public virtual bool IsActive() => isActiveAndEnabled;
 
-        public bool IsDestroyed() => this == null;
-
         protected virtual void OnRectTransformDimensionsChange() { }
         protected virtual void OnTransformParentChanged() { }
         protected virtual void OnCanvasGroupChanged() { }

@@ -87,19 +87,10 @@ namespace UnityEngine
             else s.Up.Mark();
         }
 
-        /// <summary>Stand-in only: presses or releases a mouse button (0 left, 1 right, 2 middle).</summary>
-        public static void SetMouseButton(int button, bool down) => SetKey(KeyCode.Mouse0 + button, down);
-
-        /// <summary>Stand-in only: the value GetAxis reports for an axis.</summary>
-        public static void SetAxis(string axisName, float value) => axes[axisName] = value;
-
         public static bool GetKey(KeyCode key) => keys.TryGetValue(key, out KeyState s) && s.Held;
         public static bool GetKeyDown(KeyCode key) => keys.TryGetValue(key, out KeyState s) && s.Down.Read();
         public static bool GetKeyUp(KeyCode key) => keys.TryGetValue(key, out KeyState s) && s.Up.Read();
-
-        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
 
         public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out float v) ? v : 0f;
 

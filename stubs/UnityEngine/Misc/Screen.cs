@@ -62,9 +62,6 @@ namespace UnityEngine
             mode = fullscreenMode;
         }
 
-        public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate = 0) =>
-            SetResolution(width, height, fullscreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed, preferredRefreshRate);
-
         internal static void ResetStatics()
         {
             widthValue = 1920;
@@ -85,10 +82,6 @@ namespace UnityEngine
     {
         private static readonly string[] levelNames = { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
         private static int level = 5;
-
-        public static string[] names => (string[])levelNames.Clone();
-        public static int GetQualityLevel() => level;
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) => level = Mathf.Clamp(index, 0, levelNames.Length - 1);
 
         public static ShadowQuality shadows { get; set; } = ShadowQuality.All;
         public static float shadowDistance { get; set; } = 150f;

@@ -13,12 +13,6 @@ namespace UnityEngine.SceneManagement
         Additive = 1
     }
 
-    public enum UnloadSceneOptions
-    {
-        None = 0,
-        UnloadAllEmbeddedSceneObjects = 1
-    }
-
     internal sealed class SceneData
     {
         public int handle;
@@ -40,31 +34,11 @@ namespace UnityEngine.SceneManagement
 
         internal SceneData Data => SceneManager.Lookup(handleValue);
 
-        public int handle => handleValue;
-
         public string name => Data?.name;
-
-        public string path => Data == null ? "" : "Assets/Scenes/" + Data.name + ".unity";
-
-        public int buildIndex => Data?.buildIndex ?? -1;
 
         public bool isLoaded => Data != null && Data.isLoaded;
 
-        public bool isDirty => false;
-
-        public bool isSubScene => false;
-
-        public int rootCount => Data?.roots.Count(g => !g.destroyed) ?? 0;
-
-        public bool IsValid() => Data != null;
-
         public GameObject[] GetRootGameObjects() => Data?.roots.Where(g => !g.destroyed).ToArray() ?? Array.Empty<GameObject>();
-
-        public void GetRootGameObjects(List<GameObject> rootGameObjects)
-        {
-            rootGameObjects.Clear();
-            rootGameObjects.AddRange(GetRootGameObjects());
-        }
 
         public bool Equals(Scene other) => handleValue == other.handleValue;
 
@@ -173,21 +147,6 @@ namespace UnityEngine.SceneManagement
             return active;
         }
 
-        internal static SceneData DontDestroyOnLoadScene()
-        {
-            return dontDestroyOnLoad ??= new SceneData { handle = nextHandle++, name = "DontDestroyOnLoad", isLoaded = true };
-        }
-
-        // ---- Queries ----
-
-        public static int sceneCount => scenes.Count;
-
-        public static int sceneCountInBuildSettings => registered.Count;
-
-        public static int loadedSceneCount => scenes.Count(s => s.isLoaded);
-
-        public static Scene GetSceneAt(int index) => new Scene(scenes[index].handle);
-
         public static Scene GetActiveScene()
         {
             if (active == null && scenes.Count == 0)
@@ -225,36 +184,6 @@ namespace UnityEngine.SceneManagement
             return s == null ? default : new Scene(s.handle);
         }
 
-        public static Scene GetSceneByBuildIndex(int buildIndex)
-        {
-            SceneData s = scenes.FirstOrDefault(x => x.buildIndex == buildIndex);
-            return s == null ? default : new Scene(s.handle);
-        }
-
-        // ---- Loading ----
-
-        public static void LoadScene(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-
-        public static void LoadScene(string sceneName, LoadSceneMode mode) => LoadSceneAsync(sceneName, mode);
-
-        public static void LoadScene(int sceneBuildIndex) => LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single);
-
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => LoadSceneAsync(sceneBuildIndex, mode);
-
-        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single);
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode)
-        {
-            if (sceneBuildIndex < 0 || sceneBuildIndex >= registered.Count)
-            {
-                Debug.LogError("Scene with build index " + sceneBuildIndex + " couldn't be loaded because it has not been registered");
-                return null;
-            }
-            return LoadSceneAsync(registered[sceneBuildIndex].name, mode);
-        }
-
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             SceneData scene = NewScene(System.IO.Path.GetFileNameWithoutExtension(sceneName ?? ""), false);
@@ -262,35 +191,6 @@ namespace UnityEngine.SceneManagement
             var op = new AsyncOperation { progressValue = 0.9f };
             pending.Add(new PendingOperation { operation = op, scene = scene, mode = mode, frame = Time.frameCount });
             return op;
-        }
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
-
-        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) => UnloadSceneAsync(GetSceneByBuildIndex(sceneBuildIndex));
-
-        public static AsyncOperation UnloadSceneAsync(Scene scene, UnloadSceneOptions options) => UnloadSceneAsync(scene);
-
-        public static AsyncOperation UnloadSceneAsync(Scene scene)
-        {
-            SceneData data = scene.Data;
-            if (data == null || data == dontDestroyOnLoad || !scenes.Contains(data))
-            {
-                return null;
-            }
-            var op = new AsyncOperation { progressValue = 0.9f };
-            pending.Add(new PendingOperation { operation = op, scene = data, unload = true, frame = Time.frameCount });
-            return op;
-        }
-
-        public static void MoveGameObjectToScene(GameObject go, Scene scene)
-        {
-            SceneData data = scene.Data;
-            if (data == null || go.transform.parent != null)
-            {
-                return;
-            }
-            Engine.RemoveRoot(go);
-            Engine.PlaceRoot(go, data);
         }
 
         /// <summary>Completes the operations asked for before this frame (called by Engine.Step).</summary>
