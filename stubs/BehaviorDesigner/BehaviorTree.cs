@@ -14,8 +14,6 @@ namespace BehaviorDesigner.Runtime
         /// </summary>
         [SerializeReference]
         public List<Task> Tasks = new List<Task>();
-
-        private readonly Dictionary<string, SharedVariable> variables = new Dictionary<string, SharedVariable>();
         private int taskIndex;
         private Task runningTask;
 

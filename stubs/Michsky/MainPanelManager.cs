@@ -46,24 +46,6 @@ namespace Michsky.UI.Dark
             }
         }
 
-        public void OpenPanel(int index)
-        {
-            if (NavigationDisabled || index < 0 || index >= panels.Count || index == currentPanelIndex)
-            {
-                return;
-            }
-
-            if (currentPanelIndex >= 0 && currentPanelIndex < panels.Count && panels[currentPanelIndex].panelObject != null)
-            {
-                panels[currentPanelIndex].panelObject.SetActive(false);
-            }
-            if (panels[index].panelObject != null)
-            {
-                panels[index].panelObject.SetActive(true);
-            }
-            currentPanelIndex = index;
-        }
-
         public void ContinueGame()
         {
             onContinueGame.Invoke();

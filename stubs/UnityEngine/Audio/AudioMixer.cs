@@ -6,7 +6,6 @@ namespace UnityEngine.Audio
     public class AudioMixer : Object
     {
         private readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-        private readonly List<AudioMixerGroup> groups = new List<AudioMixerGroup>();
 
         public bool SetFloat(string name, float value)
         {
@@ -20,10 +19,5 @@ namespace UnityEngine.Audio
             floats.TryGetValue(name, out value);
             return true;
         }
-    }
-
-    public class AudioMixerGroup : Object
-    {
-        public AudioMixer audioMixer { get; internal set; }
     }
 }

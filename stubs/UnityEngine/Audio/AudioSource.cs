@@ -35,11 +35,6 @@ namespace UnityEngine
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
         public bool playOnAwake { get; set; } = true;
-        public float spatialBlend { get; set; }
-
-        /// <summary>Stand-in only: how many PlayOneShot calls were made, and the last clip given.</summary>
-        public int oneShotCount { get; private set; }
-        public AudioClip lastOneShotClip { get; private set; }
 
         private static float Now => Time.unscaledTime;
         private float Rate => Mathf.Abs(pitch) > 1e-6f ? Mathf.Abs(pitch) : 1e-6f;
@@ -114,35 +109,9 @@ namespace UnityEngine
             paused = false;
             pausedTime = 0f;
         }
-
-        public void PlayOneShot(AudioClip clip, float volumeScale)
-        {
-            oneShotCount++;
-            lastOneShotClip = clip;
-        }
-
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)
-        {
-            var go = new GameObject("One shot audio");
-            go.transform.position = position;
-            AudioSource source = go.AddComponent<AudioSource>();
-            source.clip = clip;
-            source.spatialBlend = 1f;
-            source.volume = volume;
-            source.Play();
-            Object.Destroy(go, clip != null ? clip.length : 0f);
-        }
     }
 
     public class AudioListener : AudioBehaviour
     {
-        public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
-
-        internal static void ResetStatics()
-        {
-            volume = 1f;
-            pause = false;
-        }
     }
 }

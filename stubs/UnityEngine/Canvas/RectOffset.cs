@@ -5,13 +5,6 @@ namespace UnityEngine
     public class RectOffset
     {
         public RectOffset() { }
-
-        public int left { get; set; }
-        public int right { get; set; }
-        public int top { get; set; }
-        public int bottom { get; set; }
-        public int horizontal => left + right;
-        public int vertical => top + bottom;
     }
 
     public enum TextAnchor

@@ -7,7 +7,6 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
     /// <summary>Base of the events: a list of listeners; no persistent (inspector) listeners exist here.</summary>
     [Serializable]
@@ -20,15 +19,6 @@ namespace UnityEngine.Events
             if (call != null)
             {
                 listeners.Add(call);
-            }
-        }
-
-        private protected void Remove(Delegate call)
-        {
-            int index = listeners.LastIndexOf(call);
-            if (index >= 0)
-            {
-                listeners.RemoveAt(index);
             }
         }
 

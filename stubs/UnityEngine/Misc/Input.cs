@@ -3,24 +3,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum CursorLockMode
-    {
-        None = 0,
-        Locked = 1,
-        Confined = 2
-    }
-
-    public static class Cursor
-    {
-        public static bool visible { get; set; } = true;
-        public static CursorLockMode lockState { get; set; }
-
-        internal static void ResetStatics()
-        {
-            visible = true;
-            lockState = CursorLockMode.None;
-        }
-    }
 
     public static class Input
     {
@@ -89,16 +71,8 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) => keys.TryGetValue(key, out KeyState s) && s.Held;
         public static bool GetKeyDown(KeyCode key) => keys.TryGetValue(key, out KeyState s) && s.Down.Read();
-        public static bool GetKeyUp(KeyCode key) => keys.TryGetValue(key, out KeyState s) && s.Up.Read();
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
 
         public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out float v) ? v : 0f;
-
-        internal static void ResetStatics()
-        {
-            keys.Clear();
-            axes.Clear();
-            mousePosition = Vector3.zero;
-        }
     }
 }

@@ -33,7 +33,6 @@ namespace UnityEngine
 
         public static int width => widthValue;
         public static int height => heightValue;
-        public static float dpi { get; set; } = 96f;
         public static Resolution[] resolutions => (Resolution[])Display.Clone();
 
         /// <summary>The display's own mode (the largest listed resolution).</summary>
@@ -61,14 +60,6 @@ namespace UnityEngine
             heightValue = height;
             mode = fullscreenMode;
         }
-
-        internal static void ResetStatics()
-        {
-            widthValue = 1920;
-            heightValue = 1080;
-            mode = FullScreenMode.FullScreenWindow;
-            dpi = 96f;
-        }
     }
 
     public enum ShadowQuality
@@ -80,25 +71,9 @@ namespace UnityEngine
 
     public static class QualitySettings
     {
-        private static readonly string[] levelNames = { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
-        private static int level = 5;
 
         public static ShadowQuality shadows { get; set; } = ShadowQuality.All;
-        public static float shadowDistance { get; set; } = 150f;
         public static int vSyncCount { get; set; } = 1;
-        public static int antiAliasing { get; set; }
-        public static float lodBias { get; set; } = 2f;
         public static int masterTextureLimit { get; set; }
-
-        internal static void ResetStatics()
-        {
-            level = 5;
-            shadows = ShadowQuality.All;
-            shadowDistance = 150f;
-            vSyncCount = 1;
-            antiAliasing = 0;
-            lodBias = 2f;
-            masterTextureLimit = 0;
-        }
     }
 }
