@@ -13,6 +13,24 @@ namespace Tests.Rooms
     public static class RoomsRig
     {
         /// <summary>
+        /// A floor-plate module (group, module, its hidden plate) at the given place in a room.
+        /// </summary>
+        public static void PlateModule(GameObject room, int index, Vector3 position)
+        {
+            GameObject group = Host.Child(room, "Group" + index);
+            group.transform.localPosition = position;
+            GameObject module = Host.Child(group, "Module", typeof(Module));
+            GameObject plate = Host.Child(module, "FloorPlate", typeof(Animator), typeof(BoxCollider));
+            plate.GetComponent<BoxCollider>().isTrigger = true;
+            plate.GetComponent<BoxCollider>().size = new Vector3(0.5f, 0.2f, 0.5f);
+            plate.GetComponent<Animator>().enabled = false;
+            Host.Add<EmissionLerp>(plate, ("emissiveMaterials", new MeshRenderer[0]), ("emissiveMaterialsSkinned", new SkinnedMeshRenderer[0]));
+            Host.Add<FloorPlate>(plate, ("NormalSymbol", Host.Child(plate, "Normal")), ("ObjectiveSymbol", Host.Child(plate, "Objective")));
+            plate.SetActive(false);
+            Host.Add<DynamicSpawn>(module, ("floorPlate", plate));
+        }
+
+        /// <summary>
         /// Global, a session, the level singletons and the player; one frame played.
         /// </summary>
         public static PlayerLogic.Player World()
@@ -228,17 +246,7 @@ namespace Tests.Rooms
                 box.size = new Vector3(4f, 2f, 4f);
                 for (int i = 0; i < plates; i++)
                 {
-                    GameObject group = Host.Child(go, "Group" + i);
-                    group.transform.localPosition = new Vector3(i - 1.5f, 0f, 1f);
-                    GameObject module = Host.Child(group, "Module", typeof(Module));
-                    GameObject plate = Host.Child(module, "FloorPlate", typeof(Animator), typeof(BoxCollider));
-                    plate.GetComponent<BoxCollider>().isTrigger = true;
-                    plate.GetComponent<BoxCollider>().size = new Vector3(0.5f, 0.2f, 0.5f);
-                    plate.GetComponent<Animator>().enabled = false;
-                    Host.Add<EmissionLerp>(plate, ("emissiveMaterials", new MeshRenderer[0]), ("emissiveMaterialsSkinned", new SkinnedMeshRenderer[0]));
-                    Host.Add<FloorPlate>(plate, ("NormalSymbol", Host.Child(plate, "Normal")), ("ObjectiveSymbol", Host.Child(plate, "Objective")));
-                    plate.SetActive(false);
-                    Host.Add<DynamicSpawn>(module, ("floorPlate", plate));
+                    PlateModule(go, i, new Vector3(i - 1.5f, 0f, 1f));
                 }
                 GameObject spawnerObject = Host.Child(go, "EnemySpawner");
                 Host.Child(go, "SpawnPoint", typeof(SpawnPoint)).transform.localPosition = new Vector3(0f, 0f, -1f);

@@ -35,17 +35,7 @@ namespace Tests.Run
             }
             for (int i = 0; i < 2; i++)
             {
-                GameObject group = Host.Child(go, "Group" + i);
-                group.transform.localPosition = new Vector3(3f * i - 1.5f, 0f, 3f);
-                GameObject module = Host.Child(group, "Module", typeof(Module));
-                GameObject plate = Host.Child(module, "FloorPlate", typeof(Animator), typeof(BoxCollider));
-                plate.GetComponent<BoxCollider>().isTrigger = true;
-                plate.GetComponent<BoxCollider>().size = new Vector3(0.5f, 0.2f, 0.5f);
-                plate.GetComponent<Animator>().enabled = false;
-                Host.Add<EmissionLerp>(plate, ("emissiveMaterials", new MeshRenderer[0]), ("emissiveMaterialsSkinned", new SkinnedMeshRenderer[0]));
-                Host.Add<FloorPlate>(plate, ("NormalSymbol", Host.Child(plate, "Normal")), ("ObjectiveSymbol", Host.Child(plate, "Objective")));
-                plate.SetActive(false);
-                Host.Add<DynamicSpawn>(module, ("floorPlate", plate));
+                Tests.Rooms.RoomsRig.PlateModule(go, i, new Vector3(3f * i - 1.5f, 0f, 3f));
             }
             Host.Child(go, "SpawnPoint", typeof(SpawnPoint)).transform.localPosition = new Vector3(0f, 0f, -3f);
             var spawnable = new DepthSpawnable();
