@@ -213,13 +213,15 @@ public class Global : ProtectedSingletonBehavior<Global>
     public static void SetSession(int sessionIndex)
     {
         SessionSaveSlotIndex = sessionIndex;
-        // Initialize runs before IsValid is read; an invalid slot leaves PlayerClass as it was.
+        // Initialize runs before IsValid is read; an invalid slot leaves PlayerClass and HardMode as
+        // they were.
         SessionProgressData.Initialize();
         
         if (!SessionProgressData.IsValid) {
             return;
         }
 
+        HardMode = SessionProgressData.HardMode;
         foreach (var classData in AllPlayerClassData) {
             if (SessionProgressData.ClassType == classData.MyType) {
                 PlayerClass = classData;
