@@ -28,6 +28,9 @@ namespace Tests.Hits
             Boot.Wrapper<GraveyardLoadWrapper>("Graveyard");
             RunRig.Graveyard(player, trial: RunRig.TrialContent);
             GameOverUI screen = PlayerRig.GameOver();
+            // The screen's tip, shown with its canvas.
+            GameObject tip = Host.Child(Host.Get<GameObject>(screen, "canvasRoot"), "Tip", typeof(CanvasGroup));
+            Host.Add<GameOverTip>(tip, ("TipText", Host.Child(tip, "Text", typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>()), ("CanvasGroup", tip.GetComponent<CanvasGroup>()));
             Assert.True(Host.StepUntil(() => LevelGeneratorLoadWrapper.ContentActive && TrialLoadWrapper.Exists && MawLoadWrapper.Exists));
             Engine.Step();
 
@@ -79,6 +82,26 @@ namespace Tests.Hits
         }
 
         [Fact]
+        public void ClearingTheDataDuringARunStartsTheExitToTheMainMenuWithThePanelsHeld()
+        {
+            GameOver(false);
+            var panels = Object.FindObjectOfType<Michsky.UI.Dark.MainPanelManager>();
+            panels.panels.Add(new Michsky.UI.Dark.MainPanelManager.PanelItem { panelName = "Home" });
+            panels.panels.Add(new Michsky.UI.Dark.MainPanelManager.PanelItem { panelName = "Settings" });
+            var clear = Host.Build("GameDataClear", go => Host.Add<GameDataClear>(go, ("ClearDataModalWindowManager", Host.Child(go, "Modal", typeof(Michsky.UI.Dark.ModalWindowManager)).GetComponent<Michsky.UI.Dark.ModalWindowManager>()))).GetComponent<GameDataClear>();
+            Global.SessionProgressData.CurrentOverallLevel = 7;
+
+            clear.ClearGameData();
+            panels.OpenPanel("Settings");
+
+            Assert.Equal(0, panels.currentPanelIndex);
+            Assert.Equal(0, Global.SessionProgressData.CurrentOverallLevel);
+            // The exit to the main menu has begun.
+            Assert.True(SceneTransition.FadingIn);
+            AssertNoExceptions();
+        }
+
+        [Fact]
         public void StatsOpensTheStatsScreenOverTheHiddenScreenAndBackReturns()
         {
             GameOverUI screen = GameOver(false);
@@ -119,6 +142,17 @@ namespace Tests.Hits
             Assert.False(ProgressUI.Active);
             Assert.True(deathCanvas.enabled);
             Assert.True(GameObject.Find("NewGame").GetComponent<Button>().interactable);
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void TheScreenShowsAnUnseenTipFirst()
+        {
+            GameOver(false);
+
+            TextData tip = System.Array.Find(Resources.LoadAll<TextData>("LoadingTips"), t => !string.IsNullOrEmpty(t.PlayerPrefKey));
+            Assert.Equal(tip.Text, Object.FindObjectOfType<GameOverTip>().TipText.text);
+            Assert.True(PlayerPrefs.HasKey(tip.PlayerPrefKey));
             AssertNoExceptions();
         }
     }

@@ -11,7 +11,7 @@ namespace Tests.Menus
         private CanvasGroup lockedGroup;
         private PlayerClassUI ui;
 
-        /// <summary>The class select screen as the game UI holds it, with a pool of four class tabs.</summary>
+        /// <summary>The class select screen as the game UI holds it, with a pool of fifteen class tabs.</summary>
         public static PlayerClassUI BuildClassSelect(out CanvasGroup lockedGroup)
         {
             CanvasGroup locked = null;
@@ -20,7 +20,7 @@ namespace Tests.Menus
             {
                 GameObject root = MenuRig.Empty(go, "Root");
                 GameObject tabs = MenuRig.Empty(root, "Tabs");
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < 15; i++)
                 {
                     GameObject row = MenuRig.Button(tabs, "ClassTab" + i).gameObject;
                     ClassTab tab = row.AddComponent<ClassTab>();
@@ -63,9 +63,10 @@ namespace Tests.Menus
             return ui;
         }
 
-        private ClassTab[] OpenClassSelect(System.Action onConfirm)
+        private ClassTab[] OpenClassSelect(System.Action onConfirm, int experience = 0)
         {
             GameRig.Global();
+            Global.MetaProgressData.TotalExperience = experience;
             Engine.Step();
             ui = BuildClassSelect(out lockedGroup);
             Engine.Step();
@@ -114,6 +115,23 @@ namespace Tests.Menus
             Assert.Equal(0, confirmed);
             Assert.Equal("Struggler", Global.PlayerClass.name);
             Assert.False(reaper.SelectConfirm.gameObject.activeSelf);
+            AssertNoExceptions();
+        }
+
+        /// <summary>At the top level only the classes with terms beyond the level stay locked, each showing them.</summary>
+        [Fact]
+        public void AllFifteenClassesAreListedAndTheLockedOnesShowWhy()
+        {
+            ClassTab[] tabs = OpenClassSelect(null, int.MaxValue);
+
+            Assert.Equal(15, tabs.Select(t => t.PlayerClassData.MyType).Distinct().Count());
+            ClassTab[] locked = tabs.Where(t => t.NameText.color == Color.grey).ToArray();
+            Assert.Equal(new[] { "Stalker", "Hoarder", "Enigma" }, locked.Select(t => t.PlayerClassData.name));
+            foreach (ClassTab tab in locked)
+            {
+                tab.SetSelectHighlight(true);
+                Assert.Matches(@"^Unlock this class at level <color=red>\d+</color>\n\w", Description());
+            }
             AssertNoExceptions();
         }
     }

@@ -92,9 +92,7 @@ namespace Tests.Player
         {
             GameRig.Global();
             GameRig.Session();
-            var enigma = ScriptableObject.CreateInstance<PlayerClassData>();
-            enigma.MyType = PlayerClassData.PlayerClassType.Enigma;
-            enigma.SpecialAbility = Global.PlayerClass.SpecialAbility;
+            var enigma = Resources.Load<PlayerClassData>("PlayerClassData/Enigma");
             Global.PlayerClass = enigma;
             Loot();
             return enigma;
@@ -151,6 +149,31 @@ namespace Tests.Player
             Assert.Equal(0, stats.PerkLevels[PerkDataEquip.EquipPerkType.Fracture]);
             Assert.Equal(2, stats.PermanentPerkLevels[PerkDataPermanent.PermanentPerkType.Vigor]);
             Assert.Contains(PerkDataPermanent.PermanentPerkType.Vigor, stats.GuaranteedSelectedPerks);
+        }
+
+        [Fact]
+        public void TheRandomClassChosenAtClassSelectStartsARun()
+        {
+            GameRig.Global();
+            GameRig.Session();
+            Loot();
+            Global.MetaProgressData.TotalExperience = int.MaxValue;
+            for (int i = 0; i < 6; i++)
+            {
+                Global.MetaProgressData.ClassProgressDatum.Add(new ClassProgressData { ClearNormal = true });
+            }
+            Tests.Menus.ClassSelectTests.BuildClassSelect(out _);
+            Engine.Step();
+            UI.PlayerClassUI.Activate(null, null, false);
+            Object.FindObjectsOfType<UI.ClassTab>().Single(t => t.PlayerClassData.name == "Enigma").ConfirmChoice();
+
+            PlayerRig.Build();
+            Engine.Run(3);
+
+            AssertNoExceptions();
+            Assert.Equal("Enigma", Global.PlayerClass.name);
+            Assert.InRange(Global.PlayerClass.Health, 50, 149);
+            Assert.True(PlayerWeaponController.EquippedWeaponContainer.Equipped);
         }
     }
 }

@@ -121,5 +121,21 @@ namespace Tests.Rooms
             Assert.Null(itemStats.Affix);
             AssertNoExceptions();
         }
+
+        [Fact]
+        public void AnItemGivenAnyPerkRollsItAndIsWornWithoutAnError()
+        {
+            RoomsRig.World();
+            GameSession.CurrentOverallLevel = 1;
+
+            foreach (PerkDataEquip.EquipPerkType perk in System.Enum.GetValues(typeof(PerkDataEquip.EquipPerkType)))
+            {
+                Equipment item = PlayerRig.Wear(perk);
+                Assert.Equal(1, item.ItemStats.PerkBonuses[perk]);
+                Assert.NotEqual("", item.ItemStats.Prefix);
+                Assert.Equal(0, PlayerLogic.Player.PlayerStats.PerkLevels[perk]);
+            }
+            AssertNoExceptions();
+        }
     }
 }
