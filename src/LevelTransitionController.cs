@@ -386,7 +386,7 @@ public class LevelTransitionController : MonoBehaviour
             foreach (var roomEventHandler in roomEventHandlers)
             {
                 var questObjectiveType = Quests.QuestController.GetQuestForLevel(roomEventHandler.MyLevelProgressKey)?.MyObjective.MyObjectiveType;
-                if (questObjectiveType is QuestObjectiveData.QuestObjectiveType.KillEnemies or QuestObjectiveData.QuestObjectiveType.LootChest
+                if (questObjectiveType is QuestObjectiveData.QuestObjectiveType.TimedFloorPlateEvent or QuestObjectiveData.QuestObjectiveType.EliteFloorPlateEvent
                     && roomEventHandler.SpawnFloorPlates
                     && roomEventHandler.HasReservedFloorPlate)
                 {

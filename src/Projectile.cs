@@ -132,6 +132,7 @@ public class Projectile : ProjectileBase
          // for example, 15 damage times 1.5 gives 22.
          modifiedDamage = modifiedDamage * damageMultiplier;
          hitData.Damage = Mathf.FloorToInt(modifiedDamage);
+         hitData.Source = hitSource;
          if (originTransform)
          {
             hitData.SourceName = originTransform.name;

@@ -128,7 +128,7 @@ public class ProjectileWeapon : MonoBehaviour
         else
         {
             // Unless spawnAndPersist is set, the prefab itself is activated and added, so every
-            // cast reuses one object.
+            // cast reuses one object, live until StopCast takes it out.
             ProjectileBase instantiatedProjectile = spawnAndPersist ? Instantiate(projectileBase, PlayerLogic.Player.PersistentSpellParent) : projectileBase;
             float modifier = MathFormulas.StandardLevelMultiplier(weaponPickUp.ItemLevel);
             instantiatedProjectile.Activate(PlayerLogic.Player.Transform, Range, modifier, durabilityStats);
@@ -142,6 +142,7 @@ public class ProjectileWeapon : MonoBehaviour
         if (projectileBase)
         {
             projectileBase.Deactivate();
+            activeProjectiles.Remove(projectileBase);
         }
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for DunGen: the flow asset, reduced to the tile prefabs a generator places in order (main path, then branches).
+// Stand-in for DunGen: the flow asset, reduced to the tile prefabs a generator places in order (main path, its line tiles repeated to length, then branches).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -16,8 +16,11 @@ namespace DunGen.Graph
             public List<GameObject> Tiles = new List<GameObject>();
         }
 
-        /// <summary>Tile prefabs of the main path, start first and goal last; the generator's LengthMultiplier repeats or drops the middle ones.</summary>
+        /// <summary>Tile prefabs of the main path, start first and goal last, each placed once unless it is a line tile.</summary>
         public List<GameObject> MainPathTiles = new List<GameObject>();
+
+        /// <summary>The main-path tiles of the line segments between the flow's nodes: the generator's LengthMultiplier repeats only these.</summary>
+        public List<GameObject> LineTiles = new List<GameObject>();
 
         public List<Branch> Branches = new List<Branch>();
     }

@@ -106,23 +106,26 @@ namespace DunGen
             return true;
         }
 
-        /// <summary>The flow's main path scaled by LengthMultiplier: start and goal stay, the middle tiles repeat in order (or are cut) to fit.</summary>
+        /// <summary>The flow's main path lengthened by LengthMultiplier: the node tiles stay once, and the extra tiles are dealt in turn to the line tiles, each copy beside its own.</summary>
         private List<GameObject> MainPathPrefabs()
         {
             List<GameObject> tiles = DungeonFlow.MainPathTiles;
-            int length = Math.Max(2, (int)Math.Round(tiles.Count * LengthMultiplier));
-            if (tiles.Count <= 2 || length == tiles.Count)
+            int extra = (int)Math.Round(tiles.Count * LengthMultiplier) - tiles.Count;
+            int lines = tiles.Count(DungeonFlow.LineTiles.Contains);
+            var result = new List<GameObject>();
+            int line = 0;
+            foreach (GameObject tile in tiles)
             {
-                return new List<GameObject>(tiles);
+                result.Add(tile);
+                if (!DungeonFlow.LineTiles.Contains(tile))
+                {
+                    continue;
+                }
+                for (int i = line++; i < extra; i += lines)
+                {
+                    result.Add(tile);
+                }
             }
-
-            var result = new List<GameObject> { tiles[0] };
-            int middleCount = tiles.Count - 2;
-            for (int i = 0; i < length - 2; i++)
-            {
-                result.Add(tiles[1 + i % middleCount]);
-            }
-            result.Add(tiles[tiles.Count - 1]);
             return result;
         }
 

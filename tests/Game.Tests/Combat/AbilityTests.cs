@@ -85,6 +85,41 @@ namespace Tests.Combat
         }
 
         [Fact]
+        public void AStaffSpecialCappedToOneCastsAgainOnceItsCastHasEnded()
+        {
+            // A blood ritual staff whose caster allows one live cast at a time.
+            GameObject ritual = Host.Prefab("Ritual", null);
+            GameObject root = Host.Child(ritual, "Root", typeof(SphereCollider));
+            root.GetComponent<SphereCollider>().isTrigger = true;
+            ParticleSystem snare = Host.Prefab("Snare", p => p.AddComponent<ParticleSystem>()).GetComponent<ParticleSystem>();
+            Host.Add<StatusLogic.StatusTriggerSlowBloodRitual>(root, ("BloodSnareEffectsPlayer", Host.Add<PlayerLogic.EffectsPlayer>(root, ("particleEffect", snare))));
+            WeaponPickUp staff = PlayerRig.Staff("Staff", Host.Add<SpecialProjectiles.BloodRitual>(ritual, ("rootTransform", root.transform)));
+            ritual.transform.SetParent(staff.transform.Find("Caster"), false);
+            Host.Set(staff.GetComponentInChildren<ProjectileWeapon>(), "maxProjectiles", 1);
+            Host.Prepare(staff.gameObject);
+            Begin(staff);
+            int hits = 0;
+            EnemyRig.Build(Player.transform.position + new Vector3(0f, 0f, 1.5f)).GetComponent<EnemyLogic.EnemyHitReceiver>().HitReceivedEvent += _ => hits++;
+
+            for (int cast = 0; cast < 2; cast++)
+            {
+                Input("Swing").Press();
+                Host.StepUntil(() => false, 50);
+                Input("Swing").Release();
+                Engine.Step();
+                // The heavy attack clip the animator goes into, its cast event, and its end.
+                IK.Play("Heavy Attack");
+                Engine.Step();
+                Clip("BeginActiveFrames", "HeavyAttack");
+                Clip("PerformAction", "CastSpell");
+                PlayerRig.EndClip(Player);
+            }
+
+            Assert.Equal(2, hits);
+            AssertNoExceptions();
+        }
+
+        [Fact]
         public void AnAbilityOnCooldownIgnoresTheInput()
         {
             Begin(PlayerRig.Sword("Sword", 10), "BattleCry");

@@ -90,6 +90,25 @@ namespace Tests.Combat
             AssertNoExceptions();
         }
 
+        [Fact]
+        public void UnderCrushingBlowsABlockedEnemyBoltCostsAQuarterMoreGuard()
+        {
+            Begin(PlayerRig.Sword("Sword", 10));
+            PlayerLogic.Player.PlayerStats.ChallengeOrbPickUpDatum.Add(new ChallengeOrbs.ChallengeOrbPickUpData(
+                Resources.Load<ChallengeOrbs.ChallengeOrbData>("ChallengeOrbData/CrushingBlows"), Resources.Load<ChallengeOrbs.ChallengeBuffData>("ChallengeBuffData/AttackBoost"), 0));
+            Input("Block").Press();
+            Host.StepUntil(() => false, 40);
+
+            // A spitter's mouth at the player spits its bolt (the spit clip's event) into the player's body.
+            GameObject spitter = Host.Build("Spitter", go => Host.Add<SpawnProjectile>(go, ("projectilePrefab", EnemyRig.Bolt()), ("origin", go.transform)));
+            spitter.transform.position = Player.transform.position;
+            spitter.GetComponent<SpawnProjectile>().UnityEvent_SpawnProjectile();
+            Tests.Hits.HitRig.Sweep(Object.FindObjectOfType<Projectile>().Hitbox);
+
+            Assert.Equal(5f - 1.25f, GuardMeter, 3);
+            AssertNoExceptions();
+        }
+
         private string IKState
         {
             get

@@ -140,11 +140,10 @@ namespace Tests.Perks
             Tests.Run.RunRig.InDungeonA1(player, Tests.Run.RunRig.RoomLevel(true));
             QuestData quest = QuestController.Quests[0];
 
-            // Six enemies in the level: three to kill, and one room's plate marks the objective.
+            // Six enemies in the level: three to kill.
             Assert.Equal(QuestData.QuestState.Started, quest.MyState);
             Assert.Equal(3, QuestObjectiveHUD.ObjectiveCounter);
             Assert.StartsWith("3 enemies to kill", hud.HUDText.text);
-            Assert.Single(Object.FindObjectsOfType<FloorPlate>(), p => p.QuestObjective);
 
             // The first room's three enemies, awake, stand on its one spawn point: the player's
             // attack of the kind asked records itself, then one blow kills all three.
@@ -157,6 +156,25 @@ namespace Tests.Perks
             Assert.All(enemies, e => Assert.True(e.IsDead));
             Assert.Equal(QuestData.QuestState.Completed, quest.MyState);
             Assert.False(hud.Root.activeSelf);
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void ATimedPlateQuestsPlateInAGeneratedLevelStartsItsCountdownWhoseEndCompletesTheQuest()
+        {
+            PlayerLogic.Player player = Tests.Run.RunRig.Run(save => save.QuestDatum.Add(new QuestData("DungeonA1", Objective.TimedFloorPlateEvent, Reward.GoldEssence)));
+            hud = PerkRig.Hud();
+            Tests.Run.RunRig.InDungeonA1(player, Tests.Run.RunRig.RoomLevel(false));
+            QuestData quest = QuestController.Quests[0];
+            FloorPlate plate = Assert.Single(Object.FindObjectsOfType<FloorPlate>(), p => p.QuestObjective);
+
+            player.GetComponent<KinematicCharacterController.KinematicCharacterMotor>().SetPosition(plate.transform.position);
+            Engine.Step();
+
+            Assert.Equal(QuestData.QuestState.Started, quest.MyState);
+            Assert.True(GameSession.ArenaInProgress);
+            Assert.EndsWith(" seconds remaining", hud.HUDText.text);
+            Assert.True(Host.StepUntil(() => quest.MyState == QuestData.QuestState.Completed, 60 * 40));
             AssertNoExceptions();
         }
 

@@ -59,5 +59,30 @@ namespace Tests.Run
             Assert.True(LevelProgressData.CompletedLevel(RunRig.Key("DungeonA2")));
             AssertNoExceptions();
         }
+
+        [Fact]
+        public void ALaterAreasLongerLevelHasOneTransitionPerLevelAndItsCrossingCountsTheLevel()
+        {
+            var player = RunRig.Run(save => save.AreasCompleted = 1);
+            RunRig.Graveyard(player, go =>
+            {
+                RunRig.LevelContent(go);
+                // The flow's line segment: a plain tile before the transition, which the length repeats.
+                var flow = go.GetComponentInChildren<DunGen.RuntimeDungeon>(true).Generator.DungeonFlow;
+                GameObject line = Host.Prefab("LineTile", null);
+                flow.MainPathTiles.Insert(1, line);
+                flow.LineTiles.Add(line);
+            });
+            Assert.True(Host.StepUntil(() => SceneLogic.LevelGeneratorLoadWrapper.ContentActive));
+
+            RunRig.Portal("DungeonPortal").UnityEvent_GoThroughPortal();
+            Assert.True(Host.StepUntil(() => GameSession.CurrentLevelProgressKey == RunRig.Key("DungeonB1"), 10));
+            Assert.Equal(6, Object.FindObjectOfType<DunGen.Dungeon>().MainPathTiles.Count);
+            Assert.Single(Object.FindObjectsOfType<LevelTransition>()).UnityEvent_NextLevelTrigger(player.GetComponent<Collider>());
+
+            Assert.Same(RunRig.Key("DungeonB2"), GameSession.CurrentLevelProgressKey);
+            Assert.Contains(RunRig.Key("DungeonB2"), GameSession.LevelsEntered);
+            AssertNoExceptions();
+        }
     }
 }
