@@ -1,3 +1,4 @@
+using Michsky.UI.Dark;
 using SceneLogic;
 using Tests.Run;
 using UI;
@@ -85,10 +86,10 @@ namespace Tests.Hits
         public void ClearingTheDataDuringARunStartsTheExitToTheMainMenuWithThePanelsHeld()
         {
             GameOver(false);
-            var panels = Object.FindObjectOfType<Michsky.UI.Dark.MainPanelManager>();
-            panels.panels.Add(new Michsky.UI.Dark.MainPanelManager.PanelItem { panelName = "Home" });
-            panels.panels.Add(new Michsky.UI.Dark.MainPanelManager.PanelItem { panelName = "Settings" });
-            var clear = Host.Build("GameDataClear", go => Host.Add<GameDataClear>(go, ("ClearDataModalWindowManager", Host.Child(go, "Modal", typeof(Michsky.UI.Dark.ModalWindowManager)).GetComponent<Michsky.UI.Dark.ModalWindowManager>()))).GetComponent<GameDataClear>();
+            var panels = Object.FindObjectOfType<MainPanelManager>();
+            panels.panels.Add(new MainPanelManager.PanelItem { panelName = "Home" });
+            panels.panels.Add(new MainPanelManager.PanelItem { panelName = "Settings" });
+            var clear = Host.Build("GameDataClear", go => Host.Add<GameDataClear>(go, ("ClearDataModalWindowManager", Host.Child(go, "Modal", typeof(ModalWindowManager)).GetComponent<ModalWindowManager>()))).GetComponent<GameDataClear>();
             Global.SessionProgressData.CurrentOverallLevel = 7;
 
             clear.ClearGameData();

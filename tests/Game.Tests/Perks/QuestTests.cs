@@ -132,13 +132,22 @@ namespace Tests.Perks
             AssertNoExceptions();
         }
 
+        /// <summary>
+        /// A run entered into generated level A1 (its rooms with or without enemies), whose quest has
+        /// the objective given.
+        /// </summary>
+        private QuestData GeneratedLevel(Objective objective, bool enemies, out PlayerLogic.Player player)
+        {
+            player = Tests.Run.RunRig.Run(save => save.QuestDatum.Add(new QuestData("DungeonA1", objective, Reward.GoldEssence)));
+            hud = PerkRig.Hud();
+            Tests.Run.RunRig.InDungeonA1(player, Tests.Run.RunRig.RoomLevel(enemies));
+            return QuestController.Quests[0];
+        }
+
         [Fact]
         public void AKillQuestInAGeneratedLevelAsksHalfItsEnemiesAndCountsKillsOfTheAttackAsked()
         {
-            PlayerLogic.Player player = Tests.Run.RunRig.Run(save => save.QuestDatum.Add(new QuestData("DungeonA1", Objective.KillEnemies, Reward.GoldEssence)));
-            hud = PerkRig.Hud();
-            Tests.Run.RunRig.InDungeonA1(player, Tests.Run.RunRig.RoomLevel(true));
-            QuestData quest = QuestController.Quests[0];
+            QuestData quest = GeneratedLevel(Objective.KillEnemies, true, out _);
 
             // Six enemies in the level: three to kill.
             Assert.Equal(QuestData.QuestState.Started, quest.MyState);
@@ -162,10 +171,7 @@ namespace Tests.Perks
         [Fact]
         public void ATimedPlateQuestsPlateInAGeneratedLevelStartsItsCountdownWhoseEndCompletesTheQuest()
         {
-            PlayerLogic.Player player = Tests.Run.RunRig.Run(save => save.QuestDatum.Add(new QuestData("DungeonA1", Objective.TimedFloorPlateEvent, Reward.GoldEssence)));
-            hud = PerkRig.Hud();
-            Tests.Run.RunRig.InDungeonA1(player, Tests.Run.RunRig.RoomLevel(false));
-            QuestData quest = QuestController.Quests[0];
+            QuestData quest = GeneratedLevel(Objective.TimedFloorPlateEvent, false, out PlayerLogic.Player player);
             FloorPlate plate = Assert.Single(Object.FindObjectsOfType<FloorPlate>(), p => p.QuestObjective);
 
             player.GetComponent<KinematicCharacterController.KinematicCharacterMotor>().SetPosition(plate.transform.position);
