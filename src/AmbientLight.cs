@@ -28,5 +28,6 @@ public class AmbientLight : MonoBehaviour
         ambientLight.color = randomColors[Random.Range(0, randomColors.Length)];
         ambientLight.range = Random.Range(5f, 8f);
         ambientLight.intensity = Random.Range(0.25f, 0.35f);
+        ambientLight.enabled = true;
     }
 }
