@@ -45,6 +45,7 @@ public class BloodSpray : MonoBehaviour
     /// </summary>
     public void PlayEffect(Vector3 pos, Transform parent = null)
     {
+        bloodEffects.RemoveAll(e => e == null);
         foreach (GameObject bloodEffect in bloodEffects)
         {
             if (bloodEffect.gameObject.activeInHierarchy)
