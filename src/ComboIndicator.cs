@@ -106,6 +106,7 @@ public class ComboIndicator : ProtectedSingletonBehavior<ComboIndicator>
                 resetComboTimer = -1;
                 trackedBonuses.Clear();
                 consecutiveKills = 0;
+                return;
             }
 
             // During Awaken the timer freezes, unless the meter is still in its short-timer
