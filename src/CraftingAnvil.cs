@@ -124,7 +124,7 @@ public class CraftingAnvil : MonoBehaviour
             }
             
             // Overwrites the rolled stats with the given item's stats and rebuilds the pickup.
-            if (upgradeItemStats != null)
+            if (upgradeItemStats != null && lootTransform)
             {
                 var wpu = lootTransform.GetComponent<WeaponPickUp>();
                 if (wpu)
