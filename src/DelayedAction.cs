@@ -20,8 +20,8 @@ public class DelayedAction
         this.TotalActionTime = delayTime;
         this.actionToExecute = callback;
         this.actionOwner = owner;
-        // Owner must not be null here; its name is stored for error logs.
-        this.ownerName = this.actionOwner.ToString();
+        // Owner may be null here; its name is stored for error logs.
+        this.ownerName = this.actionOwner?.ToString() ?? "null";
     }
 
     public void Update()
