@@ -45,19 +45,22 @@ namespace EnemyLogic
                 return;
             }
 
+            Animator animator = GetComponent<Animator>();
             foreach (AnimationClip clip in walkClips)
             {
-                foreach (AnimationEvent animationEvent in clip.events)
+                for (int layer = 0; animator && layer < animator.layerCount; layer++)
                 {
-                    if(!animationEvent.isFiredByAnimator) continue;
-
-                    AnimatorClipInfo animatorClipInfo = animationEvent.animatorClipInfo;
-                    // Any animator-fired event on a walk clip whose clip weight is under 0.5
-                    // cancels the whole step, so a walk blended out by another animation stays
-                    // silent.
-                    if (animatorClipInfo.weight < 0.5f)
+                    foreach (AnimatorClipInfo animatorClipInfo in animator.GetCurrentAnimatorClipInfo(layer))
                     {
-                        return;
+                        if (animatorClipInfo.clip != clip) continue;
+
+                        // Any walk clip currently playing with a clip weight under 0.5
+                        // cancels the whole step, so a walk blended out by another animation stays
+                        // silent.
+                        if (animatorClipInfo.weight < 0.5f)
+                        {
+                            return;
+                        }
                     }
                 }
                 

@@ -1,31 +1,12 @@
-// Stand-in for the Unity engine: animation assets as plain holders (clips with a length and events, controllers with their clips and overrides); nothing plays.
+// Stand-in for the Unity engine: animation assets as plain holders (clips with a length, controllers with their clips and overrides); nothing plays.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public class AnimationClip : Object
     {
-        private readonly List<AnimationEvent> eventList = new List<AnimationEvent>();
-
         /// <summary>Seconds; settable in the stand-in since no clip data exists.</summary>
         public float length { get; set; } = 1f;
-
-        public AnimationEvent[] events
-        {
-            get => eventList.ToArray();
-            set
-            {
-                eventList.Clear();
-                if (value != null) eventList.AddRange(value);
-            }
-        }
-    }
-
-    public class AnimationEvent
-    {
-        /// <summary>Events fire only from a playing Animator; the stand-in plays none.</summary>
-        public bool isFiredByAnimator => false;
-        public AnimatorClipInfo animatorClipInfo => default;
     }
 
     public class RuntimeAnimatorController : Object

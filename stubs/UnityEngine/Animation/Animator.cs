@@ -129,15 +129,22 @@ namespace UnityEngine
 
         private float LengthOf(int shortHash)
         {
+            AnimationClip c = ClipOf(shortHash);
+            return c != null && c.length > 0f ? c.length : 1f;
+        }
+
+        /// <summary>The controller's clip named as the state, if any.</summary>
+        private AnimationClip ClipOf(int shortHash)
+        {
             string n = NameOf(shortHash);
             if (n != null && controller != null)
             {
                 foreach (AnimationClip c in controller.animationClips)
                 {
-                    if (c != null && c.name == n && c.length > 0f) return c.length;
+                    if (c != null && c.name == n) return c;
                 }
             }
-            return 1f;
+            return null;
         }
 
         private void Hashes(int stateHash, int layer, out int shortHash, out int fullHash)
@@ -260,6 +267,25 @@ namespace UnityEngine
                 time = l.TransitionDuration > 0f ? (clock - l.TransitionStart) / l.TransitionDuration : 1f,
                 dur = l.TransitionDuration
             };
+        }
+
+        public int layerCount
+        {
+            get
+            {
+                GetLayer(0);
+                return layers.Count;
+            }
+        }
+
+        /// <summary>The clip of the layer's current state, its weight falling as a transition out of it runs.</summary>
+        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
+        {
+            Layer l = GetLayer(layerIndex);
+            AnimationClip clip = ClipOf(l.Short);
+            if (clip == null) return new AnimatorClipInfo[0];
+            float weight = l.InTransition ? 1f - Mathf.Clamp01((clock - l.TransitionStart) / l.TransitionDuration) : 1f;
+            return new[] { new AnimatorClipInfo { clipValue = clip, weightValue = weight } };
         }
 
         public string GetLayerName(int layerIndex) => layerIndex <= 0 ? "Base Layer" : "Layer " + layerIndex;

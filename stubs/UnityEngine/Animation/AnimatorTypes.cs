@@ -35,7 +35,9 @@ namespace UnityEngine
 
     public struct AnimatorClipInfo
     {
+        internal AnimationClip clipValue;
         internal float weightValue;
+        public AnimationClip clip => clipValue;
         public float weight => weightValue;
     }
 
