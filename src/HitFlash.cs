@@ -56,7 +56,8 @@ public class HitFlash : MonoBehaviour
 		int index = 0;
 		foreach (var materialRenderer in renderers)
 		{
-			materialRenderer.SetMaterialColor(EmissionColorID, startEmissionColors[index]);
+			if (materialRenderer)
+				materialRenderer.SetMaterialColor(EmissionColorID, startEmissionColors[index]);
 			index++;
 		}
     }
@@ -93,7 +94,8 @@ public class HitFlash : MonoBehaviour
         {
             var startColor = startBaseColors[index];
             index++;
-            materialRenderer.SetMaterialColor(BaseColorID, Color.Lerp(startColor, targetColor, t));
+            if (materialRenderer)
+                materialRenderer.SetMaterialColor(BaseColorID, Color.Lerp(startColor, targetColor, t));
         }
 
         currentTargetBaseColor = targetColor;
@@ -119,7 +121,8 @@ public class HitFlash : MonoBehaviour
 
 		foreach (var materialRenderer in renderers)
 		{
-			materialRenderer.SetMaterialColor(EmissionColorID, TargetEmissionColor);
+			if (materialRenderer)
+				materialRenderer.SetMaterialColor(EmissionColorID, TargetEmissionColor);
 		}
 
 		enabled = true;
