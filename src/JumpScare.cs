@@ -54,6 +54,7 @@ public abstract class JumpScare : MonoBehaviour
     private bool scareTriggered;
     private bool scareComplete;
     private bool scareGrabbed;
+    private float grabStartAOIntensity;
     private AudioSource[] audioSources;
     private int lastStateHash;
     private GameObject dangerZoneInstance;
@@ -87,6 +88,27 @@ public abstract class JumpScare : MonoBehaviour
         StopAllCoroutines();
         DirectionalIndicatorUI.RemoveScareIndicator(this);
         ScareController.HorrifyPlayer(this, false);
+
+        if (scareGrabbed)
+        {
+            foreach (BaseEffect baseEffect in PlayerLogic.Player.JumpScareCameraEffects)
+            {
+                baseEffect.enabled = false;
+            }
+
+            if (!PlayerLogic.Player.IsDead)
+            {
+                InputManager.EnableInputs();
+                PlayerLogic.CameraLook.ResetRotationValues();
+                PlayerLogic.CameraLook.SetEnabled(true);
+                PlayerLogic.PlayerMovementController.Activate(true);
+                PlayerLogic.Player.SetDoNotUpdatePlayerMove(false);
+            }
+            PlayerLogic.Player.PlayerCollider.enabled = true;
+            GameSession.PostProcessVolume.profile.GetSetting<AmbientOcclusion>().intensity.value = grabStartAOIntensity;
+            ScareController.SetSpookGrabbed(false);
+            scareGrabbed = false;
+        }
 
         if (dangerZoneInstance != null)
         {
@@ -345,6 +367,7 @@ public abstract class JumpScare : MonoBehaviour
 
         AmbientOcclusion aoPostEffect = GameSession.PostProcessVolume.profile.GetSetting<AmbientOcclusion>();
         float startAOIntensity = aoPostEffect.intensity;
+        grabStartAOIntensity = startAOIntensity;
 
         Vector3 dangerZoneStartScale = dangerZone ? dangerZone.transform.localScale : Vector3.zero;
         Light dangerZoneLight = dangerZone ? dangerZone.GetComponentInChildren<Light>() : null;

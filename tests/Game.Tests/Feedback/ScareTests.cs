@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Rendering.PostProcessing;
 using Xunit;
 
 namespace Tests.Feedback
@@ -136,6 +137,34 @@ namespace Tests.Feedback
             Engine.Run(3);
             Assert.True(man.activeSelf);
             Assert.Same(man.transform, Assert.Single(FeedbackRig.Playing(SoundBridge.Hooks.HangingManSfx)).transform.parent);
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void Disabling_a_scare_while_it_grabs_the_player_releases_the_player()
+        {
+            // The grab picks a camera effect and raises the session's ambient occlusion.
+            Host.Set(Object.FindObjectOfType<PlayerLogic.Player>(), "jumpScareCameraEffects",
+                new Colorful.BaseEffect[] { Host.Build("ScareEffect", go => go.AddComponent<Colorful.FastVignette>()).GetComponent<Colorful.FastVignette>() });
+            var profile = ScriptableObject.CreateInstance<PostProcessProfile>();
+            profile.AddSettings<AmbientOcclusion>();
+            Host.Set(Object.FindObjectOfType<GameSession>(), "postProcessVolume",
+                Host.Build("Volume", go => Host.Add<PostProcessVolume>(go, ("sharedProfile", profile))).GetComponent<PostProcessVolume>());
+            // With an enemy hit receiver the scare grabs the player straight away on entry.
+            GameObject trigger = Trigger("HangingTrigger", new Vector3(0f, 0f, 10f), go => Host.Add<HangingTrigger>(go,
+                ("alwaysTrigger", true), ("enemyHitReceiver", Host.Add<EnemyLogic.EnemyHitReceiver>(Host.Child(go, "Enemy")))));
+            Engine.Step(0.2f);
+
+            PlayerLogic.PlayerMovementController.Warp(trigger.transform.position);
+            Assert.True(Host.StepUntil(() => ScareController.SpookGrabbed, 5));
+            Assert.False(InputManager.InputsEnabled);
+            Assert.False(PlayerLogic.Player.PlayerCollider.enabled);
+
+            trigger.SetActive(false);
+            Engine.Run(2);
+            Assert.False(ScareController.SpookGrabbed);
+            Assert.True(InputManager.InputsEnabled);
+            Assert.True(PlayerLogic.Player.PlayerCollider.enabled);
             AssertNoExceptions();
         }
 
