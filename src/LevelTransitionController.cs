@@ -172,9 +172,9 @@ public class LevelTransitionController : MonoBehaviour
                 {
                     // ReSharper disable once Unity.NoNullPatternMatching
                     var re = tile.GetComponent<RoomEventHandler>();
-                    // Every branch tile was added by SetupRoom only after TryGetComponent found a
-                    // RoomEventHandler, so this lookup is expected to succeed.
-                    re.SpawnEnemiesForRoom();
+                    // Branch tiles are added to the group even without a RoomEventHandler, so this
+                    // lookup can fail.
+                    if (re) re.SpawnEnemiesForRoom();
                 }
 
                 break;
@@ -317,9 +317,9 @@ public class LevelTransitionController : MonoBehaviour
                 levelProgressKeyQueue.Dequeue();
             }
 
-            // Once the keys run out, the whole method returns here, which also skips the totals,
-            // the LOD pass and the quest setup below.
-            if (!levelProgressKeyQueue.TryPeek(out var levelProgressKey)) return;
+            // Once the keys run out, the tile walk stops here; the totals, the LOD pass and the
+            // quest setup below still run.
+            if (!levelProgressKeyQueue.TryPeek(out var levelProgressKey)) break;
 
             var floorPlateObjectiveData = new FloorPlateObjectiveData { MainTile = tile };
 
@@ -337,6 +337,7 @@ public class LevelTransitionController : MonoBehaviour
                 {
                     if (!setUpTiles.Contains(adjacentTile) && generator.CurrentDungeon.BranchPathTiles.Contains(adjacentTile))
                     {
+                        setUpTiles.Add(adjacentTile);
                         SetupRoom(adjacentTile, levelProgressKey, true, floorPlateObjectiveData);
                         floorPlateObjectiveData.BranchingTiles.Add(adjacentTile);
                         SetupAdjacentBranches(adjacentTile, levelProgressKey, floorPlateObjectiveData);

@@ -184,6 +184,52 @@ namespace Tests.Perks
             AssertNoExceptions();
         }
 
+        /// <summary>
+        /// A run with a parry quest for A1, entered into generated level A1 of bare tiles (two
+        /// doorways, no RoomEventHandler); the goal tile holds a second transition when asked, and
+        /// the branch off the start tile is the given number of tiles long.
+        /// </summary>
+        private static QuestData BareLevel(bool goalTransition, int branchTiles)
+        {
+            PlayerLogic.Player player = Tests.Run.RunRig.Run(save => save.QuestDatum.Add(new QuestData("DungeonA1", Objective.Parries, Reward.GoldEssence)));
+            Tests.Run.RunRig.InDungeonA1(player, go =>
+            {
+                Tests.Run.RunRig.LevelContent(go, t =>
+                {
+                    foreach (float z in new[] { -5f, 5f })
+                    {
+                        Transform doorway = Host.Child(t, "Doorway", typeof(DunGen.Doorway)).transform;
+                        doorway.localPosition = new Vector3(0f, 0f, z);
+                        doorway.forward = new Vector3(0f, 0f, z);
+                    }
+                    if (goalTransition && t.name == "GoalTile") Host.Child(t, "LevelTransition", typeof(LevelTransition));
+                });
+                var branch = go.GetComponentInChildren<DunGen.RuntimeDungeon>(true).Generator.DungeonFlow.Branches[0].Tiles;
+                while (branch.Count < branchTiles) branch.Add(branch[0]);
+            });
+            return QuestController.Quests[0];
+        }
+
+        [Fact]
+        public void AGeneratedLevelWhoseGoalTileHoldsTheTransitionOfItsLastKeyStillStartsItsQuest()
+        {
+            // Two transitions for the area's two keys: the goal tile's empties the key queue.
+            QuestData quest = BareLevel(true, 1);
+
+            Assert.Equal(QuestData.QuestState.Started, quest.MyState);
+            Assert.Equal(Objective.Parries, QuestController.ActiveQuestObjective);
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void AGeneratedLevelWithTwoAdjacentBranchTilesWithoutRoomsIsSetUpAndStartsItsQuest()
+        {
+            QuestData quest = BareLevel(false, 2);
+
+            Assert.Equal(QuestData.QuestState.Started, quest.MyState);
+            AssertNoExceptions();
+        }
+
         [Fact]
         public void AGoldRewardPaysTheAmountSetOnActivation()
         {
