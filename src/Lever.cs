@@ -107,9 +107,9 @@ public class Lever: MonoBehaviour
             door.Open(leverAnimator.GetBool(Up));
         }
 
-        // After one toggle the collider is disabled, so the lever can never be used again.
+        // Once a chest is opened its collider is disabled, so it can never be used again.
         var lever = transform.GetComponent<Collider>();
-        if (lever) lever.enabled = false;
+        if (lever && treasureChest) lever.enabled = false;
 
         Hooks.LeverSfx.Play(transform.position);
     }

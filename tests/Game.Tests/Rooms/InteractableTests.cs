@@ -19,7 +19,7 @@ namespace Tests.Rooms
         }
 
         [Fact]
-        public void ALeverOpensItsDoorOnce()
+        public void ALeverOpensItsDoorAndClosesItAgain()
         {
             RoomsRig.World();
             Door door = Host.Build("Door", go => go.AddComponent<Door>()).GetComponent<Door>();
@@ -32,7 +32,13 @@ namespace Tests.Rooms
             Assert.True(lever.IsUp);
             Assert.True(door.IsOpen);
             Assert.Equal(2f, door.transform.localPosition.y, 1);
-            Assert.False(lever.GetComponent<Collider>().enabled);
+            Assert.True(lever.GetComponent<Collider>().enabled);
+
+            lever.Toggle();
+            Engine.Run(120);
+
+            Assert.False(lever.IsUp);
+            Assert.False(door.IsOpen);
             AssertNoExceptions();
         }
 
