@@ -39,17 +39,29 @@ public class LineOfSight
         float distance = Vector3.Distance(castFrom, castTo);
         // Only MaxHits (5) hits are kept; RaycastNonAlloc returns them in no set order.
         int hits = Physics.RaycastNonAlloc(new Ray(castFrom, heading), raycastHits, distance);
-
-        for (int i = 0; i < hits; i++)
+        var results = raycastHits;
+        // A full buffer may have dropped nearer hits; collect all of them in that case.
+        if (hits == MaxHits)
         {
-            var raycastHit = raycastHits[i];
-            
-            // Hits on the origin's own hierarchy are skipped, and the first other hit decides:
-            // line of sight only if it belongs to the target.
-            if (!raycastHit.transform.IsChildOf(Origin))
-                return hasLineOfSight = raycastHit.transform.IsChildOf(target);
+            results = Physics.RaycastAll(new Ray(castFrom, heading), distance);
+            hits = results.Length;
         }
 
-        return hasLineOfSight = false;
+        Transform closest = null;
+        float closestDistance = float.MaxValue;
+        for (int i = 0; i < hits; i++)
+        {
+            var raycastHit = results[i];
+            
+            // Hits on the origin's own hierarchy are skipped, and the nearest other hit decides:
+            // line of sight only if it belongs to the target.
+            if (!raycastHit.transform.IsChildOf(Origin) && raycastHit.distance < closestDistance)
+            {
+                closest = raycastHit.transform;
+                closestDistance = raycastHit.distance;
+            }
+        }
+
+        return hasLineOfSight = closest != null && closest.IsChildOf(target);
     }
 }
