@@ -187,8 +187,8 @@ namespace Michsky.UI.Dark
         float GetVolumeScale(float val)
         {
             // Maps a linear 0..1 slider value to decibels: 1 gives 0 dB, 0.5 about -12 dB, 0.1
-            // gives -40 dB. A value of 0 gives negative infinity from Log10.
-            return Mathf.Log10(val) * 40;
+            // gives -40 dB. Results are floored at -80 dB, so a value of 0 gives -80 dB.
+            return Mathf.Max(Mathf.Log10(val) * 40, -80f);
         }
         public void UpdateVolume()
         {
