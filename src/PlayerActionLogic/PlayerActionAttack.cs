@@ -613,6 +613,7 @@ namespace PlayerActionLogic
 
                 // The overpower count restarts whenever the charge is not held.
                 overpowers = 0;
+                overpowerStartTimestamp = Time.time;
             }
 
             float juggernautModifier = Global.GetPermanentPerkData(PerkDataPermanent.PermanentPerkType.Juggernaut).SecondaryPercentValue;
