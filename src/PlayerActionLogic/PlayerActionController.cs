@@ -377,9 +377,10 @@ namespace PlayerActionLogic
         private void BufferAction(PlayerActionBase action)
         {
             // Notifies the action being replaced in the buffer, if any.
-            bufferedPlayerAction?.OnBufferAdded();
+            bufferedPlayerAction?.OnBufferCleared();
             
             bufferedPlayerAction = action;
+            bufferedPlayerAction.OnBufferAdded();
             bufferedInputTimestamp = Time.time;
         }
 
