@@ -47,7 +47,7 @@ namespace PlayerActionLogic
             get
             {
                 // Scroll swapping is on unless the preference exists and is not exactly "true".
-                bool scrollCheck = InputManager.InputsEnabled && !GameSession.GamePaused && (!PlayerPrefs.HasKey("Scroll Weapon Swap") || PlayerPrefs.GetString("Scroll Weapon Swap") == "true") && Mathf.Abs(Mouse.current.scroll.ReadValue().y) > 0;
+                bool scrollCheck = InputManager.InputsEnabled && !GameSession.GamePaused && (!PlayerPrefs.HasKey("Scroll Weapon Swap") || PlayerPrefs.GetString("Scroll Weapon Swap") == "true") && Mouse.current != null && Mathf.Abs(Mouse.current.scroll.ReadValue().y) > 0;
 
                 SwapType sType = SwapType.None;
 
