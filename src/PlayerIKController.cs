@@ -155,6 +155,7 @@ public class PlayerIKController : ProtectedSingletonBehavior<PlayerIKController>
         
         // Returns the targets to their rest pose first, so the new weapon's hand reference values
         // start from a known pose.
+        ReattachLeftHandToRoot();
         ResetIKTargets();
         
         currentWeaponContainer = weaponContainer;
