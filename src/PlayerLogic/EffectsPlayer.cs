@@ -134,7 +134,7 @@ namespace PlayerLogic
             // A disableTime of zero or less keeps the effect playing until StopEffect is called.
             if (disableTime > 0f)
             {
-                StopEffect(p,onEffectEnd);
+                CoroutineRunner.Start(DisableEffect(p, onEffectEnd));
             }
         }
         
