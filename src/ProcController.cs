@@ -317,6 +317,7 @@ public class ProcController : ProtectedSingletonBehavior<ProcController>
         };
 
         int damageTaken = Player.TakeDamage(bloodyPalmHitData);
+        bool healGiven = false;
 
         FirePlayerProjectile(bloodOrbProjectile,
             targetPos,
@@ -325,6 +326,13 @@ public class ProcController : ProtectedSingletonBehavior<ProcController>
             null,
             () =>
             {
+                // Only the first orb to be destroyed gives the heal.
+                if (healGiven)
+                {
+                    return;
+                }
+                healGiven = true;
+
                 // Heals 80% of the health just lost, floored. For example, 7 damage heals 5 (5.6
                 // floored).
                 int healthToGive = Mathf.FloorToInt(damageTaken * 0.8f);

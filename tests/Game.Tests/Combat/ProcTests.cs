@@ -162,6 +162,29 @@ namespace Tests.Combat
         }
 
         [Fact]
+        public void BloodyPalmWithEchoHealsOnlyOnceForItsTwoOrbs()
+        {
+            BeginWith(Perk.BloodyPalm, Perk.Echo);
+            Tap("EquipUnarmed");
+            Host.StepUntil(() => false, 30);
+            PlayerRig.EndClip(Player);
+            PlayerHealth health = PlayerLogic.Player.PlayerHealth;
+            int cost = health.GetHealthRatioDamage(0.05f);
+
+            Input("Swing").Press();
+            Host.StepUntil(() => false, 50);
+            Input("Swing").Release();
+            Engine.Step();
+            Clip("BeginActiveFrames", "HeavyPunch");
+            Assert.True(Host.StepUntil(() => Object.FindObjectsOfType<Projectile>().Length == 2, 120));
+            Assert.True(Host.StepUntil(() => Object.FindObjectsOfType<Projectile>().Length == 0, 900));
+
+            float expected = 1f - health.GetDamageHealthRatio(cost - Mathf.FloorToInt(cost * 0.8f));
+            Assert.Equal(expected, health.GetHealthRatio(), 4);
+            AssertNoExceptions();
+        }
+
+        [Fact]
         public void InnerFireKicksAFireballWhichFractureSplitsInThree()
         {
             BeginWith(Perk.InnerFire, Perk.Fracture);
