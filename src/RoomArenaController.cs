@@ -110,6 +110,7 @@ public class RoomArenaController
 			}
 		}
 		
+		spawnedEnemies.Clear();
 		endArenaCallback?.Invoke();
 		InProgress = false;
 	}
