@@ -11,8 +11,8 @@ public class RotateAroundAxis : MonoBehaviour
 		transform.Rotate(Vector3.up, Time.deltaTime * speed, localSpace ? Space.Self : Space.World);
 		if (lockAxis)
 		{
-			// The local X and Y angles are zeroed after each turn, so only Z is kept.
-			transform.localEulerAngles = new Vector3(0f, 0f, transform.localEulerAngles.z);
+			// The local X and Z angles are zeroed after each turn, so only Y is kept.
+			transform.localEulerAngles = new Vector3(0f, transform.localEulerAngles.y, 0f);
 		}
 	}
 }
