@@ -38,9 +38,9 @@ namespace SceneLogic
         {
             // Searches the scene for the object instead of using the singleton instance.
             T t = FindObjectOfType<T>();
-            if ((bool)t)
+            if ((bool)t && (bool)t.contentInstance)
             {
-                t.sceneContent.gameObject.SetActive(activate);
+                t.contentInstance.SetActive(activate);
             }
         }
 
