@@ -56,11 +56,16 @@ public class SfxGroup : ScriptableObject
             sfxOptions = new SfxOption[1];
         }
 
-        // Resets the static event when the asset loads, so listeners from an earlier play session
-        // are dropped.
-        PlaySfxGroup = (_, _, _, _) => {};
         validSfxOptions.Clear();
         lastSfxOption = null;
+    }
+
+    // Resets the static event once when a play session starts, so listeners from an earlier play
+    // session are dropped.
+    [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.SubsystemRegistration)]
+    private static void ResetPlaySfxGroup()
+    {
+        PlaySfxGroup = (_, _, _, _) => {};
     }
 
     [ContextMenu("Play")]

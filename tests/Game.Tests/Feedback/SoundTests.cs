@@ -65,6 +65,21 @@ namespace Tests.Feedback
         }
 
         [Fact]
+        public void A_group_asset_enabled_after_the_SfxPlayer_subscribed_does_not_silence_it()
+        {
+            FeedbackRig.SfxPlayer();
+            SfxGroup explosion = Resources.Load<SfxGroup>("SfxGroups/ExplosionSfx");
+
+            // Another SfxGroup asset comes into being later, as when a new scene loads its assets.
+            ScriptableObject.CreateInstance<SfxGroup>();
+
+            explosion.Play();
+            AudioSource source = Assert.Single(FeedbackRig.Playing());
+            Assert.Contains(explosion.SfxOptions, o => o.AudioClip == source.clip);
+            AssertNoExceptions();
+        }
+
+        [Fact]
         public void RandomPitch_sets_a_pitch_in_its_range_on_enable()
         {
             Random.InitState(7);
