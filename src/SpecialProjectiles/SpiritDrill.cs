@@ -42,7 +42,7 @@ namespace SpecialProjectiles
 
         /// <summary>
         /// Hitboxes fire every 0.25 s while enabled, each time consuming durability.
-        /// DamageMultiplier is passed as is, and localDamgeMult only supplies the crit flag.
+        /// DamageMultiplier is scaled by the crit-modified localDamgeMult before being passed on.
         /// </summary>
         private void Update()
         {
@@ -55,7 +55,7 @@ namespace SpecialProjectiles
                 
                 foreach (Hitbox hitbox in DrillHitboxes)
                 {
-                    ActivateHitboxWithPlayerModifiers(hitbox, DamageMultiplier, isCritical);
+                    ActivateHitboxWithPlayerModifiers(hitbox, DamageMultiplier * localDamgeMult, isCritical);
                 }
 
                 ConsumeDurability(weaponDurabilityStats);
