@@ -24,7 +24,7 @@ namespace StatusLogic
         /// <summary>
         /// The collider stays off until OnEnable, so a disabled trigger never reports entries.
         /// </summary>
-        private void Awake()
+        protected virtual void Awake()
         {
             TriggerCollider.enabled = false;
         }

@@ -25,8 +25,10 @@ namespace StatusLogic
         /// <summary>
         /// The player's own collider never enters this trigger, so only enemies get snared.
         /// </summary>
-        private void Awake()
+        protected override void Awake()
         {
+            base.Awake();
+
             Player.DoAfterAwake(() =>
             {
                 Physics.IgnoreCollision(TriggerCollider, Player.PlayerCollider);
