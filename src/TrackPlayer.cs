@@ -126,9 +126,9 @@ public class TrackPlayer : MonoBehaviour
         //Update audio source that the new track will be playing on
         newAudioSource.clip = track.AudioClip;
         newAudioSource.loop = track.Loop;
-        // Without an outgoing track, the new one starts at full volume; otherwise it starts silent
-        // and fades in.
-        newAudioSource.volume = lastTrackPlayData == null ? track.Volume : 0f;
+        // Without a playing outgoing track, the new one starts at full volume; otherwise it starts
+        // silent and fades in.
+        newAudioSource.volume = lastTrackPlayData is { AudioSource: { isPlaying: true } } ? 0f : track.Volume;
         // Stored times outside 0 to the clip length are ignored, so the track starts from the
         // beginning instead.
         if (track.Loop && trackStartTimes.TryGetValue(track, out float startTime) && startTime > 0f && startTime < track.AudioClip.length)

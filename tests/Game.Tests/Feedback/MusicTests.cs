@@ -62,6 +62,23 @@ namespace Tests.Feedback
         }
 
         [Fact]
+        public void A_track_played_after_a_finished_one_shot_track_starts_audible_and_stays_so()
+        {
+            Track sting = FeedbackRig.Track(Track.TrackType.Music, loop: false, length: 2f);
+            sting.Play();
+            Engine.Run(180);
+            Assert.Null(FeedbackRig.Source(music, sting));
+
+            exploration.Play();
+            AudioSource source = FeedbackRig.Source(music, exploration);
+            Assert.Equal(0.5f, source.volume);
+            Engine.Run(360);
+            Assert.Equal(0.5f, source.volume);
+            Assert.True(source.isPlaying);
+            AssertNoExceptions();
+        }
+
+        [Fact]
         public void Reset_track_players_stops_all_and_forgets_where_looped_tracks_stopped()
         {
             exploration.Play();
