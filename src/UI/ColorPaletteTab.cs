@@ -24,7 +24,7 @@ namespace UI
         public Image EnemyColorPreview;
 
 
-        [RuntimeInitializeOnLoadMethod]
+        [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.SubsystemRegistration)]
         private static void OnRuntimeMethodLoad()
         {
             // Resets the static event at load so handlers from destroyed objects don't stay
