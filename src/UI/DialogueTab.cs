@@ -78,6 +78,7 @@ public class DialogueTab : MonoBehaviour {
         // quest.
         if (d.DialogueOptionData.IsValid) {
             TopicText.color = QuestTextColor;
+            DialogueOptionData = d.DialogueOptionData;
         }
         
         DialogueData = d;
