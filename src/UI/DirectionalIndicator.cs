@@ -102,6 +102,7 @@ namespace UI
 
             if (disableTimer > DisableTime)
             {
+                this.Source = null;
                 this.gameObject.SetActive(false);
             }
         }
