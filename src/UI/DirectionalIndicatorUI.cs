@@ -223,6 +223,7 @@ namespace UI
                 // Source must be set before UpdateDirection so the arrow is tied to this source
                 // when it is aimed.
                 freeIndicator.Source = source;
+                freeIndicator.SourcePosition = default;
                 freeIndicator.UpdateDirection(position);
             }
             else
