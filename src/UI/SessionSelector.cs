@@ -182,7 +182,7 @@ namespace UI
                         
                         if (SelectableController.Instance)
                         {
-                            SelectableController.Instance.HomeScreenSelectableGroup.SetActiveGroup();
+                            SelectableController.SetActiveGroup(SelectableController.Instance.HomeScreenSelectableGroup);
                         }
                     }
                 }

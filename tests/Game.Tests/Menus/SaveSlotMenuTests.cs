@@ -127,11 +127,12 @@ namespace Tests.Menus
             back.Release();
             Assert.False(PlayerClassUI.Activated);
             Assert.True(selector.enabled);
-            // Back from the list closes it.
+            // Back from the list closes it, and the keys move the home screen again.
             back.Press();
             Engine.Step();
             back.Release();
             Assert.False(Host.Get<GameObject>(selector, "root").activeSelf);
+            Assert.Same(SelectableController.Instance.HomeScreenSelectableGroup, SelectableController.Instance.ActiveGroup);
 
             selector.Activate();
             tabs[2].Confirm();
