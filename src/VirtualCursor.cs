@@ -9,6 +9,7 @@ public class VirtualCursor : MonoBehaviour
     public float CursorSpeed = 1000f;
 
     private Vector2 lastCursorPos;
+    private Vector2 lastMousePos;
 
     private void OnEnable()
     {
@@ -27,7 +28,9 @@ public class VirtualCursor : MonoBehaviour
     private void Update()
     {
         Vector2 action = MoveCursor.action.ReadValue<Vector2>();
-        Vector2 position = Mouse.current.position.value;
+        Vector2 mousePos = Mouse.current.position.value;
+        // Keep the sub-pixel position while the real cursor has not moved since last frame.
+        Vector2 position = mousePos == lastMousePos ? lastCursorPos : mousePos;
         if (action != Vector2.zero)
         {
             // Unscaled delta time keeps the cursor moving while the game is paused.
@@ -35,8 +38,8 @@ public class VirtualCursor : MonoBehaviour
             position += action;
             position.x = Mathf.Clamp(position.x, 0.0f, Screen.width);
             position.y = Mathf.Clamp(position.y, 0.0f, Screen.height);
-            // A warp is skipped when the move is within one pixel of last frame's position.
-            if (Mathf.Abs(lastCursorPos.x - position.x) > 1.0f || Mathf.Abs(lastCursorPos.y - position.y) > 1.0f)
+            // A warp is skipped when the move is within one pixel of the real cursor's position.
+            if (Mathf.Abs(mousePos.x - position.x) > 1.0f || Mathf.Abs(mousePos.y - position.y) > 1.0f)
             {
                 Mouse.current.WarpCursorPosition(position);
             }
@@ -46,5 +49,6 @@ public class VirtualCursor : MonoBehaviour
         RectTransformUtility.ScreenPointToLocalPointInRectangle(CanvasTransform, position, null, out localPoint);
         CursorTransform.anchoredPosition = localPoint;
         lastCursorPos = position;
+        lastMousePos = mousePos;
     }
 }
