@@ -163,8 +163,8 @@ public class WeaponPickUp : MonoBehaviour
         }
         itemHighlight = LootController.SpawnHighlight(transform);
         ShowItemHighlight(false);
-        // Called again whenever a relevant permanent perk activates, so the maximum can grow more
-        // than once.
+        // Each later activation of a relevant permanent perk adds its own increase, so the maximum
+        // can grow more than once.
         ScaleDurability();
         GameSession.SubscribeActivatePermanentPerk(OnPermanentPerkActivated);
         didSetup = true;
@@ -177,10 +177,10 @@ public class WeaponPickUp : MonoBehaviour
 
     private void OnPermanentPerkActivated(PerkDataPermanent.PermanentPerkType perkType)
     {
-        if (perkType == PerkDataPermanent.PermanentPerkType.WeaponMastery ||
-            perkType == PerkDataPermanent.PermanentPerkType.MentalFortitude)
+        if ((perkType == PerkDataPermanent.PermanentPerkType.WeaponMastery && !projectileWeapon) ||
+            (perkType == PerkDataPermanent.PermanentPerkType.MentalFortitude && projectileWeapon))
         {
-            ScaleDurability();
+            durabilityStats.IncreaseDurabilityMaximum(Global.GetPermanentPerkData(perkType).PercentValue);
         }
     }
 
