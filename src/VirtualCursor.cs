@@ -27,6 +27,8 @@ public class VirtualCursor : MonoBehaviour
     /// </summary>
     private void Update()
     {
+        // The real cursor it moves needs a mouse; with none connected there is nothing to move.
+        if (Mouse.current == null) return;
         Vector2 action = MoveCursor.action.ReadValue<Vector2>();
         Vector2 mousePos = Mouse.current.position.value;
         // Keep the sub-pixel position while the real cursor has not moved since last frame.
