@@ -96,10 +96,8 @@ namespace Michsky.UI.Dark
                 {
                     if (resolutions[i].height == Screen.currentResolution.height)
                     {
-                        int temp = i;
-
-                        resolutionSelector.selectedItemIndex = temp;
-                        resolutionSelector.index = temp;
+                        resolutionSelector.selectedItemIndex = i;
+                        resolutionSelector.index = i;
                     }
                 }
 
