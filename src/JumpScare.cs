@@ -91,23 +91,8 @@ public abstract class JumpScare : MonoBehaviour
 
         if (scareGrabbed)
         {
-            foreach (BaseEffect baseEffect in PlayerLogic.Player.JumpScareCameraEffects)
-            {
-                baseEffect.enabled = false;
-            }
-
-            if (!PlayerLogic.Player.IsDead)
-            {
-                InputManager.EnableInputs();
-                PlayerLogic.CameraLook.ResetRotationValues();
-                PlayerLogic.CameraLook.SetEnabled(true);
-                PlayerLogic.PlayerMovementController.Activate(true);
-                PlayerLogic.Player.SetDoNotUpdatePlayerMove(false);
-            }
-            PlayerLogic.Player.PlayerCollider.enabled = true;
+            ReleasePlayer();
             GameSession.PostProcessVolume.profile.GetSetting<AmbientOcclusion>().intensity.value = grabStartAOIntensity;
-            ScareController.SetSpookGrabbed(false);
-            scareGrabbed = false;
         }
 
         if (dangerZoneInstance != null)
@@ -494,24 +479,9 @@ public abstract class JumpScare : MonoBehaviour
             PlayerLogic.Player.MakeInvincible(3f);
         }
 
-        foreach (BaseEffect baseEffect in PlayerLogic.Player.JumpScareCameraEffects)
-        {
-            baseEffect.enabled = false;
-        }
-
-        if (!PlayerLogic.Player.IsDead)
-        {
-            InputManager.EnableInputs();
-            PlayerLogic.CameraLook.ResetRotationValues();
-            PlayerLogic.CameraLook.SetEnabled(true);
-            PlayerLogic.PlayerMovementController.Activate(true);
-            PlayerLogic.Player.SetDoNotUpdatePlayerMove(false);
-        }
         PlayerLogic.Player.PlayerCam.transform.localPosition = camStartLocalPos;
         PlayerLogic.PlayerMovementController.Warp(canReturn ? startPosition : GetMovementTargetPosition());
-        PlayerLogic.Player.PlayerCollider.enabled = true;
-        ScareController.SetSpookGrabbed(false);
-        scareGrabbed = false;
+        ReleasePlayer();
 
         if (enemyHitReceiver)
         {
@@ -525,6 +495,30 @@ public abstract class JumpScare : MonoBehaviour
             enemyHitReceiver ? (enemyHitReceiver.transform.rotation * enemyGrabOffset) + transform.position : facingTransform.position + (facingTransform.forward * .25f);
 
         Quaternion GetCamTargetRotation() => Quaternion.LookRotation(facingTransform.position - (enemyHitReceiver ? (enemyHitReceiver.transform.rotation * enemyGrabOffset) + transform.position : facingTransform.position + (facingTransform.forward * .25f)));
+    }
+
+    /// <summary>
+    /// Ends a grab: the camera effects go off, control comes back if the player survived, and
+    /// collision and the grabbed state are restored.
+    /// </summary>
+    private void ReleasePlayer()
+    {
+        foreach (BaseEffect baseEffect in PlayerLogic.Player.JumpScareCameraEffects)
+        {
+            baseEffect.enabled = false;
+        }
+
+        if (!PlayerLogic.Player.IsDead)
+        {
+            InputManager.EnableInputs();
+            PlayerLogic.CameraLook.ResetRotationValues();
+            PlayerLogic.CameraLook.SetEnabled(true);
+            PlayerLogic.PlayerMovementController.Activate(true);
+            PlayerLogic.Player.SetDoNotUpdatePlayerMove(false);
+        }
+        PlayerLogic.Player.PlayerCollider.enabled = true;
+        ScareController.SetSpookGrabbed(false);
+        scareGrabbed = false;
     }
 
     /// <summary>
