@@ -88,13 +88,7 @@ namespace Tests.Combat
         public void AStaffSpecialCappedToOneCastsAgainOnceItsCastHasEnded()
         {
             // A blood ritual staff whose caster allows one live cast at a time.
-            GameObject ritual = Host.Prefab("Ritual", null);
-            GameObject root = Host.Child(ritual, "Root", typeof(SphereCollider));
-            root.GetComponent<SphereCollider>().isTrigger = true;
-            ParticleSystem snare = Host.Prefab("Snare", p => p.AddComponent<ParticleSystem>()).GetComponent<ParticleSystem>();
-            Host.Add<StatusLogic.StatusTriggerSlowBloodRitual>(root, ("BloodSnareEffectsPlayer", Host.Add<PlayerLogic.EffectsPlayer>(root, ("particleEffect", snare))));
-            WeaponPickUp staff = PlayerRig.Staff("Staff", Host.Add<SpecialProjectiles.BloodRitual>(ritual, ("rootTransform", root.transform)));
-            ritual.transform.SetParent(staff.transform.Find("Caster"), false);
+            WeaponPickUp staff = StaffProcTests.BloodRitualStaff();
             Host.Set(staff.GetComponentInChildren<ProjectileWeapon>(), "maxProjectiles", 1);
             Host.Prepare(staff.gameObject);
             Begin(staff);

@@ -7,6 +7,20 @@ namespace Tests.Combat
 {
     public class StaffProcTests : CombatTest
     {
+        /// <summary>A staff whose caster holds a blood ritual: its snare trigger and effect.</summary>
+        internal static WeaponPickUp BloodRitualStaff()
+        {
+            GameObject ritualPrefab = Host.Prefab("Ritual", null);
+            GameObject root = Host.Child(ritualPrefab, "Root", typeof(SphereCollider));
+            root.GetComponent<SphereCollider>().isTrigger = true;
+            ParticleSystem snare = Host.Prefab("Snare", p => p.AddComponent<ParticleSystem>()).GetComponent<ParticleSystem>();
+            Host.Add<StatusLogic.StatusTriggerSlowBloodRitual>(root, ("BloodSnareEffectsPlayer", Host.Add<EffectsPlayer>(root, ("particleEffect", snare))));
+            var ritual = Host.Add<SpecialProjectiles.BloodRitual>(ritualPrefab, ("rootTransform", root.transform));
+            WeaponPickUp prefab = PlayerRig.Staff("Staff", ritual);
+            ritualPrefab.transform.SetParent(prefab.transform.Find("Caster"), false);
+            return prefab;
+        }
+
         private static void HeavySwing()
         {
             Input("Swing").Press();
@@ -126,14 +140,7 @@ namespace Tests.Combat
         [Fact]
         public void ABloodRitualSnaresTheEnemiesInRangeAndBurstsThemOnTheCast()
         {
-            GameObject ritualPrefab = Host.Prefab("Ritual", null);
-            GameObject root = Host.Child(ritualPrefab, "Root", typeof(SphereCollider));
-            root.GetComponent<SphereCollider>().isTrigger = true;
-            ParticleSystem snare = Host.Prefab("Snare", p => p.AddComponent<ParticleSystem>()).GetComponent<ParticleSystem>();
-            Host.Add<StatusLogic.StatusTriggerSlowBloodRitual>(root, ("BloodSnareEffectsPlayer", Host.Add<EffectsPlayer>(root, ("particleEffect", snare))));
-            var ritual = Host.Add<SpecialProjectiles.BloodRitual>(ritualPrefab, ("rootTransform", root.transform));
-            WeaponPickUp prefab = PlayerRig.Staff("Staff", ritual);
-            ritualPrefab.transform.SetParent(prefab.transform.Find("Caster"), false);
+            WeaponPickUp prefab = BloodRitualStaff();
             Host.Prepare(prefab.gameObject);
             Begin(prefab);
             EnemyLogic.EnemyBehaviour enemy = EnemyRig.Build(PlayerLogic.Player.Transform.position + new Vector3(0f, 0f, 1.5f));
