@@ -173,13 +173,13 @@ namespace PlayerLogic
                     break;
                 case Interactive.InteractiveType.Weapon:
                     var hasExtra = false;
-                    // If any weapon container is empty, hasExtra is set, which selects Swap.
-                    // Otherwise the type is Pickup.
+                    // If any weapon container is empty, hasExtra is set, which selects Equip.
+                    // Otherwise the type is Swap.
                     foreach (var weaponContainer in PlayerWeaponController.AvailableWeaponContainers)
                     {
                         if (weaponContainer.IsEmpty) hasExtra = true;
                     }
-                    var type = hasExtra ? ContextController.ContextType.Swap : ContextController.ContextType.Equip;
+                    var type = hasExtra ? ContextController.ContextType.Equip : ContextController.ContextType.Swap;
                     var weaponPickUp = PlayerWeaponController.EquippedWeaponContainer.WeaponPickUp;
                     
                     ContextController.ShowWeaponPrompt(interactive.GetComponent<WeaponPickUp>(), type, weaponPickUp);

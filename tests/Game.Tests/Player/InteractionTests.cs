@@ -51,10 +51,28 @@ namespace Tests.Player
 
             AssertNoExceptions();
             Assert.True(prompt);
-            Assert.Equal("Swap", action);
+            Assert.Equal("Equip", action);
             Assert.Same(floorWeapon, PlayerWeaponController.EquippedWeaponContainer.WeaponPickUp);
             Assert.False(PlayerWeaponController.AvailableWeaponContainers[0].IsEmpty);
             Assert.Equal(1, PlayerWeaponController.SwapWeaponIndex);
+        }
+
+        [Fact]
+        public void WeaponInViewWithBothSlotsFullShowsSwap()
+        {
+            ContextController context = Start();
+            for (int i = 0; i < 2; i++)
+            {
+                Place(PlayerRig.WeaponPrefab("Axe"));
+                Engine.Run(2);
+                Use();
+            }
+            Place(PlayerRig.WeaponPrefab("Axe"));
+            Engine.Run(2);
+
+            AssertNoExceptions();
+            Assert.False(PlayerWeaponController.AvailableWeaponContainers[1].IsEmpty);
+            Assert.Equal("Swap", Host.Get<TMPro.TextMeshProUGUI>(context, "actionText").text);
         }
 
         [Fact]
