@@ -157,8 +157,8 @@ public class DropChest : MonoBehaviour
             case DropChestSpawnStyle.Boss:
                 float rollWithRarityBonus = MathFormulas.GetItemRollWithRarityBonus();
                 ItemStats.ItemRarity itemRarityOverride;
-                // Boss roll bands: above 90 Godlike, 80 to 90 Mythic, 60 to 80 Rare, 60 and below
-                // Legendary.
+                // Boss roll bands: above 90 Godlike, 80 to 90 Mythic, 60 to 80 Legendary, 60 and
+                // below Rare.
                 if (rollWithRarityBonus > 80f)
                 {
                     if (rollWithRarityBonus > 90f)
@@ -172,11 +172,11 @@ public class DropChest : MonoBehaviour
                 }
                 else if (rollWithRarityBonus > 60f)
                 {
-                    itemRarityOverride = ItemStats.ItemRarity.Rare;
+                    itemRarityOverride = ItemStats.ItemRarity.Legendary;
                 }
                 else
                 {
-                    itemRarityOverride = ItemStats.ItemRarity.Legendary;
+                    itemRarityOverride = ItemStats.ItemRarity.Rare;
                 }
                 
                 options = new LootSpawnOptions

@@ -1,3 +1,4 @@
+using System.Linq;
 using HitDetection;
 using PlayerLogic;
 using Tests.Hits;
@@ -80,8 +81,7 @@ namespace Tests.Rooms
             AssertNoExceptions();
         }
 
-        [Fact]
-        public void ADropChestTakesItsPriceOpensAndRevealsLoot()
+        private static DropChest DropChest(DropChest.DropChestSpawnStyle style)
         {
             RoomsRig.World();
             DropChest chestPrefab = Host.Prefab("DropChest", go =>
@@ -96,9 +96,16 @@ namespace Tests.Rooms
             PlayerInventory.Essence = 1000;
             Random.InitState(3);
             Transform spawned = LootController.SpawnLoot(Host.Build("Enemy", go => go.transform.position = new Vector3(0f, 0f, 2f)).transform,
-                new LootSpawnOptions { DropChestSpawnWeight = 1f });
+                new LootSpawnOptions { DropChestSpawnWeight = 1f, DropChestSpawnStyle = style });
             DropChest chest = spawned.GetComponent<DropChest>();
             Assert.True(Host.StepUntil(() => chest.TriggerCollider.enabled, 60));
+            return chest;
+        }
+
+        [Fact]
+        public void ADropChestTakesItsPriceOpensAndRevealsLoot()
+        {
+            DropChest chest = DropChest(global::DropChest.DropChestSpawnStyle.Normal);
             int cost = chest.GetEssenceCost();
 
             int items = Object.FindObjectsOfType<WeaponPickUp>().Length;
@@ -111,6 +118,23 @@ namespace Tests.Rooms
             Assert.Equal(1000 - cost, PlayerInventory.Essence);
             Assert.True(chest == null);
             Assert.True(Object.FindObjectOfType<Equipment>() || Object.FindObjectsOfType<WeaponPickUp>().Length > items);
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void ABossChestGivesRareLootForARollOfSixtyOrLess()
+        {
+            DropChest chest = DropChest(global::DropChest.DropChestSpawnStyle.Boss);
+            var before = new System.Collections.Generic.HashSet<Object>(Object.FindObjectsOfType<WeaponPickUp>());
+            before.UnionWith(Object.FindObjectsOfType<Equipment>());
+
+            Random.InitState(1);
+            chest.ShowLoot();
+            Engine.Step();
+
+            ItemStats loot = Object.FindObjectsOfType<WeaponPickUp>().Where(w => !before.Contains(w)).Select(w => w.ItemStats)
+                .Concat(Object.FindObjectsOfType<Equipment>().Where(e => !before.Contains(e)).Select(e => e.ItemStats)).Single();
+            Assert.Equal(ItemStats.ItemRarity.Rare, loot.MyItemRarity);
             AssertNoExceptions();
         }
 
