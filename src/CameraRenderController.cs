@@ -26,14 +26,15 @@ public class CameraRenderController : MonoBehaviour
 
     public void OnRenderImage(RenderTexture src, RenderTexture dest)
     {
+        // Render to the texture that the main camera blits onto
+        WorldFXCamera.SetTargetBuffers(src.colorBuffer, MainCamera.activeTexture.depthBuffer);
+        WorldFXCamera.Render();
+
         Graphics.Blit(src, dest);
 
         PlayerLight.enabled = true;
         PlayerCamera.Render();
         
-        // Render to the texture that the main camera blits onto
-        WorldFXCamera.SetTargetBuffers(src.colorBuffer, MainCamera.activeTexture.depthBuffer);
-        WorldFXCamera.Render();
         PlayerFXCamera.Render();
     }
 }
