@@ -129,8 +129,5 @@ public class LayerUtility : ProtectedSingletonBehavior<LayerUtility>
 
 	public static int WallOrDoor => WallLayerMask | DoorLayerMask;
 
-	/// <summary>
-	/// Same mask as WallOrDoor; it does not include the floor layer.
-	/// </summary>
-	public static int WallOrFloorOrDoor => WallLayerMask | DoorLayerMask;
+	public static int WallOrFloorOrDoor => WallLayerMask | FloorLayerMask | DoorLayerMask;
 }
