@@ -81,7 +81,7 @@ namespace Tests.Rooms
             AssertNoExceptions();
         }
 
-        private static DropChest DropChest(DropChest.DropChestSpawnStyle style)
+        private static DropChest SpawnDropChest(DropChest.DropChestSpawnStyle style)
         {
             RoomsRig.World();
             DropChest chestPrefab = Host.Prefab("DropChest", go =>
@@ -105,7 +105,7 @@ namespace Tests.Rooms
         [Fact]
         public void ADropChestTakesItsPriceOpensAndRevealsLoot()
         {
-            DropChest chest = DropChest(global::DropChest.DropChestSpawnStyle.Normal);
+            DropChest chest = SpawnDropChest(DropChest.DropChestSpawnStyle.Normal);
             int cost = chest.GetEssenceCost();
 
             int items = Object.FindObjectsOfType<WeaponPickUp>().Length;
@@ -124,7 +124,7 @@ namespace Tests.Rooms
         [Fact]
         public void ABossChestGivesRareLootForARollOfSixtyOrLess()
         {
-            DropChest chest = DropChest(global::DropChest.DropChestSpawnStyle.Boss);
+            DropChest chest = SpawnDropChest(DropChest.DropChestSpawnStyle.Boss);
             var before = new System.Collections.Generic.HashSet<Object>(Object.FindObjectsOfType<WeaponPickUp>());
             before.UnionWith(Object.FindObjectsOfType<Equipment>());
 
